@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Resources;
 
-using XSpliteS.MathHelp;
 using XSpliteS.ModelDatas;
-using XSpliteS.Controller;
-using XSpliteS.VisualElement;
 
 
 

@@ -1,5 +1,4 @@
 using XSpliteS.GUII;
-using XSpliteS.MC;
 using XSpliteS.GUII.Dlg;
 using System.Windows;
 using System.Windows.Controls;

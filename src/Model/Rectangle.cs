@@ -169,7 +169,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// The tolerance widens every side. A point exactly on the widened border counts as inside.
         /// </summary>
-        public bool containsPoint(Vec2 point, double tolerance)
+        public bool containsPoint(Vec2 point, double tolerance = 0)
         {
             if (point.x < this.min.x - tolerance)
             {

@@ -100,6 +100,45 @@ namespace XSpliteS.Model
         }
     }
 
+    /// <summary>
+    /// 输出分辨率与时序: active size, totals, front porches, sync widths, polarities (0 negative,
+    /// 1 positive) and refresh rate, as the device's resolution command carries them.
+    /// </summary>
+    public struct SMART_RESOLUTIONEX
+    {
+        public int act_hsize;
+        public int act_vsize;
+        public int total_hsize;
+        public int total_vsize;
+        public int h_frontporch;
+        public int v_frontporch;
+        public int hsync_width;
+        public int vsync_width;
+        public int h_polarity;
+        public int v_polarity;
+        public int refresh_rate;
+    }
+
+    /// <summary>
+    /// 设备输入通道; type "NET" is the USB decoder card.
+    /// </summary>
+    public struct SMART_INPUT_CHANNEL
+    {
+        public uint devId;
+        public bool bValid;
+        public uint resH;
+        public uint resV;
+        public string type;
+    }
+
+    /// <summary>
+    /// 窗口在一路输出上的参数
+    /// </summary>
+    public struct SMART_ROTE_PARAMETERS
+    {
+        public uint phy_ch;
+    }
+
     public struct SMART_WINCONTEXT
     {
         public uint devId;

@@ -8,8 +8,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using XSpliteS.GUII;
-using XSpliteS.Controler;
-using XSpliteS.Setting;
 
 namespace XSpliteS.Model
 {
@@ -160,7 +158,7 @@ namespace XSpliteS.Model
 		
 		public static void drawTransformedImage(Canvas context, BitmapImage image,
 			double x, double y, double width, double height, int angle, FlipMode flip){
-			Rectangle rect = new Rectangle();
+			System.Windows.Shapes.Rectangle rect = new System.Windows.Shapes.Rectangle();
 			rect.Stroke = Brushes.Black;
 			rect.HorizontalAlignment = HorizontalAlignment.Left;
 			rect.VerticalAlignment = VerticalAlignment.Top;

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.ComponentModel;
 using Microsoft.Win32;
 
-using XSpliteS.libs;
 
 using XSpliteS.Model;
 using XSpliteS.Commun;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using XSpliteS.GUII.UserControls;
 using XSpliteS.Model;
 
 namespace XSpliteS.GUII.Dlg
