@@ -1402,6 +1402,19 @@ namespace XSpliteS
                             gui.InputPanel.SetUSBPlayerContrlEnable(1);
                         }
                     }
+                    else
+                    {
+                        // A device is in the middle of an update: the firmware dialog for the first one.
+                        foreach (RENTAREN_DEVICE_IP dev in SeldeNexModel.GetDevIPList())
+                        {
+                            DEVICE_STATUS devStatus = DEVICE_STATUS.DEVICE_STATUS_NORMAL;
+                            if (SeldeNexModel.GetInst().GetDeviceStatusById(dev.Id, ref devStatus) && devStatus != DEVICE_STATUS.DEVICE_STATUS_NORMAL)
+                            {
+                                devSoftwareUpdate(dev.Id, devStatus);
+                                break;
+                            }
+                        }
+                    }
 
 
                     setInterfaceStatus(false);

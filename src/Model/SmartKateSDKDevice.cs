@@ -132,11 +132,23 @@ namespace XSpliteS.Model
     }
 
     /// <summary>
-    /// 窗口在一路输出上的参数
+    /// 窗口在一路输出上的参数: the window's box in that output's pixels (win_*), the part of it
+    /// on the output (out_*, valid 0 when none), and the output's rotation and mirror.
     /// </summary>
     public struct SMART_ROTE_PARAMETERS
     {
         public uint phy_ch;
+        public uint valid;
+        public int win_x;
+        public int win_y;
+        public int win_w;
+        public int win_h;
+        public int out_x;
+        public int out_y;
+        public int out_w;
+        public int out_h;
+        public uint rotation;
+        public uint mirror;
     }
 
     public struct SMART_WINCONTEXT

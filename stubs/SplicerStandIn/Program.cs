@@ -1,0 +1,44 @@
+/*
+ * Stand-in for the splicer devices that the program drives: it reads a dev_list.xml and, for
+ * each device, listens on its Ip:Port (loopback addresses only) and answers the device protocol
+ * from that device's own state. Not part of the program.
+ *
+ *   mono SplicerStandIn.exe src/Data/dev_list.xml
+ */
+using System;
+using System.Collections.Generic;
+using System.Xml;
+
+namespace SplicerStandIn
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: SplicerStandIn.exe dev_list.xml");
+                return 2;
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.Load(args[0]);
+            List<StandInServer> servers = new List<StandInServer>();
+            foreach (XmlElement dev in doc.GetElementsByTagName("dev"))
+            {
+                SplicerDevice device = new SplicerDevice();
+                StandInServer server = new StandInServer(device.Handle);
+                server.Start(dev.GetAttribute("Ip"), int.Parse(dev.GetAttribute("Port")));
+                device.Port = server.Port.ToString();
+                servers.Add(server);
+                Console.WriteLine("device {0} on {1}:{2}", dev.GetAttribute("Id"), dev.GetAttribute("Ip"), server.Port);
+            }
+            Console.WriteLine("press Enter to stop");
+            Console.ReadLine();
+            foreach (StandInServer server in servers)
+            {
+                server.Stop();
+            }
+            return 0;
+        }
+    }
+}
