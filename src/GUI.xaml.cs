@@ -546,7 +546,7 @@ namespace XSpliteS
                 {
                     if (MouseButtonState.Released == e.RightButton)
                     {
-                        if (gui.state==State.ConfigureDevices&& gui.currentView!=null)
+                        if (gui.state==State.ConfigMonitors&& gui.currentView!=null)
                         {
                             gui.currentView.onContextMenu(sender,e);
                         }

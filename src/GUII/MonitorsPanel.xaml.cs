@@ -1264,6 +1264,12 @@ namespace XSpliteS.GUII
 
         private void dropdownManufacturer_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            Facturer facturer = (sender as ComboBox)?.SelectedItem as Facturer;
+            if (facturer != null)
+            {
+                Global.dropdownManufacturer_name = facturer.manufacturer;
+                populateModels(facturer.manufacturer, Global.dropdownModel_name);
+            }
         }
 
         /// <summary>
@@ -1287,7 +1293,7 @@ namespace XSpliteS.GUII
                     gui.opt_monitor_entry.model = model.model;
                     SaveGlobalSetting();
                     // The lookup uses the stored manufacturer name, which
-                    // dropdownManufacturer_SelectionChanged in this panel leaves unchanged.
+                    // dropdownManufacturer_SelectionChanged keeps.
                     MonitorEntry monitorFind = db.lookupMonitorEntry(Global.dropdownManufacturer_name, Global.dropdownModel_name);
                     if (monitorFind != null)
                     {

@@ -2096,7 +2096,6 @@ namespace XSpliteS.Model
             if (modeDlg.ShowDialog() == true)
             {
                 SeldeNexSDK pSeldeNexSDK = SeldeNexSDK.GetInst();
-                uint devOutputIds = 0;
                 // Old modes are kept by Id for rollback. Dictionary.Add throws on a duplicate key,
                 // so the selected monitors must have distinct Id values.
                 Dictionary<UInt32, DisplayMode> tmpMap = new Dictionary<uint, DisplayMode>();
@@ -2120,6 +2119,7 @@ namespace XSpliteS.Model
                 }
                 for (int i1 = 0; i1 < devIdList.Count; ++i1)
                 {
+                    uint devOutputIds = 0;
                     // The mask is built from every monitor on the device, not only the selected
                     // ones, so outputs outside the selection also go into the call.
                     for (int i2 = 0; i2 < gui.displayWall.monitors.Count; i2++)
