@@ -243,7 +243,7 @@ namespace XSpliteS.GUII
                 uint disV = 1920;
                 uint disH = 1080;
 
-                uint selDevId = (uint)gui.WallView_.SelectedDevId;
+                uint selDevId = windowsContext.devId;
                 int cntCh = _seldeNexAdapter.m_smartInputChannelList.Count;
                 if (cntCh <= 0)
                 {
@@ -299,7 +299,7 @@ namespace XSpliteS.GUII
 
                 Input input = new Input(windowsContext.devId, vrx, vry, vrrate, c.x, c.y, w, h);
 
-                input.WinId = windowsContext.devId;
+                input.WinId = windowsContext.WinId;
                 input.InputChannelId = windowsContext.SourceId;
 
                 gui.displayWall.inputs.Add(input);
@@ -443,7 +443,8 @@ namespace XSpliteS.GUII
                             for (i = 0; i < gui.displayWall.monitors.Count; i++)
                             {
                                 Monitor monitor = gui.displayWall.monitors[i];
-                                if (monitor.attachedInput == null)
+                                // a monitor outside the window would untie it and zero its size
+                                if (monitor.attachedInput == null && input.isMonitorWithinBounds(monitor))
                                 {
                                     input.attachMonitor(monitor);
                                 }
@@ -804,7 +805,7 @@ namespace XSpliteS.GUII
 
                 for (int i = 0; i < lineDevIdlist.Count; i++)
                 {
-                    _seldeNexAdapter.SeldeNex_CloseWindow((uint)selDevId, 0);
+                    _seldeNexAdapter.SeldeNex_CloseWindow(lineDevIdlist[i], 0);
                 }
             }
         }
@@ -1065,6 +1066,7 @@ namespace XSpliteS.GUII
             string langConFile = Global.App_path + "/Data/Language/" + Global.languageId + ".txt";
 
             string menu_1 = UtilityDll.ReadIniData("Menu_Input", "MenuItem_1", "", langConFile);
+            string menu_2 = UtilityDll.ReadIniData("Menu_Input", "MenuItem_2", "", langConFile);
             string menu_3 = UtilityDll.ReadIniData("Menu_Input", "MenuItem_3", "EDID", langConFile);
             string menu_4 = UtilityDll.ReadIniData("Menu_Input", "MenuItem_4", "USB Player", langConFile);
             string menu_5 = UtilityDll.ReadIniData("Menu_Input", "MenuItem_5", "Resolution", langConFile);
@@ -1085,6 +1087,11 @@ namespace XSpliteS.GUII
                 item_3.Header = menu_1;
                 item_3.Click += new RoutedEventHandler(treeMenu_Modify_Name_Click);
                 menu.Items.Add(item_3);
+
+                MenuItem item_2 = new MenuItem();
+                item_2.Header = menu_2;
+                item_2.Click += new RoutedEventHandler(treeMenu_Mode_Click);
+                menu.Items.Add(item_2);
 
                 MenuItem item_4 = new MenuItem();
                 item_4.Header = menu_3;

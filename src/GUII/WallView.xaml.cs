@@ -192,6 +192,14 @@ namespace XSpliteS.GUII
 
             if (Global.bOpenWinFlag == true)
             {
+                // The release ends a drag begun by clickInput: the window goes over the dragged
+                // rectangle and, released on it, is sent below.
+                Input dragged = gui.selectedInput;
+                gui.InputPanel.createInputByDrag(pt.x, pt.y);
+                if (gui.selectedInput != dragged)
+                {
+                    inputHitResult = HitResult.Inside;
+                }
                 Global.bOpenWinFlag = false;
             }
             Console.WriteLine("++++++++++++++++++++++ onMouseUp --- 3");

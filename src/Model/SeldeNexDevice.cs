@@ -487,14 +487,13 @@ namespace XSpliteS.Model
         }
         
         /// <summary>
-        /// Resets the unit to Unknown. When the SDK then reports Unknown, the next draw shows the
-        /// input connector in red.
+        /// Opens the device's mode dialog; there is no link target, so ToDevId is 0.
         /// </summary>
         public void menuItem_DeviceModify_Click(object sender, RoutedEventArgs e){
 			e.Handled=true;
 			
-			uint curMode=(uint)EnumDeviceMode.DeviceMode_Unknown;
-			gui.DevicesView_.setDeviceMode2(this.devId,curMode);
+			uint noTargetDevId=0;
+			gui.DevicesView_.setDeviceMode2(this.devId,noTargetDevId);
         }
 	}
 }

@@ -131,6 +131,10 @@ namespace XSpliteS.GUII.Dlg
                     {
                         device_mode_1.Content = retStr;
                     }
+                    else if (2 == i)
+                    {
+                        device_mode_2.Content = retStr;
+                    }
                     else if (3 == i)
                     {
                         device_mode_3.Content = retStr;
