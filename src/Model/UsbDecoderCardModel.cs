@@ -134,12 +134,12 @@ namespace XSpliteS.Model
                             }
                             else if (result == 0)
                             {
-                                return true;
+                                return ReadPlayerState();
                             }
                             else if (result == -2)
                             {
                                 m_backwork.ReportProgress(100);
-                                return true;
+                                return ReadPlayerState();
                             }
                         }
                     }
@@ -148,7 +148,7 @@ namespace XSpliteS.Model
                 else if (result == 0)
                 {
                     // 成功
-                    return true;
+                    return ReadPlayerState();
                 }
                 // Reached when no 0 or -2 came within 50 tries. This gives true if the reset
                 // itself succeeded and false otherwise.
@@ -314,11 +314,59 @@ namespace XSpliteS.Model
       
 
         /// <summary>
-        /// Returns 0 in every case, which GetAllUSBList treats as success.
+        /// Sends "&lt;gfile&gt;" and fills m_UsbFiles from the "&lt;gfile,ok,TOTAL,ID,NAME&gt;"
+        /// records, fetching the rest with QueryUsbFileByOne when fewer than TOTAL arrived. Returns
+        /// 0 on success, the card's code (-1, -2, -3) on err and -4 when the card does not answer.
         /// </summary>
         private Int32 QueryUSBFileList()
         {
+            Byte[] recvBuf = new Byte[CONST_LENTH];
+            int recvLen = CONST_LENTH;
+            Byte[] sendBuf = Encoding.Default.GetBytes("<gfile>");
+            if (m_NetSocket.SendData(sendBuf, sendBuf.Length) <= 0 || m_NetSocket.RecvData(recvBuf, ref recvLen, 3000) <= 0)
+            {
+                return -4;
+            }
+            string log = Encoding.UTF8.GetString(recvBuf, 0, recvLen);
+            int total = 0;
+            int received = 0;
+            string[] sArray = log.Split(new char[] { '>' });
+            for (int k = 0; k < sArray.Length - 1; k++)
+            {
+                string[] subArray = sArray[k].Trim().TrimStart(new char[] { '<' }).Split(new char[] { ',' });
+                int value = 0;
+                if (subArray.Length < 3 || !int.TryParse(subArray[2], out value))
+                {
+                    continue;
+                }
+                if (subArray[1] == "err")
+                {
+                    return value;
+                }
+                total = value;
+                if (subArray[1] == "ok" && subArray.Length >= 5)
+                {
+                    USBDecoderFile file = new USBDecoderFile();
+                    file.Id = int.Parse(subArray[3]);
+                    file.fileName = subArray[4];
+                    m_UsbFiles[file.Id] = file;
+                    received++;
+                }
+            }
+            int rest = total - received;
+            QueryUsbFileByOne(ref rest, ref m_UsbFiles);
             return 0;
+        }
+
+        /// <summary>
+        /// After a scan: the card's play status, then its playlist (which maps the status's file
+        /// id to the local one).
+        /// </summary>
+        private bool ReadPlayerState()
+        {
+            QueryPlayerStatus();
+            LoadUstPlayingFileListFromDevice();
+            return true;
         }
 
         // 获取USB上其它文件

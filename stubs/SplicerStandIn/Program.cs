@@ -27,10 +27,24 @@ namespace SplicerStandIn
             {
                 SplicerDevice device = new SplicerDevice();
                 StandInServer server = new StandInServer(device.Handle);
+                server.PlainHandler = device.HandlePlain;
+                server.ConnectionHandler = device.HandleConnection;
                 server.Start(dev.GetAttribute("Ip"), int.Parse(dev.GetAttribute("Port")));
                 device.Port = server.Port.ToString();
                 servers.Add(server);
                 Console.WriteLine("device {0} on {1}:{2}", dev.GetAttribute("Id"), dev.GetAttribute("Ip"), server.Port);
+
+                DecoderCard card = new DecoderCard();
+                string[] samples = { "clip1.mp4", "clip2.mp4", "picture1.jpg" };
+                for (int i = 0; i < samples.Length; i++)
+                {
+                    card.Files[i + 1] = samples[i];
+                }
+                StandInServer cardServer = new StandInServer(card.Handle);
+                cardServer.Start(dev.GetAttribute("UsbCardIP"), int.Parse(dev.GetAttribute("UsbCardPort")));
+                card.Port = cardServer.Port.ToString();
+                servers.Add(cardServer);
+                Console.WriteLine("decoder card {0} on {1}:{2}", dev.GetAttribute("Id"), dev.GetAttribute("UsbCardIP"), cardServer.Port);
             }
             Console.WriteLine("press Enter to stop");
             Console.ReadLine();

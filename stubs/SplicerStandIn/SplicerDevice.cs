@@ -8,11 +8,19 @@
  *   <cwin,winId> <gwin> <ssave,id> <scall,id> <gip> <sip,ip,gateway,mask,mac,port> <sedid,len,HEX>
  * Replies: <cmd,ok,...> or <cmd,err,code> (1 bad arguments, 2 unknown command, 3 out of range
  * or empty slot); a list repeats <cmd,ok,count,...> per row.
+ *
+ * Firmware loader (not bracketed): "upgrade:<size>" is answered "upgrade:ok", the link is closed
+ * and the next connection is the loader, which takes the chip image of size bytes; "fpgaupgrade"
+ * is answered "fpgaupgrade:ok" and the loader runs on the same link until it closes. The loader
+ * sends 'C' about once a second while idle and answers each frame (0x02, seq, 0xFF-seq, length
+ * big-endian, data, CRC-16/XMODEM big-endian) with ACK 0x06 or NAK 0x15. A complete image clears
+ * its DEVICE_STATUS bit (chip 0x02, FPGA 0x04), which the start set.
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 
 namespace SplicerStandIn
@@ -53,6 +61,13 @@ namespace SplicerStandIn
         public string Version = "V1.0.0";
         public int Status;
         public byte[] Edid = new byte[0];
+        public byte[] ChipImage;
+        public byte[] FpgaImage;
+        private int m_chipSize = -1;
+
+        public const int STATUS_CHIP = 0x02;
+        public const int STATUS_FPGA = 0x04;
+        const byte LOADER_READY = 0x43, STX = 0x02, ACK = 0x06, NAK = 0x15;
 
         public int WindowCount
         {
@@ -211,6 +226,149 @@ namespace SplicerStandIn
                         return Err(cmd, 2);
                 }
             }
+        }
+
+        /// <summary>
+        /// The loader's start commands; true when the connection is done.
+        /// </summary>
+        public bool HandlePlain(TcpClient client, string text)
+        {
+            NetworkStream stream = client.GetStream();
+            int size;
+            if (text.StartsWith("upgrade:") && int.TryParse(text.Substring(8), out size) && size >= 0)
+            {
+                lock (m_lock)
+                {
+                    Status |= STATUS_CHIP;
+                    m_chipSize = size;
+                }
+                Send(stream, "upgrade:ok");
+                return true;
+            }
+            if (text == "fpgaupgrade")
+            {
+                lock (m_lock)
+                {
+                    Status |= STATUS_FPGA;
+                }
+                Send(stream, "fpgaupgrade:ok");
+                byte[] image = RunLoader(client, -1);
+                lock (m_lock)
+                {
+                    FpgaImage = image;
+                    Status &= ~STATUS_FPGA;
+                }
+                return true;
+            }
+            Send(stream, Err(text.Split(':')[0], 2));
+            return false;
+        }
+
+        /// <summary>
+        /// A new connection after "upgrade:": the loader takes the chip image on it.
+        /// </summary>
+        public bool HandleConnection(TcpClient client)
+        {
+            int size;
+            lock (m_lock)
+            {
+                size = m_chipSize;
+                m_chipSize = -1;
+            }
+            if (size < 0)
+            {
+                return false;
+            }
+            byte[] image = RunLoader(client, size);
+            lock (m_lock)
+            {
+                if (image.Length == size)
+                {
+                    ChipImage = image;
+                    Status &= ~STATUS_CHIP;
+                }
+                else
+                {
+                    m_chipSize = size;
+                }
+            }
+            return true;
+        }
+
+        static void Send(NetworkStream stream, string text)
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(text);
+            stream.Write(bytes, 0, bytes.Length);
+        }
+
+        static ushort Crc16(List<byte> data, int offset, int len)
+        {
+            ushort crc = 0;
+            for (int i = offset; i < offset + len; i++)
+            {
+                crc ^= (ushort)(data[i] << 8);
+                for (int bit = 0; bit < 8; bit++)
+                {
+                    crc = (crc & 0x8000) != 0 ? (ushort)((crc << 1) ^ 0x1021) : (ushort)(crc << 1);
+                }
+            }
+            return crc;
+        }
+
+        /// <summary>
+        /// Takes frames until size bytes arrived (size &lt; 0: until the link closes).
+        /// </summary>
+        static byte[] RunLoader(TcpClient client, int size)
+        {
+            NetworkStream stream = client.GetStream();
+            List<byte> image = new List<byte>();
+            List<byte> pending = new List<byte>();
+            byte[] buf = new byte[8192];
+            byte expect = 1;
+            try
+            {
+                while (size < 0 || image.Count < size)
+                {
+                    if (!client.Client.Poll(1000000, SelectMode.SelectRead))
+                    {
+                        stream.WriteByte(LOADER_READY);
+                        continue;
+                    }
+                    int count = stream.Read(buf, 0, buf.Length);
+                    if (count <= 0)
+                    {
+                        break;
+                    }
+                    pending.AddRange(buf.Take(count));
+                    while (pending.Count > 0 && pending[0] != STX)
+                    {
+                        pending.RemoveAt(0);
+                    }
+                    if (pending.Count < 5)
+                    {
+                        continue;
+                    }
+                    int len = (pending[3] << 8) | pending[4];
+                    if (pending.Count < 7 + len)
+                    {
+                        continue;
+                    }
+                    byte seq = pending[1];
+                    bool good = pending[2] == (byte)(0xFF - seq) && Crc16(pending, 5, len) == ((pending[5 + len] << 8) | pending[6 + len]);
+                    if (good && seq == expect)
+                    {
+                        image.AddRange(pending.Skip(5).Take(len));
+                        expect++;
+                    }
+                    pending.RemoveRange(0, 7 + len);
+                    stream.WriteByte(good && (seq == expect || seq == (byte)(expect - 1)) ? ACK : NAK);
+                }
+            }
+            catch (Exception)
+            {
+                // link closed
+            }
+            return image.ToArray();
         }
 
         /// <summary>

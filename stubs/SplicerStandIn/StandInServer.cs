@@ -19,10 +19,16 @@ namespace SplicerStandIn
         public int Port { get; private set; }
 
         /// <summary>
-        /// Called with each connection's stream and the text that is not a bracketed request
-        /// (the firmware loader's commands); returns true when it took the connection over.
+        /// Called with a connection and the text that is not a bracketed request (the firmware
+        /// loader's commands); returns true when it is done with the connection, which is closed.
         /// </summary>
-        public Func<NetworkStream, string, bool> PlainHandler;
+        public Func<TcpClient, string, bool> PlainHandler;
+
+        /// <summary>
+        /// Called first for each new connection; returns true when it served the connection
+        /// itself (the firmware loader), which is then closed.
+        /// </summary>
+        public Func<TcpClient, bool> ConnectionHandler;
 
         public StandInServer(Func<string, string> handler)
         {
@@ -92,6 +98,10 @@ namespace SplicerStandIn
             StringBuilder pending = new StringBuilder();
             try
             {
+                if (ConnectionHandler != null && ConnectionHandler(client))
+                {
+                    return;
+                }
                 while (true)
                 {
                     int count = stream.Read(buf, 0, buf.Length);
@@ -104,7 +114,7 @@ namespace SplicerStandIn
                     if (text.TrimStart().Length > 0 && text.TrimStart()[0] != '<')
                     {
                         pending.Clear();
-                        if (PlainHandler != null && PlainHandler(stream, text.Trim()))
+                        if (PlainHandler != null && PlainHandler(client, text.Trim()))
                         {
                             return;
                         }
