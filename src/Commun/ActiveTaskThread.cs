@@ -40,7 +40,8 @@ namespace XSpliteS.Commun
         private TcpClient m_client;
         private NetworkStream m_stream;
         private Thread m_thread;
-        private ManualResetEvent m_stopEvent = new ManualResetEvent(false);
+        private ManualResetEvent m_stopEvent;
+        private readonly object m_taskLock = new object();
         private int m_reconnectSeconds = 20;
         private int m_reconnectTries = 0;
         private int m_triesLeft = 0;
@@ -132,35 +133,40 @@ namespace XSpliteS.Commun
 
         public void StartTask()
         {
-            lock (m_stopEvent)
+            lock (m_taskLock)
             {
                 if (m_thread != null)
                 {
                     return;
                 }
-                m_stopEvent.Reset();
+                ManualResetEvent stop = new ManualResetEvent(false);
+                m_stopEvent = stop;
                 m_reportedDown = false;
-                m_thread = new Thread(Run);
+                m_thread = new Thread(() => Run(stop));
                 m_thread.IsBackground = true;
                 m_thread.Start();
             }
         }
 
         /// <summary>
-        /// Stops the worker and releases the socket; StartTask starts it again.
+        /// Stops the worker and releases the socket; StartTask starts it again. The wait for the
+        /// worker is bounded: it may be inside a status handler that waits for this caller.
         /// </summary>
         public void StopTask()
         {
             Thread thread;
-            lock (m_stopEvent)
+            lock (m_taskLock)
             {
                 thread = m_thread;
                 m_thread = null;
-                m_stopEvent.Set();
+                if (m_stopEvent != null)
+                {
+                    m_stopEvent.Set();
+                }
             }
             if (thread != null && thread != Thread.CurrentThread)
             {
-                thread.Join();
+                thread.Join(HEARTBEAT_MS + CONNECT_TIMEOUT_MS);
             }
             Close();
         }
@@ -195,10 +201,10 @@ namespace XSpliteS.Commun
             }
         }
 
-        private void Run()
+        private void Run(ManualResetEvent stop)
         {
             int sinceTry = 0;
-            while (!m_stopEvent.WaitOne(HEARTBEAT_MS))
+            while (!stop.WaitOne(HEARTBEAT_MS))
             {
                 bool watched = KeepAlive;
                 if (watched && !DevicesKeepAliveTool.GetInst().IsHeartbeatEnabled())
@@ -238,7 +244,15 @@ namespace XSpliteS.Commun
                 }
                 sinceTry = 0;
                 m_triesLeft--;
-                if (MakeConnection(CONNECT_TIMEOUT_MS) && watched && ProbeLink(ref changed))
+                lock (SyncRoot)
+                {
+                    // a stopped task leaves the link closed
+                    if (stop.WaitOne(0) || !MakeConnection(CONNECT_TIMEOUT_MS))
+                    {
+                        continue;
+                    }
+                }
+                if (watched && ProbeLink(ref changed))
                 {
                     m_reportedDown = false;
                     RaiseStatus(true, changed);

@@ -183,6 +183,7 @@ namespace XSpliteS.Tests
                 rig.Devices[1].Status = (int)DEVICE_STATUS.DEVICE_STATUS_FPGA_UPDATING;
                 Assert.True(rig.Sdk.SeldeNex_Connection());
                 Assert.False(Global.devsStatus_isNormal);
+                Assert.False(SeldeNexModel.GetInst().GetDeviceStatus());
                 DEVICE_STATUS status = DEVICE_STATUS.DEVICE_STATUS_NORMAL;
                 Assert.True(SeldeNexModel.GetInst().GetDeviceStatusById(2, ref status));
                 Assert.Equal(DEVICE_STATUS.DEVICE_STATUS_FPGA_UPDATING, status);
