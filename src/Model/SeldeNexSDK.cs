@@ -977,7 +977,7 @@ namespace XSpliteS.Model
 
         /// <summary>
         /// Calls the scene on the device, then reads that device's resolution, input, outputs and
-        /// windows again.
+        /// windows again (a cascade head's call replaces the cascade's windows).
         /// </summary>
         public bool SeldeNex_CallScene(uint devId, int sceneId)
         {
@@ -985,10 +985,12 @@ namespace XSpliteS.Model
             {
                 return false;
             }
-            uint head = CascadeHead(devId);
-            lock (m_cacheLock)
+            if (CascadeHead(devId) == devId)
             {
-                m_smartWindowList.RemoveAll(x => x.devId == head);
+                lock (m_cacheLock)
+                {
+                    m_smartWindowList.RemoveAll(x => x.devId == devId);
+                }
             }
             return ReadDevice(devId);
         }

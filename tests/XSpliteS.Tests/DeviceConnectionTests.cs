@@ -124,7 +124,9 @@ namespace XSpliteS.Tests
                 Global.bEnaleAutoConnect = true;
                 Global.time_interval = 1;
                 Global.try_to_time = 0;
+                rig.Sdk.SeldeNex_AllInputList();
                 rig.Sdk.KeepAliveDevices(handler);
+                Assert.False(got.WaitOne(1500));
 
                 rig.Devices[0].InputValid = false;
                 Assert.True(got.WaitOne(5000));
