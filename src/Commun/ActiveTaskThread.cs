@@ -313,7 +313,7 @@ namespace XSpliteS.Commun
             }
         }
 
-        public static int CountRecords(string text)
+        private static int CountRecords(string text)
         {
             int count = 0;
             foreach (char c in text)
@@ -405,7 +405,7 @@ namespace XSpliteS.Commun
             }
         }
 
-        public static ushort Crc16Xmodem(byte[] data, int offset, int len)
+        private static ushort Crc16Xmodem(byte[] data, int offset, int len)
         {
             ushort crc = 0;
             for (int i = offset; i < offset + len; i++)

@@ -13,7 +13,6 @@ namespace XSpliteS.Model
         public class LanguageFileItem
         {
             public string Name { get; set; }
-            public string FilePath { get; set; }
 
             public override string ToString()
             {
@@ -46,7 +45,6 @@ namespace XSpliteS.Model
             {
                 LanguageFileItem item = new LanguageFileItem();
                 item.Name = Path.GetFileNameWithoutExtension(file);
-                item.FilePath = file;
                 m_vLanguageFilelist.Add(item);
             }
         }

@@ -121,7 +121,7 @@ namespace XSpliteS.Model
             return list;
         }
 
-        public ActiveTaskThread GetLink(uint devId)
+        private ActiveTaskThread GetLink(uint devId)
         {
             lock (m_links)
             {
