@@ -121,6 +121,22 @@ namespace XSpliteS.Model
             return list;
         }
 
+        /// <summary>
+        /// Replaces the list's entry that matches, or adds value when none does.
+        /// </summary>
+        private static void Replace<T>(List<T> list, Predicate<T> match, T value)
+        {
+            int index = list.FindIndex(match);
+            if (index >= 0)
+            {
+                list[index] = value;
+            }
+            else
+            {
+                list.Add(value);
+            }
+        }
+
         private ActiveTaskThread GetLink(uint devId)
         {
             lock (m_links)
@@ -381,15 +397,7 @@ namespace XSpliteS.Model
             input.type = f[5];
             lock (m_cacheLock)
             {
-                int index = m_smartInputChannelList.FindIndex(x => x.devId == devId);
-                if (index >= 0)
-                {
-                    m_smartInputChannelList[index] = input;
-                }
-                else
-                {
-                    m_smartInputChannelList.Add(input);
-                }
+                Replace(m_smartInputChannelList, x => x.devId == devId, input);
             }
             return true;
         }
@@ -733,15 +741,7 @@ namespace XSpliteS.Model
             copy.screenId = (copy.devId - 1) * OUTPUT_COUNT + copy.phy_ch;
             lock (m_cacheLock)
             {
-                int index = m_smartOutputChannel.FindIndex(x => x.devId == copy.devId && x.phy_ch == copy.phy_ch);
-                if (index >= 0)
-                {
-                    m_smartOutputChannel[index] = copy;
-                }
-                else
-                {
-                    m_smartOutputChannel.Add(copy);
-                }
+                Replace(m_smartOutputChannel, x => x.devId == copy.devId && x.phy_ch == copy.phy_ch, copy);
             }
         }
 
@@ -900,15 +900,7 @@ namespace XSpliteS.Model
         {
             lock (m_cacheLock)
             {
-                int index = m_smartWindowList.FindIndex(x => x.devId == win.devId && x.WinId == win.WinId);
-                if (index >= 0)
-                {
-                    m_smartWindowList[index] = win;
-                }
-                else
-                {
-                    m_smartWindowList.Add(win);
-                }
+                Replace(m_smartWindowList, x => x.devId == win.devId && x.WinId == win.WinId, win);
             }
         }
 
