@@ -1414,11 +1414,15 @@ namespace XSpliteS
                                 break;
                             }
                         }
+                        // The dialog closes the device links: left disconnected, as after a failed
+                        // connect, so the next Connect reads the updated devices.
+                        smartSDK.SeldeNex_CloseConnection();
+                        Global.connectStatus = false;
                     }
 
 
-                    setInterfaceStatus(false);
-                    bInitSucessed = true;
+                    setInterfaceStatus(!Global.connectStatus);
+                    bInitSucessed = Global.connectStatus;
                 }
                 else
                 {

@@ -46,6 +46,7 @@ namespace XSpliteS.Commun
         private int m_reconnectTries = 0;
         private int m_triesLeft = 0;
         private bool m_reportedDown = false;
+        private byte m_frameSeq = 1;    // the loader's next frame number: 1 on each new link
 
         /// <summary>
         /// The link's lock: one command and its reply at a time.
@@ -104,6 +105,7 @@ namespace XSpliteS.Commun
                 Close();
                 m_client = TcpLink.Connect(m_ip, m_port, timeoutMs);
                 m_stream = m_client == null ? null : m_client.GetStream();
+                m_frameSeq = 1;
                 return m_client != null;
             }
         }
@@ -450,7 +452,8 @@ namespace XSpliteS.Commun
 
         /// <summary>
         /// Sends len bytes of data to the loader in numbered frames, each sent again on NAK or
-        /// timeout up to retries times. reply tells where it stopped.
+        /// timeout up to retries times. The numbering goes on from the link's previous call, so
+        /// an image may go out in several calls. reply tells where it stopped.
         /// </summary>
         public bool SendDataXY(byte[] data, int len, ref string reply, int retries, int timeoutMs)
         {
@@ -464,9 +467,9 @@ namespace XSpliteS.Commun
                 try
                 {
                     Drain();
-                    byte seq = 1;
-                    for (int offset = 0; offset < len; offset += FRAME_SIZE, seq++)
+                    for (int offset = 0; offset < len; offset += FRAME_SIZE, m_frameSeq++)
                     {
+                        byte seq = m_frameSeq;
                         int size = Math.Min(FRAME_SIZE, len - offset);
                         List<byte> frame = new List<byte>(size + 7);
                         frame.Add(FRAME_STX);

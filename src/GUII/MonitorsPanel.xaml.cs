@@ -469,6 +469,8 @@ namespace XSpliteS.GUII
                 Monitor monitor = new Monitor(position, (int)ledOutputChannel.rotation, ledOutputChannel.mirror == 1 ? true : false, monitorEntry.DotPitch, ledOutputChannel.displayMode);
                 monitor.devId = ledOutputChannel.devId;
                 monitor.setMonitorEntry(monitorEntry);
+                // The output id from device and channel, as the other builders set it.
+                monitor.Id = ((monitor.devId - 1) * 4) + (((ledOutputChannel.phy_ch - 1) % 4) + 1);
                 if(bInputValid == false)
                 {
                     monitor.SetUnVisaulable();
@@ -1040,6 +1042,13 @@ namespace XSpliteS.GUII
 
         private void dropdownMonitorRotation_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The angle that createWallFromGrid gives new monitors.
+            ComboBoxItem item = (sender as ComboBox).SelectedItem as ComboBoxItem;
+            int angle = 0;
+            if (item != null && int.TryParse(item.Content.ToString(), out angle))
+            {
+                Global.dropdownMonitorRotation = angle;
+            }
         }
 
         #region 设置液晶屏属性相关函数

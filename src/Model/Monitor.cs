@@ -1435,7 +1435,6 @@ namespace XSpliteS.Model
 
         private void _monitor_inncontent_frame_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
-            MessageBox.Show(sender.GetType().Name);
             if (sender.GetType().Name == "StackPanel")
             {
                 e.Handled = true;
@@ -1571,7 +1570,6 @@ namespace XSpliteS.Model
 
         void Monitor_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
         {
-            MessageBox.Show(sender.GetType().Name);
             if (sender.GetType().Name == "StackPanel")
             {
                 e.Handled = true;

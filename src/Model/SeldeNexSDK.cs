@@ -157,6 +157,15 @@ namespace XSpliteS.Model
         /// </summary>
         private List<string[]> Command(uint devId, string cmd, params object[] args)
         {
+            string reply = "";
+            return Command(devId, cmd, ref reply, args);
+        }
+
+        /// <summary>
+        /// As Command; reply holds the text that came back, whatever it says.
+        /// </summary>
+        private List<string[]> Command(uint devId, string cmd, ref string reply, params object[] args)
+        {
             ActiveTaskThread link = LiveLink(devId);
             if (link == null)
             {
@@ -171,7 +180,6 @@ namespace XSpliteS.Model
             request.Append('>');
             lock (link.SyncRoot)
             {
-                string reply = "";
                 if (!link.SendDataCmdXY(cmd, request.ToString(), ref reply, CMD_TIMEOUT_MS))
                 {
                     return null;
@@ -524,9 +532,16 @@ namespace XSpliteS.Model
         #region 状态 版本 IP EDID
         public bool SeldeNex_QueryDeviceStatus(uint devId, ref DEVICE_STATUS status)
         {
-            List<string[]> reply = Command(devId, "gstat");
+            string text = "";
+            List<string[]> reply = Command(devId, "gstat", ref text);
             if (reply == null)
             {
+                // a device left in its chip loader answers no request: it sends 'C' for the image
+                if (text.StartsWith("C"))
+                {
+                    status = DEVICE_STATUS.DEVICE_STATUS_CHIP_UPDATING;
+                    return true;
+                }
                 return false;
             }
             status = (DEVICE_STATUS)ToInt(reply[0][2]);
@@ -724,16 +739,32 @@ namespace XSpliteS.Model
         }
 
         /// <summary>
-        /// mask bit ch-1 set: that output is HDMI, clear: DVI.
+        /// mask bit ch-1 set: that output is HDMI, clear: DVI. Once the device took it, the
+        /// device's cached outputs take their bit.
         /// </summary>
         public bool SeldeNex_ChangeDisplayMode(uint devId, uint mask)
         {
-            return Command(devId, "sdisp", mask) != null;
+            if (Command(devId, "sdisp", mask) == null)
+            {
+                return false;
+            }
+            lock (m_cacheLock)
+            {
+                foreach (SMART_LED_OUTPUTCHANNEL ch in m_smartOutputChannel)
+                {
+                    if (ch.devId == devId)
+                    {
+                        ch.displayMode = (mask >> (int)((ch.phy_ch - 1) % OUTPUT_COUNT)) & 1;
+                    }
+                }
+            }
+            return true;
         }
 
         /// <summary>
         /// Keeps a copy of the output in m_smartOutputChannel, replacing the one of the same
-        /// device and channel; its screenId is the monitor Id (devId-1)*4+phy_ch.
+        /// device and channel, whose display mode it keeps; its screenId is the monitor Id
+        /// (devId-1)*4+phy_ch.
         /// </summary>
         public void AddLedOutput(SMART_LED_OUTPUTCHANNEL ch)
         {
@@ -741,6 +772,11 @@ namespace XSpliteS.Model
             copy.screenId = (copy.devId - 1) * OUTPUT_COUNT + copy.phy_ch;
             lock (m_cacheLock)
             {
+                SMART_LED_OUTPUTCHANNEL old = m_smartOutputChannel.Find(x => x.devId == copy.devId && x.phy_ch == copy.phy_ch);
+                if (old != null)
+                {
+                    copy.displayMode = old.displayMode;
+                }
                 Replace(m_smartOutputChannel, x => x.devId == copy.devId && x.phy_ch == copy.phy_ch, copy);
             }
         }

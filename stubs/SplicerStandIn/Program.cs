@@ -1,7 +1,9 @@
 /*
  * Stand-in for the splicer devices that the program drives: it reads a dev_list.xml and, for
  * each device, listens on its Ip:Port (loopback addresses only) and answers the device protocol
- * from that device's own state. Not part of the program.
+ * from that device's own state, starting from the DEVICE_STATUS in its Status attribute (0, 2, 4
+ * or 6: 2 and 4 ask for a chip and an FPGA update). It prints each firmware image it takes. Not
+ * part of the program.
  *
  *   mono SplicerStandIn.exe src/Data/dev_list.xml
  */
@@ -25,7 +27,12 @@ namespace SplicerStandIn
             List<StandInServer> servers = new List<StandInServer>();
             foreach (XmlElement dev in doc.GetElementsByTagName("dev"))
             {
-                SplicerDevice device = new SplicerDevice();
+                SplicerDevice device = new SplicerDevice() { Id = dev.GetAttribute("Id") };
+                int status;
+                if (int.TryParse(dev.GetAttribute("Status"), out status))
+                {
+                    device.Status = status;
+                }
                 StandInServer server = new StandInServer(device.Handle);
                 server.PlainHandler = device.HandlePlain;
                 server.ConnectionHandler = device.HandleConnection;

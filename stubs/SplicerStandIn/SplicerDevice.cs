@@ -10,7 +10,8 @@
  * or empty slot); a list repeats <cmd,ok,count,...> per row.
  *
  * Firmware loader (not bracketed): "upgrade:<size>" is answered "upgrade:ok", the link is closed
- * and the next connection is the loader, which takes the chip image of size bytes; "fpgaupgrade"
+ * and every later connection is the loader (it sends 'C' at once and answers no request) until
+ * it took the chip image of size bytes; "fpgaupgrade"
  * is answered "fpgaupgrade:ok" and the loader runs on the same link until it closes. The loader
  * sends 'C' about once a second while idle and answers each frame (0x02, seq, 0xFF-seq, length
  * big-endian, data, CRC-16/XMODEM big-endian) with ACK 0x06 or NAK 0x15. A complete image clears
@@ -59,6 +60,7 @@ namespace SplicerStandIn
         private Dictionary<int, Scene> m_scenes = new Dictionary<int, Scene>();
         public string Ip = "127.0.0.1", Gateway = "127.0.0.1", Mask = "255.0.0.0", Mac = "00-0C-50-A8-01-14", Port = "0";
         public string Version = "V1.0.0";
+        public string Id = "";
         public int Status;
         public byte[] Edid = new byte[0];
         public byte[] ChipImage;
@@ -252,12 +254,13 @@ namespace SplicerStandIn
                     Status |= STATUS_FPGA;
                 }
                 Send(stream, "fpgaupgrade:ok");
-                byte[] image = RunLoader(client, -1);
+                byte[] image = RunLoader(client, -1, null);
                 lock (m_lock)
                 {
                     FpgaImage = image;
                     Status &= ~STATUS_FPGA;
                 }
+                Console.WriteLine("device {0}: FPGA image of {1} bytes", Id, image.Length);
                 return true;
             }
             Send(stream, Err(text.Split(':')[0], 2));
@@ -265,7 +268,8 @@ namespace SplicerStandIn
         }
 
         /// <summary>
-        /// A new connection after "upgrade:": the loader takes the chip image on it.
+        /// A new connection after "upgrade:": the loader takes the chip image on it. The device
+        /// stays in its loader, answering no request, until a whole image arrived.
         /// </summary>
         public bool HandleConnection(TcpClient client)
         {
@@ -273,25 +277,22 @@ namespace SplicerStandIn
             lock (m_lock)
             {
                 size = m_chipSize;
-                m_chipSize = -1;
             }
             if (size < 0)
             {
                 return false;
             }
-            byte[] image = RunLoader(client, size);
-            lock (m_lock)
+            client.GetStream().WriteByte(LOADER_READY);
+            RunLoader(client, size, image =>
             {
-                if (image.Length == size)
+                lock (m_lock)
                 {
                     ChipImage = image;
                     Status &= ~STATUS_CHIP;
+                    m_chipSize = -1;
                 }
-                else
-                {
-                    m_chipSize = size;
-                }
-            }
+                Console.WriteLine("device {0}: chip image of {1} bytes", Id, image.Length);
+            });
             return true;
         }
 
@@ -316,9 +317,10 @@ namespace SplicerStandIn
         }
 
         /// <summary>
-        /// Takes frames until size bytes arrived (size &lt; 0: until the link closes).
+        /// Takes frames until size bytes arrived (size &lt; 0: until the link closes); whole gets
+        /// the image of size bytes before its last frame is acknowledged.
         /// </summary>
-        static byte[] RunLoader(TcpClient client, int size)
+        static byte[] RunLoader(TcpClient client, int size, Action<byte[]> whole)
         {
             NetworkStream stream = client.GetStream();
             List<byte> image = new List<byte>();
@@ -359,6 +361,10 @@ namespace SplicerStandIn
                     {
                         image.AddRange(pending.Skip(5).Take(len));
                         expect++;
+                        if (image.Count == size)
+                        {
+                            whole(image.ToArray());
+                        }
                     }
                     pending.RemoveRange(0, 7 + len);
                     stream.WriteByte(good && (seq == expect || seq == (byte)(expect - 1)) ? ACK : NAK);

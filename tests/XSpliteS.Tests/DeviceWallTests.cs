@@ -226,6 +226,9 @@ namespace XSpliteS.Tests
                 rig.Sdk.UpdateDeviceMode(2, EnumDeviceMode.DeviceMode_Slave_GetCascade_TransferCascade);
                 Assert.True(rig.Sdk.SeldeNex_MoveWindow(Window(1, 5, 12.25), rot));
                 rig.Sdk.AddLedOutput(Output(2, 4, 1920, 1209.6));
+                // HDMI on output 4, then an Apply that sends the outputs again
+                Assert.True(rig.Sdk.SeldeNex_ChangeDisplayMode(2, 0x8));
+                rig.Sdk.AddLedOutput(Output(2, 4, 1920, 1209.6));
                 SMART_RESOLUTIONEX res = new SMART_RESOLUTIONEX();
                 Assert.True(rig.Sdk.SeldeNex_ReadResolution(2, ref res));
 
@@ -248,6 +251,7 @@ namespace XSpliteS.Tests
                 Assert.Equal(1209.6, ch.p_hpos_f);
                 Assert.True(ch.valid);
                 Assert.Equal(2.5, ch.vScreemEdge.bezelBottom);
+                Assert.Equal((uint)DisplayMode.DisplayMode_HDMI, ch.displayMode);
                 Assert.True(rig.Sdk.GetDeviceResolution(2, ref res));
                 Assert.Equal(2200, res.total_hsize);
             }
