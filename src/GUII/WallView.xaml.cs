@@ -1416,12 +1416,13 @@ namespace XSpliteS.GUII
             }
 
             // A new window starts only on the globally selected device, inside its monitor area,
-            // and where no input of that device was counted.
+            // where no input of that device was counted and the press is on no window (a press on
+            // the selected window moves or resizes it).
             if (devIdMouseClick >= 1)
             {
                 if (devIdMouseClick == Global.selectedDeviceId)
                 {
-                    if (mouse_on_input == 0)
+                    if (mouse_on_input == 0 && inputHitResult == HitResult.Outside)
                     {
                         int devId1 = (int)devIdMouseClick;
 

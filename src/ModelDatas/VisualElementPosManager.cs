@@ -50,11 +50,11 @@ namespace XSpliteS.ModelDatas
                 string secName = ijk.ToString();
                 string sReadData = "";
                 Vec2 pos = new Vec2();
-                sReadData = UtilityDll.ReadIniData(secName, "PosX", "0", m_fileName);
+                sReadData = UtilityDll.ReadIniData(secName, "PosX", "", m_fileName);
                 if (sReadData.Length > 0)
                 {
                     double.TryParse(sReadData, out pos.x);
-                    sReadData = UtilityDll.ReadIniData(secName, "PosY", "0", m_fileName);
+                    sReadData = UtilityDll.ReadIniData(secName, "PosY", "", m_fileName);
                     if (sReadData.Length > 0)
                     {
                         double.TryParse(sReadData, out pos.y);

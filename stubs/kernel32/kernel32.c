@@ -3,7 +3,8 @@
  * program's settings and language files can be read and written where Windows is not there
  * (Mono on Linux, the test host). Built as libkernel32.so; Mono finds it on LD_LIBRARY_PATH.
  *
- *   GetPrivateProfileString    section and key matched case-insensitively, value trimmed,
+ *   GetPrivateProfileString    section and key matched case-insensitively, value trimmed
+ *                              (then a pair of enclosing quotes, ' or ", removed),
  *                              the default when the file, section or key is absent, the result
  *                              cut to size-1 characters; returns the characters copied.
  *   WritePrivateProfileString  replaces the key's value, or adds the key (and its section),
@@ -231,6 +232,8 @@ long GetPrivateProfileString(const wch *section, const wch *key, const wch *def,
         long last, s = find_section(&t, lines, n, section);
         long k = s < 0 ? -1 : find_key(&t, lines, n, s, key, &last);
         if (k >= 0) { val = t.s; vb = lines[k].vb; ve = lines[k].ve; }
+        /* a value in matching quotes loses them and keeps the spaces inside */
+        if (k >= 0 && ve - vb >= 2 && (t.s[vb] == '"' || t.s[vb] == '\'') && t.s[ve - 1] == t.s[vb]) { vb++; ve--; }
     }
     if (val == def && def) trim(def, &vb, &ve);
     size_t len = ve - vb;

@@ -1,5 +1,6 @@
 using System.IO;
 using XSpliteS.Model;
+using XSpliteS.ModelDatas;
 using Xunit;
 
 namespace XSpliteS.Tests
@@ -15,7 +16,20 @@ namespace XSpliteS.Tests
             SmartDevice dev = mgr.getChannelNameById(2, 0);
             Assert.NotNull(dev);
             Assert.Equal("Device2", dev.name);
-            Assert.Null(mgr.getChannelNameById(9, 0));
+            // every device id whose position is kept (1..30) has a name entry
+            Assert.Equal("Input30", mgr.getChannelNameById(30, 0).channel0);
+            Assert.Null(mgr.getChannelNameById(31, 0));
+        }
+
+        [Fact]
+        public void OnlyDevicesWithASavedPositionHaveOne()
+        {
+            VisualElementPosManager positions = VisualElementPosManager.GetInst();
+            positions.SetFileName(TestData.CopyOfShipped("VSPos.ini"));
+            Vec2 pos = new Vec2();
+            Assert.True(positions.GetPos(2, ref pos));
+            Assert.Equal(2500, pos.x);
+            Assert.False(positions.GetPos(3, ref pos));
         }
 
         [Fact]
