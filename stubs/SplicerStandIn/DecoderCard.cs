@@ -8,7 +8,7 @@
  *   <gplayfile>  one <gplayfile,ok,N,ID,NAME> per playlist entry (<gplayfile,ok,0> when empty)
  *   <gplaystate> <gplaystate,ok,status,loop,count,playing file id>
  *   <sfile,N,id1-id2-...> <stype,0|1> <splayen,0|1|2> <splaynum,N> (1-based) <schg,0|1> (back,
- *   on) <gip> <sip,ip,gateway,mask,mac,port> <refresh>
+ *   on) <gip> <sip,ip,gateway,mask,mac,port> (then it listens there, loopback only) <refresh>
  */
 using System;
 using System.Collections.Generic;
@@ -30,6 +30,10 @@ namespace SplicerStandIn
         public bool NoDisk;
         public int ScanLeft;        // queries still answered with -3
         public string Ip = "127.0.0.1", Gateway = "127.0.0.1", Mask = "255.0.0.0", Mac = "00-0C-50-A8-02-01", Port = "0";
+        /// <summary>
+        /// Moves the card's listener to a new address and port after sip; false when it cannot.
+        /// </summary>
+        public Func<string, int, bool> Listen;
 
         static string Ok(string cmd, params object[] fields)
         {
@@ -121,7 +125,8 @@ namespace SplicerStandIn
                         return Ok(cmd, Position + 1);
                     case "gip": return Ok(cmd, Ip, Gateway, Mask, Mac, Port);
                     case "sip":
-                        if (a.Length != 5) return Err(cmd, 1);
+                        if (a.Length != 5 || !Number(a, 4, out n)) return Err(cmd, 1);
+                        if (Listen != null && !Listen(a[0], n)) return Err(cmd, 1);
                         Ip = a[0]; Gateway = a[1]; Mask = a[2]; Mac = a[3]; Port = a[4];
                         return Ok(cmd, 0);
                     case "refresh":

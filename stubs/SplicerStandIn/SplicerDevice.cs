@@ -1,7 +1,8 @@
 /*
  * Stand-in for one splicer device: it keeps the device's state and answers the requests of the
  * device protocol (shared/PROTOCOL.md section 1, also at the top of src/Model/SeldeNexSDK.cs)
- * from it. A set changes the state, a get reports it. Not part of the program.
+ * from it. A set changes the state, a get reports it; after sip the device listens on its new
+ * address and port (loopback only). Not part of the program.
  *
  *   <gver> <gstat> <gmode> <smode,M> <gres> <sres,11 values> <gin> <gout,ch> <sout,ch,12 values>
  *   <sframe,ch,l,t,r,b> <sdisp,mask> <swin,winId,srcId,full,hs,vs,he,ve,pixh,pixv,R1..R4>
@@ -60,6 +61,10 @@ namespace SplicerStandIn
         private Dictionary<int, Scene> m_scenes = new Dictionary<int, Scene>();
         public string Ip = "127.0.0.1", Gateway = "127.0.0.1", Mask = "255.0.0.0", Mac = "00-0C-50-A8-01-14", Port = "0";
         public string Version = "V1.0.0";
+        /// <summary>
+        /// Moves the device's listener to a new address and port after sip; false when it cannot.
+        /// </summary>
+        public Func<string, int, bool> Listen;
         public string Id = "";
         public int Status;
         public byte[] Edid = new byte[0];
@@ -207,9 +212,13 @@ namespace SplicerStandIn
                         }
                     case "gip": return Reply(cmd, Ip, Gateway, Mask, Mac, Port);
                     case "sip":
-                        if (a.Length != 5) return Err(cmd, 1);
-                        Ip = a[0]; Gateway = a[1]; Mask = a[2]; Mac = a[3]; Port = a[4];
-                        return Reply(cmd, 0);
+                        {
+                            int port;
+                            if (a.Length != 5 || !int.TryParse(a[4], out port)) return Err(cmd, 1);
+                            if (Listen != null && !Listen(a[0], port)) return Err(cmd, 1);
+                            Ip = a[0]; Gateway = a[1]; Mask = a[2]; Mac = a[3]; Port = a[4];
+                            return Reply(cmd, 0);
+                        }
                     case "sedid":
                         {
                             int len;

@@ -52,6 +52,33 @@ namespace SplicerStandIn
             accept.Start(m_listener);
         }
 
+        /// <summary>
+        /// Listens on address:port instead, as a device does after its address changed; open
+        /// connections stay. False when it cannot listen there (not loopback, port taken), and
+        /// the old address stays.
+        /// </summary>
+        public bool Move(string address, int port)
+        {
+            TcpListener old = m_listener;
+            IPEndPoint now = (IPEndPoint)old.LocalEndpoint;
+            IPAddress ip;
+            if (IPAddress.TryParse(address, out ip) && ip.Equals(now.Address) && port == now.Port)
+            {
+                return true;
+            }
+            try
+            {
+                Start(address, port);
+            }
+            catch (Exception)
+            {
+                m_listener = old;
+                return false;
+            }
+            old.Stop();
+            return true;
+        }
+
         public void Stop()
         {
             if (m_listener != null)

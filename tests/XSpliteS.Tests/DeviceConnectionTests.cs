@@ -180,6 +180,10 @@ namespace XSpliteS.Tests
                 Assert.Equal("127.0.0.9", back.IP);
                 Assert.Equal("00-0C-50-A8-01-FF", back.MAC);
                 Assert.Equal("5000", back.port);
+                // ModifyDeviceIP's caller saves the new address, the link drops, Connect finds it
+                SeldeNexModel.GetInst().setIPandPort(1, "127.0.0.9", 5000);
+                rig.Sdk.SeldeNex_CloseConnectionById(1);
+                Assert.True(rig.Sdk.SeldeNex_Connection());
 
                 Assert.True(SeldeNexModel.GetInst().GetDeviceStatus());
                 rig.Devices[1].Status = (int)DEVICE_STATUS.DEVICE_STATUS_FPGA_UPDATING;

@@ -32,6 +32,7 @@ namespace XSpliteS.Tests
                 SplicerDevice device = new SplicerDevice();
                 StandInServer server = new StandInServer(device.Handle);
                 server.Start("127.0.0.1", 0);
+                device.Listen = server.Move;
                 Devices.Add(device);
                 Servers.Add(server);
                 list.AppendFormat("<dev Id=\"{0}\" Ip=\"127.0.0.1\" Port=\"{1}\" Name=\"Device{0}\" Status=\"0\" UsbCardIP=\"127.0.0.1\" UsbCardPort=\"0\" DevMode=\"0\" />", i, server.Port);
