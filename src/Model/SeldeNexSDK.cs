@@ -770,14 +770,15 @@ namespace XSpliteS.Model
         {
             SMART_LED_OUTPUTCHANNEL copy = ch.Copy();
             copy.screenId = (copy.devId - 1) * OUTPUT_COUNT + copy.phy_ch;
+            Predicate<SMART_LED_OUTPUTCHANNEL> same = x => x.devId == copy.devId && x.phy_ch == copy.phy_ch;
             lock (m_cacheLock)
             {
-                SMART_LED_OUTPUTCHANNEL old = m_smartOutputChannel.Find(x => x.devId == copy.devId && x.phy_ch == copy.phy_ch);
+                SMART_LED_OUTPUTCHANNEL old = m_smartOutputChannel.Find(same);
                 if (old != null)
                 {
                     copy.displayMode = old.displayMode;
                 }
-                Replace(m_smartOutputChannel, x => x.devId == copy.devId && x.phy_ch == copy.phy_ch, copy);
+                Replace(m_smartOutputChannel, same, copy);
             }
         }
 
