@@ -109,7 +109,7 @@ namespace XSpliteS
                 }
             }
            
-            return false;
+            return true;
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace XSpliteS
             doc.Load( file_path );
             XmlNodeList nl = doc.GetElementsByTagName("devices");
             _namelist_list.Clear();
+            _device_list.Clear();
             foreach (XmlNode n1_node in nl) {
                 XmlElement elmt1 = (XmlElement)n1_node;
                 XmlNodeList n2_nl = elmt1.ChildNodes;

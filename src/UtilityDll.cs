@@ -14,9 +14,9 @@ namespace XSpliteS
         [DllImport("HelpUtl", CharSet = System.Runtime.InteropServices.CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public static extern bool KillExistConnectionByIPandPort(string ip, int port);
         [DllImport("kernel32", EntryPoint = "CreateDirectory", CallingConvention = CallingConvention.StdCall)]
-        public static extern bool Create(string name);
+        public static extern bool Create(string name, IntPtr securityAttributes);
         [DllImport("User32", EntryPoint = "MessageBox", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
-        public static extern int MsgBox(string msg);
+        public static extern int MsgBox(IntPtr hWnd, string msg, string caption, uint type);
         [DllImport("msvcrt.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
         public static extern int printf(string format, int i, double d);
         [DllImport("msvcrt.dll", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
@@ -59,13 +59,13 @@ namespace XSpliteS
             return 0;
         }
         // 0 - 9 in ASCII code is from 48 ~ 57
-        private static int StringToInt(string str)
+        private static long StringToInt(string str)
         {
             // Each character counts as a digit by subtracting '0'. "407" gives (4*10+0)*10+7 =
             // 407, and an empty string gives 0. Signs must be stripped by the caller.
             int len = str.Length;
             int each = 0x00;
-            int sum = 0;
+            long sum = 0;
             char cS = '0';
             for (int j = 0; j < len; j++)
             {
@@ -81,7 +81,7 @@ namespace XSpliteS
             // "25" gives 0.25, "05" gives 0.05, and an empty string gives 0.0.
             int len = str.Length;
             int each = 0x00;
-            int sum = 0;
+            double sum = 0;
             char cS = '0';
             double cSum = 0.0;
             if (len > 0) 
@@ -112,7 +112,7 @@ namespace XSpliteS
             if (str_value.Contains('.'))
             {
                 string[] str_value2 = str_value.Split('.');
-                int int_part = 0x00;
+                long int_part = 0x00;
                 double dot_part = 0.0;
                 double total = 0.0;
                 if (str_value2[0].Contains('-'))
@@ -135,7 +135,7 @@ namespace XSpliteS
             else if (str_value.Contains(','))
             {
                 string[] str_value2 = str_value.Split(',');
-                int int_part = 0x00;
+                long int_part = 0x00;
                 double dot_part = 0.0;
                 double total = 0.0;
                 if (str_value2[0].Contains('-'))

@@ -73,14 +73,16 @@ namespace XSpliteS.Model
 
         public RENTAREN_DEVICE_IP GetCopy()
         {
-            // The copy starts with no listeners, and Ip and Port go through their setters again,
-            // so they are trimmed once more.
+            // The copy starts with no listeners. Ip and Port are copied as stored, past their
+            // setters, so a device whose address was never set copies too.
             RENTAREN_DEVICE_IP clone = new RENTAREN_DEVICE_IP
             {
                 Id = this.Id,
+                DevLink_NextDevId = this.DevLink_NextDevId,
+                nextDevId = this.nextDevId,
                 dev_Name = this.dev_Name,
-                Ip = this.Ip,
-                Port = this.Port,
+                ip = this.ip,
+                port = this.port,
                 Status = this.Status,
                 deviceMode = this.deviceMode,
                 UsbCardIP = this.UsbCardIP,

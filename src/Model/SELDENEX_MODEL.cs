@@ -290,6 +290,7 @@ namespace XSpliteS.Model
                 m_database_file = database_file;
             }
             m_devIpLists.Clear();
+            m_inputChannel.Clear();
             XmlDocument doc = new XmlDocument();
             // Unlike Load_Linkdb, this loads without a catch. A missing file, a missing attribute
             // or a non-numeric DevMode throws to the caller after the device list has already been
@@ -507,6 +508,7 @@ namespace XSpliteS.Model
 
             for (int i = 0; i < deviceSum; i++)
             {
+                isOpenChannel = false;
                 // Assumes device ids run 1..Count in list order, because id i+1 is paired with
                 // m_devIpLists[i]. Devices whose version query fails are left out of
                 // m_HardwareChannelList.
@@ -733,8 +735,8 @@ namespace XSpliteS.Model
                         else
                         {
                             child.ChannelId = 1;
-                            m_inputChannel[i].Childs[0].ChannelId = 1;
                             m_inputChannel[i].Childs.Add(child);
+                            m_inputChannel[i].Childs[0].ChannelId = 1;
 
                         }
                     }
@@ -851,6 +853,7 @@ namespace XSpliteS.Model
         //查询温度值
         public static bool QueryDeviceTempratureAndSaveToFile2(SmartkateTemprature tempRature)
         {
+            System.IO.FileStream map_file_stream = null;
             try
             {
                 // Waits at most 200 ms for another writer. If the lock is not taken, nothing is
@@ -862,7 +865,7 @@ namespace XSpliteS.Model
                     curTempRature += harewareTempratureStateStr + "\n";
                     //write file
                     String fileName = Global.App_path + "\\Data\\history.temp";
-                    System.IO.FileStream map_file_stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
+                    map_file_stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
                     long length = map_file_stream.Length;
                     // The history file is capped at 2048 * 1024 = 2,097,152 bytes. Once it is
                     // larger, it is deleted and recreated empty before this entry is written.
@@ -913,6 +916,16 @@ namespace XSpliteS.Model
             catch (System.Exception err)
             {
                 Console.WriteLine(err.Message.ToString());
+                // A file that could not be opened, deleted or read leaves neither the stream
+                // nor the lock held for the next writer.
+                if (map_file_stream != null)
+                {
+                    map_file_stream.Close();
+                }
+                if (System.Threading.Monitor.IsEntered(m_rtmp_write_lock))
+                {
+                    System.Threading.Monitor.Exit(m_rtmp_write_lock);
+                }
             }
             return false;
         }

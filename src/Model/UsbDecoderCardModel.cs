@@ -142,6 +142,7 @@ namespace XSpliteS.Model
                                 return ReadPlayerState();
                             }
                         }
+                        ret = false;
                     }
                     
                 }
@@ -150,8 +151,8 @@ namespace XSpliteS.Model
                     // 成功
                     return ReadPlayerState();
                 }
-                // Reached when no 0 or -2 came within 50 tries. This gives true if the reset
-                // itself succeeded and false otherwise.
+                // Reached when no 0 or -2 came within 50 tries, or the reset failed: the list
+                // was not loaded.
                 return ret;
             }
 
@@ -175,14 +176,14 @@ namespace XSpliteS.Model
                 if (recvLen > 0)
                 {
                     string log = "";
-                    // The whole buffer is converted, not just the received bytes. Trailing zero
-                    // bytes land after the last '>' and are dropped with the final split piece.
-                    Byte[] normalbytes = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, recvBuf);
+                    // Only whole records are converted: the bytes after the last '>' wait for the
+                    // next receive.
+                    Byte[] normalbytes = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, TakeWholeRecords(recvBuf, recvLen));
                      log = Encoding.Unicode.GetString(normalbytes, 0, normalbytes.GetLength(0));
 
              
                     string[] sArray = log.Split(new char[] { '>' });
-                    // The piece after the last '>' is not a complete record, so it is skipped.
+                    // The piece after the last '>' is empty.
                     int iStringSize = sArray.Length - 1;
 
                     for (int k = 0; k < iStringSize; k++)
@@ -253,7 +254,7 @@ namespace XSpliteS.Model
                 if (recvLen > 0)
                 {
                     string log = "";
-                    Byte[] normalbytes = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, recvBuf);
+                    Byte[] normalbytes = Encoding.Convert(Encoding.UTF8, Encoding.Unicode, TakeWholeRecords(recvBuf, recvLen));
                     log = Encoding.Unicode.GetString(normalbytes, 0, normalbytes.GetLength(0));
 
 
@@ -306,6 +307,20 @@ namespace XSpliteS.Model
             return true;
         }
 
+        /// <summary>
+        /// A list reply may arrive over several receives. This gives the received bytes up to the
+        /// last '>' (whole records), after the bytes kept from the receive before; the bytes after
+        /// it are kept for the next receive.
+        /// </summary>
+        private Byte[] m_recvTail = new Byte[0];
+        private Byte[] TakeWholeRecords(Byte[] recvBuf, int recvLen)
+        {
+            Byte[] data = m_recvTail.Concat(recvBuf.Take(recvLen)).ToArray();
+            int end = Array.LastIndexOf(data, (Byte)'>') + 1;
+            m_recvTail = data.Skip(end).ToArray();
+            return data.Take(end).ToArray();
+        }
+
         private void ClearLists()
         {
             m_UsbFiles.Clear();
@@ -327,7 +342,8 @@ namespace XSpliteS.Model
             {
                 return -4;
             }
-            string log = Encoding.UTF8.GetString(recvBuf, 0, recvLen);
+            m_recvTail = new Byte[0];
+            string log = Encoding.UTF8.GetString(TakeWholeRecords(recvBuf, recvLen));
             int total = 0;
             int received = 0;
             string[] sArray = log.Split(new char[] { '>' });
@@ -419,7 +435,8 @@ namespace XSpliteS.Model
                 if (total_FileCount > 0)
                 {
                     string log = "";
-                    Byte[] normalbytes = Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.Unicode, recvBuf);
+                    m_recvTail = new Byte[0];
+                    Byte[] normalbytes = Encoding.Convert(System.Text.Encoding.UTF8, System.Text.Encoding.Unicode, TakeWholeRecords(recvBuf, recvLen));
                     log = Encoding.Unicode.GetString(normalbytes, 0, normalbytes.GetLength(0));
 
                    
@@ -539,7 +556,7 @@ namespace XSpliteS.Model
             // 读取上次保存的文件列表
 
             string playingFileIds = UtilityDll.ReadIniData("setting", "playingfileId", "1", m_usbPlayingFilePath);
-            string[] idArray = playingFileIds.Split(new char[] { ',' });
+            string[] idArray = playingFileIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
             if (idArray.Length >= 1)
             {

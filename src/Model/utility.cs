@@ -166,13 +166,13 @@ namespace XSpliteS.Model
         public static void drawSolidPoint(Canvas context, Vec2 pos, double Radio, double scale, SolidColorBrush color)
         {
             System.Windows.Shapes.Ellipse pointEllipse = new System.Windows.Shapes.Ellipse();
-            pointEllipse.Width = 50;
-            pointEllipse.Height = 50;
-            pointEllipse.Stroke = System.Windows.Media.Brushes.Green;
+            pointEllipse.Width = 2 * Radio / scale;
+            pointEllipse.Height = 2 * Radio / scale;
+            pointEllipse.Stroke = color;
             pointEllipse.Fill = pointEllipse.Stroke;
 
-            Canvas.SetLeft(pointEllipse, pos.x - Radio);
-            Canvas.SetTop(pointEllipse, pos.y - Radio);
+            Canvas.SetLeft(pointEllipse, pos.x - Radio / scale);
+            Canvas.SetTop(pointEllipse, pos.y - Radio / scale);
 
             context.Children.Add(pointEllipse);
         }
@@ -248,7 +248,7 @@ namespace XSpliteS.Model
         public static double control_deciaml_value(double values, int decimalCount=2)
         {
             // count starts at 10, so it ends at 10^(decimalCount + 1), which is 1000 for the
-            // default of 2.
+            // default of 2: one digit more than is kept, to round on.
             int count = 10;
             double temp2 = 0;
             for (int i = 0; i < decimalCount; i++)
@@ -262,18 +262,18 @@ namespace XSpliteS.Model
             if (temp1 >= 0)
             {
                 // The last digit of the scaled integer decides the increment. With count 1000,
-                // 1.2356 gives 1235 + 1 = 1236, returned as 1.236; negatives work on the
-                // magnitude, so -1.2356 gives -1.236.
+                // 1.2356 gives 123 + 1 = 124, returned as 1.24; negatives work on the
+                // magnitude, so -1.2356 gives -1.24.
                 increment = (temp1 % 10 < 5) ? 0 : 1;
-                temp3 = (temp1 + increment);
+                temp3 = (temp1 / 10 + increment);
             }
             else
             {
                 increment = (Math.Abs(temp1) % 10 < 5) ? 0 : 1;
-                temp3 = temp1 - increment;
+                temp3 = temp1 / 10 - increment;
             }
 
-            temp2 = (temp3 * 1.0) / (count * 1.0);
+            temp2 = (temp3 * 1.0) / (count / 10 * 1.0);
             return temp2;
         }
 
@@ -380,7 +380,7 @@ namespace XSpliteS.Model
             else
             {
                 //纵坐标
-                offset = 35 + edgeSpacing;
+                offset = (35 + edgeSpacing) / scale;
                 isVertical = false;
             }
 
@@ -390,13 +390,13 @@ namespace XSpliteS.Model
             {
                 myscales = dist * scale;
                 // Under 210 screen pixels, the label is turned 90 degrees and the arrows start 39
-                // units (35 + edgeSpacing) from the middle. Below 78/scale units nothing at all is
-                // drawn, hatch marks included.
+                // screen pixels ((35 + edgeSpacing) / scale units) from the middle. Below 78/scale
+                // units nothing at all is drawn, hatch marks included.
                 if (myscales < 210)
                 {
-                    offset = 35 + edgeSpacing;
+                    offset = (35 + edgeSpacing) / scale;
                     // 两端仅剩两个箭头时
-                    if (dist < (offset * 2 / scale))
+                    if (dist < (offset * 2))
                     {
                         // only space to fit text below the 2 arrows (recursive situation count. as there are 2 arrows, level = 1|2)                      
                         return;
@@ -411,7 +411,7 @@ namespace XSpliteS.Model
             else
             {
                 // 两端仅剩两个箭头时
-                if (dist < (offset * 2 / scale))
+                if (dist < (offset * 2))
                 {
                     // only space to fit text below the 2 arrows 
                     return;
@@ -475,7 +475,7 @@ namespace XSpliteS.Model
                 int data2 = xx / 10;
                 int increment = (xx % 10 < 5) ? 0 : 1;
                 data3 = data2 + increment;
-                xx2 = (data3 / 1000.0f);
+                xx2 = (data3 / 1000.0);
             }
             else
             {
@@ -483,7 +483,7 @@ namespace XSpliteS.Model
                 int data2 = xx / 10;
                 int increment = (xx % 10 < 5) ? 0 : 1;
                 data3 = data2 + increment;
-                xx2 = -(data3 / 1000.0f);
+                xx2 = -(data3 / 1000.0);
             }
             return xx2;
         }
@@ -519,7 +519,7 @@ namespace XSpliteS.Model
         {
             // Counts below 1 read as 1000, that is 1.0 mm. Otherwise 250 gives 0.25.
             if (val < 1) val = 1000;
-            double temp = val / 1000.0f;
+            double temp = val / 1000.0;
             return temp;
         }
 

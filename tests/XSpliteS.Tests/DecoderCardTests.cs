@@ -51,7 +51,19 @@ namespace XSpliteS.Tests
                 Assert.Equal(2u, status.playingFileCount);
                 Assert.Equal(1u, status.playingFileId);
 
+                // lists longer than one receive: records cut between two receives are kept
+                for (int id = 100; id < 3100; id++)
+                {
+                    card.Files[id] = "clip-" + id + "-of-a-long-recording.mp4";
+                    card.Playlist.Add(id);
+                }
+                Assert.True(model.GetAllUSBList());
+                Assert.Equal(3003, model.GetUSBFileList().Count);
+                Assert.Equal(3002, model.GetUSBPlayingFileList().Count);
+                Assert.Equal("clip-3099-of-a-long-recording.mp4", model.GetUSBPlayingFileList()[3001].fileName);
+
                 card.Files.Clear();
+                card.Playlist.Clear();
                 Assert.True(model.GetAllUSBList());
                 Assert.Empty(model.GetUSBFileList());
             }
@@ -114,6 +126,16 @@ namespace XSpliteS.Tests
                 Assert.True(model.GetIPAddr(ref back));
                 Assert.Equal("127.0.0.5", back.ip);
                 Assert.Equal("2001", back.port);
+
+                // an empty playlist saved, then loaded
+                Directory.CreateDirectory(Path.Combine(Global.App_path, "Data"));
+                File.Copy(Path.Combine(TestData.ShippedDir, "UsbPlayingFileList.txt"), Path.Combine(Global.App_path, "Data", "UsbPlayingFileList.txt"));
+                USBDecoderCardModel saved = new USBDecoderCardModel();
+                saved.SetIPAddr("127.0.0.1", server.Port.ToString());
+                Assert.True(saved.TryConnectUsb());
+                Assert.True(saved.SetPlayingFileList());
+                saved.LoadUsbPlayingFileList();
+                Assert.Empty(saved.GetUSBPlayingFileList());
             }
             finally
             {

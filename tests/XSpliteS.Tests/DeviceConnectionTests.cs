@@ -158,6 +158,22 @@ namespace XSpliteS.Tests
         }
 
         [Fact]
+        public void TemperatureHistoryIsWrittenAfterAFailedWrite()
+        {
+            SmartkateTemprature temp = new SmartkateTemprature() { devId = 1, temprature = 41.5 };
+            Global.App_path = TestData.TempDir();
+            // no Data folder yet: that write fails, on another thread
+            bool first = true;
+            Thread writer = new Thread(() => first = SeldeNexModel.QueryDeviceTempratureAndSaveToFile2(temp));
+            writer.Start();
+            writer.Join();
+            Assert.False(first);
+            Directory.CreateDirectory(Path.Combine(Global.App_path, "Data"));
+            Assert.True(SeldeNexModel.QueryDeviceTempratureAndSaveToFile2(temp));
+            Assert.True(File.Exists(Path.Combine(Global.App_path, "Data", "history.temp")));
+        }
+
+        [Fact]
         public void VersionsStatusAndNetworkSettings()
         {
             using (DeviceRig rig = new DeviceRig(2))

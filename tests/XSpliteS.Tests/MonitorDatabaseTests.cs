@@ -42,6 +42,9 @@ namespace XSpliteS.Tests
             Assert.Equal(2.5, found.bezelLeft, 2);
             Assert.Equal(0.53, found.DotPitch, 2);
             Assert.Null(db.lookupMonitorEntry("Generic", "none"));
+            Assert.True(MonitorUtility.getInstance().LoadMonitorsFiles(Path.Combine(Global.App_path, "Data", "monitors.xml")));
+            // a fraction as a full-precision double prints it
+            Assert.Equal(1017.6, UtilityDll.MyDoubleParse("1017.6000000000001"), 9);
         }
 
         [Fact]

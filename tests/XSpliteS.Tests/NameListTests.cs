@@ -19,6 +19,15 @@ namespace XSpliteS.Tests
             // every device id whose position is kept (1..30) has a name entry
             Assert.Equal("Input30", mgr.getChannelNameById(30, 0).channel0);
             Assert.Null(mgr.getChannelNameById(31, 0));
+
+            // a second load replaces the list, and a rename writes each device once
+            string copy = TestData.CopyOfShipped("NameList.xml");
+            Assert.True(mgr.LoadFiles(copy));
+            Assert.True(mgr.LoadFiles(copy));
+            mgr.updateChannelNametoFile(2, -1, "Renamed");
+            System.Xml.XmlDocument saved = new System.Xml.XmlDocument();
+            saved.Load(copy);
+            Assert.Equal(30, saved.GetElementsByTagName("device").Count);
         }
 
         [Fact]
@@ -45,6 +54,11 @@ namespace XSpliteS.Tests
             Assert.Equal("127.0.0.1", dev.UsbCardIP);
             Assert.NotEqual(SeldeNexModel.GetDevIPList()[0].Port, dev.Port);
             Assert.Equal(0u, dev.DevLink_NextDevId);
+            // the copy that the dialogs get keeps the cascade link
+            model.updateDevLink_NextDevId(1, 2);
+            Assert.True(model.GetDevIPAddr(1, ref dev));
+            Assert.Equal(2u, dev.DevLink_NextDevId);
+            Assert.Null(new RENTAREN_DEVICE_IP() { Id = 3 }.GetCopy().Ip);
             Assert.Equal(EnumDeviceMode.DeviceMode_MainDevice, SeldeNexSDK.GetInst().GetDeviceMode(2));
         }
     }
