@@ -130,13 +130,13 @@ namespace XSpliteS.Model
                 {
 
                     inputs.RemoveAt(i);
+                    ip.detachFromDevice();
                     break;
                 }
 
 
             }
 
-            gui.selectedInput.detachFromDevice();
 
             if (gui.displayWall.inputs.Count == 0)
             {

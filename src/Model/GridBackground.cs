@@ -113,9 +113,9 @@ namespace XSpliteS.Model
                 // Index 0 is skipped because drawGrid draws the axes there itself.
                 if (i != 0)
                 {
-                    // Vertical positions are truncated to int. With spacing 12.7, i = 3 gives 38,
-                    // not 38.1.
-                    int values = (int)(i * lineSpacing);
+                    // Vertical positions are kept as they are, as the horizontal ones below: with
+                    // spacing 12.7, i = 3 gives 38.1.
+                    double values = (double)(i * lineSpacing);
                     Line line = new Line();
                     line.X1 = values;
                     line.Y1 = top;

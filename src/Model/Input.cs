@@ -258,12 +258,13 @@ namespace XSpliteS.Model
         }
 
         /// <summary>
-        /// The monitor is linked even when it lies outside. In that case the input is untied, which
-        /// also sets its size to zero.
+        /// The monitor is linked and becomes one of the outputs even when it lies outside. In that
+        /// case the input is untied, which also sets its size to zero.
         /// </summary>
         public void attachMonitor(Monitor monitor)
         {
             monitor.attachedInput = this;
+            outputs.Add(monitor);
             if (tiedToPhysicalLocations)
             {
                 // check that the new monitor is within the bounds of this input

@@ -390,6 +390,7 @@ namespace XSpliteS.Model
             dst.resolutionWidth = src.resolutionWidth;
             dst.resolutionHeight = src.resolutionHeight;
             dst.refreshRate = src.refreshRate;
+            dst.DotPitch = src.DotPitch;
 
         }
     }

@@ -108,10 +108,13 @@ namespace XSpliteS.Model
         /// </summary>
         public bool diff(Rectangle rect1)
         {
-            // Samples a 99 by 99 grid of points inside rect1, at 1% to 99% of its width and
-            // height. The result is true as soon as one point lies within this rectangle, with
-            // 0.01 tolerance. An overlap thinner than about 1% of rect1 can fall between samples.
-            // With no overlap, all 9801 points are tested.
+            // Boxes whose areas overlap, however little, give true at once. Otherwise a 99 by 99
+            // grid of points inside rect1, at 1% to 99% of its width and height, is tested: the
+            // result is true as soon as one point lies within this rectangle, with 0.01 tolerance.
+            if (rect1.min.x < max.x && rect1.max.x > min.x && rect1.min.y < max.y && rect1.max.y > min.y)
+            {
+                return true;
+            }
             double w1 = rect1.width();
             double h1 = rect1.height();
             double x0 = rect1.min.x;

@@ -92,19 +92,19 @@ namespace XSpliteS.Model
         /// </summary>
         protected double getLocalXmin()
         {
-            return -(bezelLeft + (this.m_width / 2));
+            return -(bezelLeft + (this.m_width / 2d));
         }
         protected double getLocalXmax()
         {
-            return bezelRight + (this.m_width / 2);
+            return bezelRight + (this.m_width / 2d);
         }
         protected double getLocalYmin()
         {
-            return -(bezelTop + (this.m_height / 2));
+            return -(bezelTop + (this.m_height / 2d));
         }
         protected double getLocalYmax()
         {
-            return bezelBottom + (this.m_height / 2);
+            return bezelBottom + (this.m_height / 2d);
         }
     }
 }

@@ -141,6 +141,9 @@ namespace XSpliteS.Tests
                 Assert.Equal(20, win.win_hstart);
                 Assert.Equal(620.5, win.win_hend);
                 Assert.Equal(63, win.pix_hsize_h);
+                // a window much larger than a device's outputs still crosses them
+                Assert.True(new Rectangle(1000, 500, 1005, 505).diff(new Rectangle(0, 0, 3840, 1080)));
+                Assert.False(new Rectangle(1000, 500, 1005, 505).diff(new Rectangle(1005, 0, 3840, 1080)));
 
                 Assert.True(rig.Sdk.SeldeNex_CloseWindow(1, 6));
                 Assert.Equal(1, rig.Devices[0].WindowCount);

@@ -41,6 +41,9 @@ namespace XSpliteS.Tests
             Assert.Equal(1017.6, found.screenWidth, 2);
             Assert.Equal(2.5, found.bezelLeft, 2);
             Assert.Equal(0.53, found.DotPitch, 2);
+            MonitorEntry copy = new MonitorEntry();
+            copy.copyMonitorDetails(copy, found);
+            Assert.Equal(0.53, copy.DotPitch, 2);
             Assert.Null(db.lookupMonitorEntry("Generic", "none"));
             Assert.True(MonitorUtility.getInstance().LoadMonitorsFiles(Path.Combine(Global.App_path, "Data", "monitors.xml")));
             // a fraction as a full-precision double prints it
