@@ -909,7 +909,16 @@ namespace XSpliteS
                     // Milliseconds since the start of the current hour; the difference is only
                     // written to the console.
                     int lTimebegin = ((dtnow.Minute * 60) * 1000 +  dtnow.Second * 1000 + dtnow.Millisecond);
-                    loadPreLayoutFile(layoutPath);
+                    // A layout that fails to load still leaves keep-alive, the flag and the views
+                    // as below.
+                    try
+                    {
+                        loadPreLayoutFile(layoutPath);
+                    }
+                    catch (Exception em)
+                    {
+                        Console.WriteLine(em.Message.ToString());
+                    }
                     dtnow = DateTime.Now;
                     int lTimeend = ((dtnow.Minute * 60) * 1000 + dtnow.Second * 1000 + dtnow.Millisecond);
                     string strDisplay = string.Format("timesace={0}", (lTimeend - lTimebegin));
@@ -1435,10 +1444,11 @@ namespace XSpliteS
             }
             catch (Exception e)
             {
-                // An exception returns here, leaving bInit_ChangeResOK and the connect button
-                // caption unchanged.
+                // An exception returns here disconnected, leaving bInit_ChangeResOK unchanged.
                 Console.WriteLine("{0}", e.Message);
                 smartSDK.SeldeNex_CloseConnection();
+                Global.connectStatus = false;
+                setInterfaceStatus(true);
                 return;
             }
 

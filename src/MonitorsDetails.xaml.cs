@@ -313,8 +313,9 @@ namespace XSpliteS
                 return;
             }
             // isNumberic has accepted only the digits 0 to 9, so a sign or a decimal point never
-            // reaches this line.
-            Int32 rotation = Convert.ToInt32 (rotatorInput);
+            // reaches this line. Digits past the Int32 range read as 0, as values above 360 do.
+            Int32 rotation;
+            Int32.TryParse(rotatorInput, out rotation);
 
             // Values above 360 are turned into 0, so 450 rotates by 0. 360 itself is passed on
             // unchanged.
@@ -356,7 +357,9 @@ namespace XSpliteS
                 tipDlg.ShowDialog();
                 return;
             }
-            Int32 rotation = Convert.ToInt32(rotatorInput);
+            // Digits past the Int32 range read as 0, as values above 360 do.
+            Int32 rotation;
+            Int32.TryParse(rotatorInput, out rotation);
 
             if (rotation > 360)
                 rotation = 0;

@@ -214,6 +214,11 @@ namespace XSpliteS.GUII
 
         private void DeviceDataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
+            // An edit cancelled with Escape changes nothing.
+            if (e.EditAction == DataGridEditAction.Cancel)
+            {
+                return;
+            }
             // Every column is a DataGridTextColumn, so the editing element is expected to be a
             // TextBox.
             FrameworkElement editingEle = (FrameworkElement)e.EditingElement;
@@ -257,9 +262,9 @@ namespace XSpliteS.GUII
                             int val = 0;
                             for (int slice = 0; slice < 4; slice++)
                             {
+                                bErr = false;
                                 if (int.TryParse(listValue[slice], out val))
                                 {
-                                    bErr = false;
                                     if (val <= 255 && val >= 0)
                                     {
                                         if (0 == slice)
@@ -523,7 +528,7 @@ namespace XSpliteS.GUII
                 if (modifyDlg.ShowDialog() == true)
                 {
                     sceneName = modifyDlg.GetSceneName();
-                    SceneManager.GetInst().UpdateSceneNameById(0, sceneId, sceneName);
+                    SceneManager.GetInst().UpdateSceneNameById(Panel, sceneId, sceneName);
                 }
             }
         }

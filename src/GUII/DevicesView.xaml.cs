@@ -410,6 +410,7 @@ mDragToMainMainAlarm = m_strContent;
             relativeMousePosition.y = 0;
             resizeAnchorPoint.x = 0;
             resizeAnchorPoint.y = 0;
+            mouseDownPosition_d_ = null;
 
 
             Cursor oldc = gui.gui_.Cursor;

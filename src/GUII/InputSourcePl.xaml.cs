@@ -513,7 +513,7 @@ namespace XSpliteS.GUII
 
                 if (r.isEmpty())
                 {
-                    return true;
+                    continue;
                 }
 
                 int selResolutionId = Global.dropdownResolutionId;
@@ -1200,6 +1200,7 @@ namespace XSpliteS.GUII
                         int ch_len = 0;
 
                         ch_len = f.Read(ch, 0, (int)len);
+                        f.Close();
                         int num = 0;
                         byte[] spl = ASCIIEncoding.Default.GetBytes("|");
 

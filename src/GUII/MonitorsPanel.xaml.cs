@@ -1623,10 +1623,10 @@ namespace XSpliteS.GUII
             //success tips
             string succTips = "";
 
-            // Nothing is sent unless the form's pitch is at least 0.0009. gui.applying is still
-            // cleared at the end.
+            // Nothing is sent unless the form's pitch is at least 0.0009 and a resolution is
+            // chosen. gui.applying is still cleared at the end.
             double bottom_pitch = dotPitch.getValue();
-            if (bottom_pitch >= 0.0009)
+            if (bottom_pitch >= 0.0009 && combox_resolutionList.SelectedItem != null)
             {
 
                 // The heartbeat is switched off while settings are sent. It is switched back on
@@ -2341,8 +2341,9 @@ namespace XSpliteS.GUII
                 return;
             }
             // isNumberic allows digits only, so negative and decimal text was already rejected
-            // above. A digit string beyond int range still throws OverflowException here.
-            int iRotation = Convert.ToInt32(strRotationCTRL);
+            // above. A digit string beyond int range reads as 0, as values above 360 do.
+            int iRotation;
+            int.TryParse(strRotationCTRL, out iRotation);
             // Values above 360 fall back to 0, while 360 itself is passed on.
             if (iRotation > 360)
             {
@@ -2377,7 +2378,13 @@ namespace XSpliteS.GUII
             // Clears the stop flag before starting, so a previous Stop does not end the new thread
             // at once.
             m_stopRotate = false;
-            m_thread = new Thread(new ParameterizedThreadStart(LoopThread));
+            // A thread still running goes on; a second one would turn the monitors twice as fast.
+            if (m_thread != null && m_thread.IsAlive)
+            {
+                return;
+            }
+            // A background thread, so closing the program ends the rotation too.
+            m_thread = new Thread(new ParameterizedThreadStart(LoopThread)) { IsBackground = true };
             m_thread.Start(this);
 
         }

@@ -959,6 +959,7 @@ namespace XSpliteS.GUII
             {
                 //用户点了矩阵墙其他地方，取消所有选择
                 this.selectedMonitors.Clear();
+                gui.Monitor_.setEnableSelectSingleMonitor(false);
             }
         }
 
