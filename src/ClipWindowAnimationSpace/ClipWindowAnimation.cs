@@ -59,16 +59,17 @@ namespace ClipWindowAnimationSpace
             double deltaX = width / 2;
             double deltaY = height / 2;
             DoubleAnimation doubleAnimation = new DoubleAnimation();
-            doubleAnimation.Completed += doubleAnimation_Completed;
             doubleAnimation.From = 0;
             // The end radius is half the diagonal, so the circle covers the corners at the end.
             // For example, 200x100 gives sqrt(100²+50²) ≈ 111.8.
             doubleAnimation.To = Math.Sqrt(deltaX * deltaX + deltaY * deltaY);
 
             doubleAnimation.Duration = new Duration(timeSpan);
-            // The same animation drives both radii, so the clip stays a circle.
-            ellipseG.BeginAnimation(EllipseGeometry.RadiusXProperty, doubleAnimation);
-            ellipseG.BeginAnimation(EllipseGeometry.RadiusYProperty, doubleAnimation);
+            // One clock drives both radii, so the clip stays a circle and Completed is raised once.
+            AnimationClock clock = doubleAnimation.CreateClock();
+            clock.Completed += doubleAnimation_Completed;
+            ellipseG.ApplyAnimationClock(EllipseGeometry.RadiusXProperty, clock);
+            ellipseG.ApplyAnimationClock(EllipseGeometry.RadiusYProperty, clock);
         }
         private void doubleAnimation_Completed(object sender, EventArgs e)
         {

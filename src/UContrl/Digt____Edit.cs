@@ -11,7 +11,8 @@ namespace XSpliteS.UContrl
 {
     /// <summary>
     /// TextBox whose KeyDown lets digit keys from the top row and the numeric keypad, plus the
-    /// keypad decimal key, pass unhandled. Every other key, Enter included, is marked handled.
+    /// keypad decimal key while the text has no '.', pass unhandled. Every other key, Enter
+    /// included, is marked handled.
     /// </summary>
     public class DigtalEdit : TextBox
     {
@@ -28,7 +29,7 @@ namespace XSpliteS.UContrl
             {
                 if (textbox.Text.Contains(".") && e.Key == Key.Decimal)
                 {
-                    e.Handled = false;
+                    e.Handled = true;
                 }
                 else
                 {
@@ -219,8 +220,8 @@ namespace XSpliteS.UContrl
         /// <summary>
         /// The setter also drives MinimumValue: false sets it to 0 and true sets it to NaN. Every
         /// comparison with NaN is false, which turns off the minimum checks below. XAML and
-        /// bindings write the dependency property directly without calling this setter, so
-        /// MinimumValue then keeps its own value.
+        /// bindings write the dependency property directly without calling this setter; its
+        /// change callback does the same for them.
         /// </summary>
         public bool EnableAllowMinusValue
         {
@@ -253,7 +254,8 @@ namespace XSpliteS.UContrl
             MaximumValueProperty = System.Windows.DependencyProperty.RegisterAttached("MaximumValue",
                typeof(double), typeof(NumberExEdit), new FrameworkPropertyMetadata(double.MaxValue));
             EnableAllowMinusValueProperty = System.Windows.DependencyProperty.RegisterAttached("EnableAllowMinusValue",
-              typeof(bool), typeof(NumberExEdit), new FrameworkPropertyMetadata(true));
+              typeof(bool), typeof(NumberExEdit), new FrameworkPropertyMetadata(true,
+                  (d, e) => ((NumberExEdit)d).MinimumValue = (bool)e.NewValue ? double.NaN : 0));
             decimalCountProperty = DependencyProperty.Register("decimalCount", typeof(int),
                   typeof(NumberExEdit), new FrameworkPropertyMetadata(0));
         }
@@ -343,7 +345,7 @@ namespace XSpliteS.UContrl
             {
                 if (dCurValue < 0)
                 {
-                    strValue = MaximumValue.ToString();
+                    strValue = MinimumValue.ToString();
                 }
             }
             // A minimum of 0 or NaN fails this test, so this clamp only applies to positive
@@ -562,7 +564,8 @@ namespace XSpliteS.UContrl
 
         /// <summary>
         /// Wheel up adds 1 and wheel down subtracts 1. The new value is written only when it is
-        /// above 0, so the wheel never takes the field below 1. Empty text is left alone.
+        /// above 0, so the wheel never takes the field below 1. Empty text, and text that is not
+        /// a whole number, is left alone.
         /// </summary>
         protected override void OnMouseWheel(MouseWheelEventArgs e)
         {
@@ -572,9 +575,8 @@ namespace XSpliteS.UContrl
             if (box != null)
             {
                 string text = box.Text;
-                if (text.Length > 0)
+                if (int.TryParse(text, out val))
                 {
-                    val = int.Parse(text);
                     if (delta > 0)
                     {
                         val++;
@@ -596,7 +598,8 @@ namespace XSpliteS.UContrl
 
     /// <summary>
     /// Integer TextBox held within MinimumValue..MaxmumValue, defaulting to 0 and 20. Unlike
-    /// DigtalEdit2, it also enforces the minimum while typing and on every text change.
+    /// DigtalEdit2, it also enforces the minimum while typing and on every text change, once the
+    /// text has as many digits as the minimum.
     /// </summary>
     public class DigPortEdit : TextBox
     {
@@ -679,8 +682,8 @@ namespace XSpliteS.UContrl
                 }
 
                 // val is the value after insertion, so a "0" typed into an empty box with minimum
-                // 1 becomes "1".
-                if (val <= MinimumValue)
+                // 1 becomes "1". Text shorter than the minimum's digits may still grow into range.
+                if (val <= MinimumValue && json.Length >= MinimumValue.ToString().Length)
                 {
                     textbox.Text = MinimumValue.ToString();
                     int len = textbox.Text.Length;
@@ -716,8 +719,8 @@ namespace XSpliteS.UContrl
 
         /// <summary>
         /// Catches text set from code as well as typed text. Replacing Text here raises TextChanged
-        /// again, but the second pass already sees the minimum and stops. Empty or non-numeric text
-        /// is left unchanged.
+        /// again, but the second pass already sees the minimum and stops. Empty or non-numeric text,
+        /// and text with fewer digits than the minimum, is left unchanged.
         /// </summary>
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
@@ -727,7 +730,7 @@ namespace XSpliteS.UContrl
             {
                 if (int.TryParse(text, out value))
                 {
-                    if (value < MinimumValue)
+                    if (value < MinimumValue && text.Length >= MinimumValue.ToString().Length)
                     {
                         this.Text = MinimumValue.ToString();
                     }

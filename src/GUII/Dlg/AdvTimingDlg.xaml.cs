@@ -61,8 +61,7 @@ namespace XSpliteS.GUII.Dlg
         }
 
         /// <summary>
-        /// Empty text gives 0. Non-numeric text makes int.Parse throw, and null text throws on
-        /// Length.
+        /// Empty or non-numeric text gives 0, and null text throws on Length.
         /// </summary>
         private static int GetPropertyValue(string str_value)
         {
@@ -70,7 +69,7 @@ namespace XSpliteS.GUII.Dlg
 
             if (str_value.Length > 0)
             {
-                value = int.Parse(str_value);
+                int.TryParse(str_value, out value);
             }
 
             return value;

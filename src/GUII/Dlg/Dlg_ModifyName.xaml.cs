@@ -76,11 +76,12 @@ namespace XSpliteS.GUII.Dlg
         }
 
         /// <summary>
-        /// This runs on every activation, so the box is reset to ChannelName whenever the window
-        /// regains focus.
+        /// Fills the box from ChannelName on the first activation only, so an edit stays when the
+        /// window regains focus.
         /// </summary>
         private void Window_Activated(object sender, EventArgs e)
         {
+            this.Activated -= Window_Activated;
             show_Data();
         }
 

@@ -22,14 +22,15 @@ namespace XSpliteS.GUII.Dlg
             InitializeComponent();
 
             switch_language(Global.languageId);
-            // Runs inside the constructor, so the fallback read uses m_devId as it is here; a
-            // SetDeviceId after construction does not reload the fields.
+            // Runs inside the constructor, so the fallback read uses m_devId as it is here;
+            // SetDeviceId reloads the fields for its device.
             GetNetworkProp();
         }
 
         public void SetDeviceId(int DevId)
         {
             m_devId = DevId;
+            GetNetworkProp();
         }
 
         /// <summary>

@@ -70,7 +70,8 @@ namespace XSpliteS.GUII.Dlg
             {
                 return;
             }
-            DialogResult = true;
+            // A scan that threw closes the window as failed.
+            DialogResult = e.Error == null;
         }
         private void Window_Closed(object sender, EventArgs e)
         {

@@ -161,6 +161,7 @@ namespace XSpliteS.GUII.Dlg
             string path_file = m_update_file;
             FileStream debugFile = null;
             BinaryWriter debug_data_stream_writer = null;
+            System.IO.Stream fileStream = null;
             try
             {
                 DateTime datetimeNow = DateTime.Now;
@@ -194,7 +195,7 @@ namespace XSpliteS.GUII.Dlg
             {
                 if (worker.CancellationPending == false)
                 {
-                    System.IO.Stream fileStream = System.IO.File.OpenRead(m_update_file);
+                    fileStream = System.IO.File.OpenRead(m_update_file);
                     byte[] bytes = new byte[fileStream.Length];
 
                     int readLen = 0;
@@ -299,6 +300,15 @@ namespace XSpliteS.GUII.Dlg
             {
                 Console.WriteLine(ee.Message.ToString());
                 worker.CancelAsync();
+                // A missing file or a failed device call leaves neither file open.
+                if (fileStream != null)
+                {
+                    fileStream.Close();
+                }
+                if (debug_data_stream_writer != null)
+                {
+                    debug_data_stream_writer.Close();
+                }
             }
         }
 
@@ -334,7 +344,7 @@ namespace XSpliteS.GUII.Dlg
                     updateResult = m_updateResultFirmwareOK;
                     labelFpgaFirmware.Background = Brushes.Green;
 
-                    SeldeNexModel.GetInst().UpdateDeviceStatusById(m_devId, DEVICE_STATUS.DEVICE_STATUS_CHIP_FPGA_UPDATING);
+                    SeldeNexModel.GetInst().UpdateDeviceStatusById(m_devId, DEVICE_STATUS.DEVICE_STATUS_FPGA_UPDATING);
 
                     buttonUpdateFPGAFirm.IsEnabled = true;
                 }
@@ -543,7 +553,7 @@ namespace XSpliteS.GUII.Dlg
                 if (dlg.ShowDialog() == true)
                 {
                     String name = dlg.FileName;
-                    dlg.OpenFile();
+                    dlg.OpenFile().Close();
                     textBox_firmware.Text = name.Trim();
                     buttonUpdateFPGAFirm.IsEnabled = true;
                     labelTransmitId.Content = "";
@@ -593,7 +603,8 @@ namespace XSpliteS.GUII.Dlg
         {
             string curPath = "";
 
-            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            // A file dropped while a transfer runs is ignored, as the select buttons are then.
+            if (!bgwork_update_device.IsBusy && e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 // FileDrop data is an array of path strings.
                 Array ar = (Array)e.Data.GetData(DataFormats.FileDrop);
