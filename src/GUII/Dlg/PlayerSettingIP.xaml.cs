@@ -23,14 +23,17 @@ namespace XSpliteS.GUII.Dlg
 
             switch_language(Global.languageId);
             // Runs inside the constructor, so the fallback read uses m_devId as it is here;
-            // SetDeviceId reloads the fields for its device.
+            // SetDeviceId reloads the fields for another device.
             GetNetworkProp();
         }
 
         public void SetDeviceId(int DevId)
         {
-            m_devId = DevId;
-            GetNetworkProp();
+            if (m_devId != DevId)
+            {
+                m_devId = DevId;
+                GetNetworkProp();
+            }
         }
 
         /// <summary>
