@@ -97,7 +97,7 @@ namespace XSpliteS
                     {
                         string _contentDes = "";
                         _contentDes = (string)gui.gui_.disConnectionError.Content;
-                        if (_contentDes.Contains(task.GetAddr()) && gui.gui_.disConnectionError.Visibility == Visibility.Visible)
+                        if (_contentDes.Contains(" " + task.GetAddr() + " ") && gui.gui_.disConnectionError.Visibility == Visibility.Visible)
                         {
                             Global.devConnStatus.devIp = "";
                             Global.devConnStatus.bConnectStatus = true;
@@ -1323,8 +1323,9 @@ namespace XSpliteS
                     System.Diagnostics.Process.Start(info);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
 
         }

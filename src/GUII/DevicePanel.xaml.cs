@@ -67,8 +67,8 @@ namespace XSpliteS.GUII
         /// <summary>
         /// Makes the device list length match the count box, refreshes the grid, saves the model
         /// and rebuilds the input channel tree. A count of zero or less shows an error and leaves
-        /// the list as it was. Text that is not a number makes int.Parse throw, and the exception
-        /// is only written to the console.
+        /// the list as it was. Text that is not a number makes int.Parse throw; the exception is
+        /// written to the console and shown.
         /// </summary>
         private void saveToDb()
         {
@@ -149,6 +149,9 @@ namespace XSpliteS.GUII
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.Message.ToString());
+                TipDlg tipDlg = new TipDlg();
+                tipDlg.SetInfor(ex.Message);
+                tipDlg.ShowDialog();
             }
         }
 

@@ -1941,7 +1941,7 @@ namespace XSpliteS.GUII
                     if(dlg != null)
                     {
                         Facturer nItemFacturer = dropdownManufacturer.SelectedItem as Facturer;
-                        dlg.SetCurrentFacuturer(nItemFacturer.manufacturer);
+                        dlg.SetCurrentFacuturer(nItemFacturer != null ? nItemFacturer.manufacturer : "");
                     }
                     
                     bool? bResult = dlg.ShowDialog();
@@ -1965,6 +1965,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
 
 
@@ -1989,6 +1990,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
             }
 
         }
@@ -2015,6 +2017,7 @@ namespace XSpliteS.GUII
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
         //应用到单显示器
@@ -2035,6 +2038,7 @@ namespace XSpliteS.GUII
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
 
         }

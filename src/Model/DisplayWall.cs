@@ -588,9 +588,9 @@ namespace XSpliteS.Model
                 return Rectangle.createZero();
             }
 
-            // This starts from a zero rectangle rather than an empty one, so the result always
-            // takes in the zero rectangle as well as the visible monitors.
-            Rectangle bounds = Rectangle.createZero();
+            // An empty start takes in the visible monitors alone; with none visible the result
+            // is zero, as with no monitors.
+            Rectangle bounds = Rectangle.createEmpty();
 
 
             // NOTE: The following can be an O(n) linear search operation (in contrast to fetching monitors by id).            
@@ -603,7 +603,7 @@ namespace XSpliteS.Model
                     bounds.union(monitors[i].getPhysicalBounds());
                 }
             }
-            return bounds;
+            return bounds.isEmpty() ? Rectangle.createZero() : bounds;
         }
 
         ////目前的实现有问题，没有History

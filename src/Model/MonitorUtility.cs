@@ -266,19 +266,16 @@ namespace XSpliteS.Model
             }
 
             FacturerMaxId = 1;
-            // FacturerMaxId collects the highest model Id, but only among manufacturers whose Id
-            // equals that maximum.
+            // FacturerMaxId collects the highest model Id over every manufacturer, so the new
+            // model's Id is not one that any manufacturer already holds.
             for (int i = 0; i < NumOfFacturer; i++)
             {
-                if (monitorsList[i].Id >= ModelMaxId)
+                for (int j = 0; j < monitorsList[i].modelList.Count; j++)
                 {
-                    for (int j = 0; j < monitorsList[i].modelList.Count; j++)
+                    if (monitorsList[i].modelList[j].Id >= FacturerMaxId)
                     {
-                        if (monitorsList[i].modelList[j].Id >= FacturerMaxId)
-                        {
-                            FacturerMaxId = monitorsList[i].modelList[j].Id;
-                        }
-                     }
+                        FacturerMaxId = monitorsList[i].modelList[j].Id;
+                    }
                 }
             }
 

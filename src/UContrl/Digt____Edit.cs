@@ -481,7 +481,7 @@ namespace XSpliteS.UContrl
         /// <summary>
         /// Writes the value with its suffix, truncating rather than rounding. decimalCount 2 keeps
         /// two decimals and any other count, 0 included, keeps three; 3.14159 gives "3.14 mm" or
-        /// "3.141 mm". Text with no decimal separator keeps at most its first five characters.
+        /// "3.141 mm". Text with no decimal separator is kept whole, so 123456 gives "123456 mm".
         /// </summary>
         public void setValue(double value)
         {
@@ -512,10 +512,7 @@ namespace XSpliteS.UContrl
             }
             else
             {
-                if (n >= 5)
-                    strNew = json.Substring(0, 5);
-                else
-                    strNew = json;
+                strNew = json;
             }
 
             this.Text = strNew + " mm";

@@ -75,7 +75,7 @@ namespace XSpliteS.GUII.Dlg
             return value;
         }
 
-        private void Apply_Click(object sender, RoutedEventArgs e)
+        private async void Apply_Click(object sender, RoutedEventArgs e)
         {
 
             PIXEL_INFO pixel = new PIXEL_INFO();
@@ -110,8 +110,11 @@ namespace XSpliteS.GUII.Dlg
                 string str_sinfo = "";
                 str_sinfo = ErrorCode.GetCodeStringById(Global.languageId, ErrorCode.ErrorStatusCode.ErrorCode_RESOLUTION_OK);
                 Title = str_sinfo;
-                System.Threading.Thread.Sleep(1000);
-                Title = temp_title;
+                // The wait keeps the window responsive. An Apply pressed during it took the
+                // message as its saved title, so it restores only a title still showing it.
+                await System.Threading.Tasks.Task.Delay(1000);
+                if (Title == str_sinfo)
+                    Title = temp_title;
             }
         }
 

@@ -173,6 +173,8 @@ namespace XSpliteS.GUII.Dlg
             {
                 string result = UtilityDll.ReadIniData("ModifyIP", "result_err", "", iniPath);
                 this.Title = result;
+                // The device keeps its old address and link, so it is watched again.
+                obj.SENDKeepAlive();
                 return;
             }
             else
@@ -333,9 +335,9 @@ namespace XSpliteS.GUII.Dlg
              }
 
             int SearchEnd = 254;
-            // The lookup for host .254 of the prefix at SearchCount - 1 ends the search. It
+            // The lookup for host .254 of the last local address's prefix ends the search. It
             // rebinds the grid and re-enables the Search button.
-            if (SearchIP == LocalIPFrontThreeList.ElementAt(SearchCount - 1) + SearchEnd.ToString())
+            if (SearchIP == LocalIPFrontThreeList.ElementAt(LocalIPList.Count - 1) + SearchEnd.ToString())
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {

@@ -122,14 +122,23 @@ namespace XSpliteS.GUII.Dlg
         private void buttonDelete_Click(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
-            // An exception stops the remaining deletions, skips the refresh and is only written to
-            // the console.
+            // A file that cannot be deleted is skipped; the others are deleted, the list is
+            // refreshed and the first error is shown.
+            string error = null;
             try
             {
                 foreach (LayoutFileItem item in listBoxLayout.SelectedItems)
                 {
                     System.Console.WriteLine(item.Name);
-                    deleteFile(item.Name);
+                    try
+                    {
+                        deleteFile(item.Name);
+                    }
+                    catch (Exception ex)
+                    {
+                        if (error == null)
+                            error = ex.Message;
+                    }
                 }
                 getLayoutFile();
             }
@@ -137,6 +146,8 @@ namespace XSpliteS.GUII.Dlg
             {
                 System.Console.WriteLine(ex.Message.ToString());
             }
+            if (error != null)
+                MessageBox.Show(error, Title);
         }
     }
 }

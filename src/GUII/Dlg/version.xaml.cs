@@ -36,11 +36,13 @@ namespace XSpliteS.GUII.Dlg
 
         }
         /// <summary>
-        /// Only items whose containers already exist are expanded. ContainerFromItem returns null
-        /// for items not generated yet, and those are skipped.
+        /// The layout is brought up to date first, so the containers of items just bound or just
+        /// expanded exist. ContainerFromItem returns null for items still not generated, and those
+        /// are skipped.
         /// </summary>
         private void ExpandTree(ItemsControl control)
         {
+            control.UpdateLayout();
             for (int i = 0; i < control.Items.Count; i++)
             {
                 var c = control.ItemContainerGenerator.ContainerFromItem(control.Items[i]);
