@@ -95,7 +95,7 @@ namespace XSpliteS.Commun
         /// <summary>
         /// Stops watching one device; its link stays open.
         /// </summary>
-        public void remeveActiveTaskById(uint devId)
+        public void removeActiveTaskById(uint devId)
         {
             lock (m_tasks)
             {

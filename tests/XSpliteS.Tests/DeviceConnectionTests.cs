@@ -149,7 +149,7 @@ namespace XSpliteS.Tests
                 Assert.True(rig.Sdk.SeldeNex_QueryDeviceMode(1, ref mode));
 
                 // unwatched: the link stays, no more events
-                DevicesKeepAliveTool.GetInst().remeveActiveTaskById(1);
+                DevicesKeepAliveTool.GetInst().removeActiveTaskById(1);
                 rig.Devices[0].InputValid = true;
                 Assert.False(got.WaitOne(2500));
                 Assert.True(rig.Sdk.SeldeNex_QueryDeviceMode(1, ref mode));

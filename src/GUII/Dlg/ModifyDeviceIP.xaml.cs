@@ -166,7 +166,7 @@ namespace XSpliteS.GUII.Dlg
             param.port = port;
 
             //keepalive task stop
-            DevicesKeepAliveTool.GetInst().remeveActiveTaskById(m_devId);
+            DevicesKeepAliveTool.GetInst().removeActiveTaskById(m_devId);
 
             SeldeNexSDK obj = SeldeNexSDK.GetInst();
             if ( obj.SeldeNex_SetIPAddr(m_devId, param) == false)
