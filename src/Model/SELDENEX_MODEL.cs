@@ -17,7 +17,7 @@ namespace XSpliteS.Model
         /// The device list, the input-channel tree and the hardware channel list are static, so
         /// they are shared by every caller of GetInst.
         /// </summary>
-        static private SeldeNexModel m_smart_kete_instl = null;
+        static private SeldeNexModel m_inst = null;
         static private ObservableCollection<InputChannel> m_inputChannel = new ObservableCollection<InputChannel>();
         static public ObservableCollection<RENTAREN_DEVICE_IP> m_devIpLists = new ObservableCollection<RENTAREN_DEVICE_IP>();
         static private ObservableCollection<HardwareChannel> m_HardwareChannelList = new ObservableCollection<HardwareChannel>();
@@ -90,11 +90,11 @@ namespace XSpliteS.Model
         static public SeldeNexModel GetInst()
         {
             // The instance is created on the first call and reused afterwards.
-            if (m_smart_kete_instl == null)
+            if (m_inst == null)
             {
-                m_smart_kete_instl = new SeldeNexModel();
+                m_inst = new SeldeNexModel();
             }
-            return m_smart_kete_instl;
+            return m_inst;
         }
 
         static public ObservableCollection<RENTAREN_DEVICE_IP> GetDevIPList()
@@ -182,8 +182,8 @@ namespace XSpliteS.Model
         public void setIPandPort(uint devId, String ip, int port)
         {
             int i = 0;
-            int size_2 = m_devIpLists.Count;
-            for (; i < size_2; i++)
+            int count = m_devIpLists.Count;
+            for (; i < count; i++)
             {
                 if (m_devIpLists[i].Id == devId)
                 {
@@ -199,8 +199,8 @@ namespace XSpliteS.Model
         public void setUsbCardIpandPort(int devId, String ip, String port)
         {
             int i = 0;
-            int size_2 = m_devIpLists.Count;
-            for (; i < size_2; i++)
+            int count = m_devIpLists.Count;
+            for (; i < count; i++)
             {
                 // The stored id is compared after casting to int.
                 if ((int)m_devIpLists[i].Id == devId)
@@ -213,14 +213,14 @@ namespace XSpliteS.Model
         }
 
         //添加路径即可
-        public void SetDevLinkPath(string dabaseFile)
+        public void SetDevLinkPath(string databaseFile)
         {
-            if (dabaseFile.Length > 5)
+            if (databaseFile.Length > 5)
             {
-                m_devLink_database_file = dabaseFile;
+                m_devLink_database_file = databaseFile;
             }
             // The path is stored whatever its length.
-            m_devLink_database_file = dabaseFile;
+            m_devLink_database_file = databaseFile;
         }
 
 
@@ -272,7 +272,7 @@ namespace XSpliteS.Model
             }
             catch (System.Exception err)
             {
-                Console.WriteLine(err.Message.ToString());
+                Console.WriteLine(err.Message);
             }
         }
         //==========
@@ -375,7 +375,6 @@ namespace XSpliteS.Model
         public void SaveDB_DevLinkdb( )
         {
             XmlDocument doc = new XmlDocument();
-            SeldeNexSDK sdk= SeldeNexSDK.GetInst();
             XmlDeclaration dec = doc.CreateXmlDeclaration("1.0", "utf-8", null);//创建类型声明节点  
             doc.AppendChild(dec);
             //创建根节点  
@@ -502,8 +501,7 @@ namespace XSpliteS.Model
             m_HardwareChannelList.Clear();
 
             String softVersion;
-            int deviceSum = 10;
-            deviceSum = m_devIpLists.Count;
+            int deviceSum = m_devIpLists.Count;
             bool isOpenChannel = false;
 
             for (int i = 0; i < deviceSum; i++)
@@ -513,10 +511,10 @@ namespace XSpliteS.Model
                 // m_devIpLists[i]. Devices whose version query fails are left out of
                 // m_HardwareChannelList.
                 uint dev_Id = (uint)(i + 1);
-                SMART_INPUT_CHANNEL InputChannel = new SMART_INPUT_CHANNEL();
-                if (SeldeNexModel.GetInst().GetDeviceInputChannelById(dev_Id, ref InputChannel))
+                SMART_INPUT_CHANNEL inputChannel = new SMART_INPUT_CHANNEL();
+                if (SeldeNexModel.GetInst().GetDeviceInputChannelById(dev_Id, ref inputChannel))
                 {
-                    isOpenChannel = InputChannel.bValid;
+                    isOpenChannel = inputChannel.bValid;
                 }
                 if (sdkDevice.SmartKeke_getSoftwareVersion(dev_Id, out softVersion))
                 {
@@ -535,7 +533,7 @@ namespace XSpliteS.Model
                         HardwareChannel sourceObj = new HardwareChannel();
                         sourceObj.NodeType = NODETYPE.NODETYPE_CHANNEL;
                         sourceObj.Valid = isOpenChannel;
-                        sourceObj.Name = (softVersion);
+                        sourceObj.Name = softVersion;
                         sourceObj.ID = 0;
                         hardwareChannel.Childs.Add(sourceObj);
                     }
@@ -849,36 +847,36 @@ namespace XSpliteS.Model
             return retTempratureString;
         }
 
-        private static object m_rtmp_write_lock = new object();
+        private static object m_historyWriteLock = new object();
         //查询温度值
-        public static bool QueryDeviceTempratureAndSaveToFile2(SmartkateTemprature tempRature)
+        public static bool QueryDeviceTempratureAndSaveToFile(SmartkateTemprature tempRature)
         {
-            System.IO.FileStream map_file_stream = null;
+            System.IO.FileStream historyStream = null;
             try
             {
                 // Waits at most 200 ms for another writer. If the lock is not taken, nothing is
                 // written and the method returns false.
-                if (System.Threading.Monitor.TryEnter(m_rtmp_write_lock, 200))
+                if (System.Threading.Monitor.TryEnter(m_historyWriteLock, 200))
                 {
                     String curTempRature = "";
-                    String harewareTempratureStateStr = TempratureToString(tempRature.devId, tempRature);
-                    curTempRature += harewareTempratureStateStr + "\n";
+                    String hardwareTempratureStateStr = TempratureToString(tempRature.devId, tempRature);
+                    curTempRature += hardwareTempratureStateStr + "\n";
                     //write file
                     String fileName = Global.App_path + "\\Data\\history.temp";
-                    map_file_stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
-                    long length = map_file_stream.Length;
+                    historyStream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
+                    long length = historyStream.Length;
                     // The history file is capped at 2048 * 1024 = 2,097,152 bytes. Once it is
                     // larger, it is deleted and recreated empty before this entry is written.
                     if (length > (2048 * 1024))
                     {
-                        map_file_stream.Close();
+                        historyStream.Close();
                         File.Delete(fileName);
-                        map_file_stream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
+                        historyStream = new System.IO.FileStream(fileName, System.IO.FileMode.OpenOrCreate);
 
                     }
-                    System.IO.StreamReader reader = new System.IO.StreamReader(map_file_stream);
+                    System.IO.StreamReader reader = new System.IO.StreamReader(historyStream);
                     var curfiledata = reader.ReadToEnd();
-                    System.IO.StreamWriter map_File = new System.IO.StreamWriter(map_file_stream);
+                    System.IO.StreamWriter historyWriter = new System.IO.StreamWriter(historyStream);
                     try
                     {
                         {
@@ -895,19 +893,19 @@ namespace XSpliteS.Model
                             // new text is the old content with the timestamp and temperature lines
                             // in front, so it always covers every old byte and the newest entry
                             // ends up first.
-                            map_file_stream.Seek(0, SeekOrigin.Begin);
-                            map_File.WriteLine(sb.ToString());
+                            historyStream.Seek(0, SeekOrigin.Begin);
+                            historyWriter.WriteLine(sb.ToString());
                         }
                     }
                     catch (System.Exception err)
                     {
-                        Console.WriteLine(err.Message.ToString());
+                        Console.WriteLine(err.Message);
                     }
                     finally
                     {
-                        map_File.Close();
-                        map_file_stream.Close();
-                        System.Threading.Monitor.Exit(m_rtmp_write_lock);
+                        historyWriter.Close();
+                        historyStream.Close();
+                        System.Threading.Monitor.Exit(m_historyWriteLock);
                     }
                     return true;
                 }
@@ -915,16 +913,16 @@ namespace XSpliteS.Model
             }
             catch (System.Exception err)
             {
-                Console.WriteLine(err.Message.ToString());
+                Console.WriteLine(err.Message);
                 // A file that could not be opened, deleted or read leaves neither the stream
                 // nor the lock held for the next writer.
-                if (map_file_stream != null)
+                if (historyStream != null)
                 {
-                    map_file_stream.Close();
+                    historyStream.Close();
                 }
-                if (System.Threading.Monitor.IsEntered(m_rtmp_write_lock))
+                if (System.Threading.Monitor.IsEntered(m_historyWriteLock))
                 {
-                    System.Threading.Monitor.Exit(m_rtmp_write_lock);
+                    System.Threading.Monitor.Exit(m_historyWriteLock);
                 }
             }
             return false;
@@ -935,13 +933,13 @@ namespace XSpliteS.Model
         {
             NamelistMangr _namelist_mgr = NamelistMangr.GetInst();
 
-            int iTmp = m_inputChannel.Count;
+            int channelCount = m_inputChannel.Count;
 
             uint id = 0;
 
             SeldeNexSDK sdkobj = SeldeNexSDK.GetInst();
             SeldeNexModel modelObj = SeldeNexModel.GetInst();
-            for (int i = 0; i < iTmp; i++)
+            for (int i = 0; i < channelCount; i++)
             {
                 id = m_inputChannel[i].ChannelId;
                 SmartDevice dev = _namelist_mgr.getChannelNameById(id, 0);
@@ -963,10 +961,10 @@ namespace XSpliteS.Model
 
 
                             bool isOpenChannel = false;
-                            SMART_INPUT_CHANNEL InputChannel = new SMART_INPUT_CHANNEL();
-                            if (modelObj.GetDeviceInputChannelById(id, ref InputChannel))
+                            SMART_INPUT_CHANNEL inputChannel = new SMART_INPUT_CHANNEL();
+                            if (modelObj.GetDeviceInputChannelById(id, ref inputChannel))
                             {
-                                isOpenChannel = InputChannel.bValid;
+                                isOpenChannel = inputChannel.bValid;
                             }
                             //在判断是机器还是主机
                             if (EnumDeviceMode.DeviceMode_MainDevice == mode)

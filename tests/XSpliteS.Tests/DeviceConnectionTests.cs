@@ -164,12 +164,12 @@ namespace XSpliteS.Tests
             Global.App_path = TestData.TempDir();
             // no Data folder yet: that write fails, on another thread
             bool first = true;
-            Thread writer = new Thread(() => first = SeldeNexModel.QueryDeviceTempratureAndSaveToFile2(temp));
+            Thread writer = new Thread(() => first = SeldeNexModel.QueryDeviceTempratureAndSaveToFile(temp));
             writer.Start();
             writer.Join();
             Assert.False(first);
             Directory.CreateDirectory(Path.Combine(Global.App_path, "Data"));
-            Assert.True(SeldeNexModel.QueryDeviceTempratureAndSaveToFile2(temp));
+            Assert.True(SeldeNexModel.QueryDeviceTempratureAndSaveToFile(temp));
             Assert.True(File.Exists(Path.Combine(Global.App_path, "Data", "history.temp")));
         }
 
