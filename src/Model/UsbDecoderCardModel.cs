@@ -18,12 +18,12 @@ namespace XSpliteS.Model
         /// <summary>
         /// Receive buffer for a full file list: 1024 * 100 = 102400 bytes.
         /// </summary>
-        private const Int32 CONST_LENTH = 1024*100;//(假设1024个文件, 每个文件名最大100)
+        private const Int32 CONST_LENGTH = 1024*100;//(假设1024个文件, 每个文件名最大100)
         /// <summary>
         /// Smaller receive buffer, 1024 * 10 = 10240 bytes, used when fetching the rest of the
         /// playlist one receive at a time.
         /// </summary>
-        private const Int32 CONST_10K_LENTH = 1024 * 10;
+        private const Int32 CONST_10K_LENGTH = 1024 * 10;
         private int m_errCode;  //0--- 没有错;    -1---管理员在进行播放配置
         /// <summary>
         /// Keyed by the card's file id. LoadUsbPlayingFileList and QueryUsbPlayingFileList look ids
@@ -35,39 +35,39 @@ namespace XSpliteS.Model
         /// WorkerReportsProgress is true, and this default instance leaves it false, so a
         /// configured worker has to be passed through SetBackgroundWorker first.
         /// </summary>
-        BackgroundWorker m_backwork = new BackgroundWorker();
+        BackgroundWorker m_backgroundWorker = new BackgroundWorker();
 
         /// <summary>
         /// Created on the first GetInst call without any lock, so the first call should come from a
         /// single thread.
         /// </summary>
-        public static USBDecoderCardModel m_vDecorderInstall;
+        public static USBDecoderCardModel m_inst;
         public void SetBackgroundWorker(BackgroundWorker back)
         {
-            m_backwork = back;
+            m_backgroundWorker = back;
         }
 
         public  static USBDecoderCardModel GetInst()
         {
-            if(m_vDecorderInstall == null)
+            if(m_inst == null)
             {
-                m_vDecorderInstall = new USBDecoderCardModel();
+                m_inst = new USBDecoderCardModel();
             }
-            return m_vDecorderInstall;
+            return m_inst;
         }
-        string m_decorderCardIP = "172.21.102.137";  
+        string m_decoderCardIP = "172.21.102.137";  
         /// <summary>
         /// Kept as text and parsed with int.Parse on every connect, so a non-numeric value throws
         /// FormatException there, not when it is set.
         /// </summary>
-        string m_decorderCardPort = "2000";  
+        string m_decoderCardPort = "2000";  
         XCommAgent m_NetSocket = new XCommAgent();
         /// <summary>
         /// Comma-separated playlist ids are saved to and read from this INI file.
         /// </summary>
         string m_usbPlayingFilePath = Global.App_path + "\\Data\\UsbPlayingFileList.txt";
 
-        public List<USBDecoderFile> m_playingdecorderFile = new List<USBDecoderFile>();
+        public List<USBDecoderFile> m_playingDecoderFile = new List<USBDecoderFile>();
 
         private PlayerRunStatus m_playerRunStatus = new PlayerRunStatus();
 
@@ -76,7 +76,7 @@ namespace XSpliteS.Model
             // 初始化数据
 
             m_UsbFiles = new Dictionary<int, USBDecoderFile>();
-            m_playingdecorderFile = new List<USBDecoderFile>();
+            m_playingDecoderFile = new List<USBDecoderFile>();
             m_usbPlayingFilePath = Global.App_path + "\\Data\\UsbPlayingFileList.txt";
         }
 
@@ -86,8 +86,8 @@ namespace XSpliteS.Model
         /// </summary>
         public void SetIPAddr(string ipAddr,string port)
         {
-            m_decorderCardIP = ipAddr;
-            m_decorderCardPort = port;
+            m_decoderCardIP = ipAddr;
+            m_decoderCardPort = port;
         }
 
         /// <summary>
@@ -104,8 +104,8 @@ namespace XSpliteS.Model
 
             Int32 result = 0;
             bool ret = false;
-            int port = int.Parse(m_decorderCardPort);
-            m_NetSocket.SetAddr(1, m_decorderCardIP, port);
+            int port = int.Parse(m_decoderCardPort);
+            m_NetSocket.SetAddr(1, m_decoderCardIP, port);
             bool sockRet = m_NetSocket.IsConnected();
             if (!sockRet)
             {
@@ -129,7 +129,7 @@ namespace XSpliteS.Model
                             {
                                 // Spreads the 50 attempts over 1, 3, ... 99 percent (i * 2 + 1 for
                                 // i = 0..49), leaving 100 for completion.
-                                m_backwork.ReportProgress(i * 2 + 1);
+                                m_backgroundWorker.ReportProgress(i * 2 + 1);
                                 continue;
                             }
                             else if (result == 0)
@@ -138,7 +138,7 @@ namespace XSpliteS.Model
                             }
                             else if (result == -2)
                             {
-                                m_backwork.ReportProgress(100);
+                                m_backgroundWorker.ReportProgress(100);
                                 return ReadPlayerState();
                             }
                         }
@@ -161,16 +161,16 @@ namespace XSpliteS.Model
 
 
         /// <summary>
-        /// Receives further "&lt;cmd,ok,count,id,name&gt;" records until tatalFileCount reaches
+        /// Receives further "&lt;cmd,ok,count,id,name&gt;" records until totalFileCount reaches
         /// zero, recursing once per receive. It stops early when a receive returns nothing within 3
         /// s, and still returns true. Callers can only detect a shortfall from the map size.
         /// </summary>
-        private bool QueryUsbFileByOne(ref int tatalFileCount, ref Dictionary<int, USBDecoderFile> mapList)
+        private bool QueryUsbFileByOne(ref int totalFileCount, ref Dictionary<int, USBDecoderFile> mapList)
         {
-            Byte[] recvBuf = new Byte[CONST_LENTH];
-            int recvLen = CONST_LENTH;
+            Byte[] recvBuf = new Byte[CONST_LENGTH];
+            int recvLen = CONST_LENGTH;
 
-            if (tatalFileCount > 0)
+            if (totalFileCount > 0)
             {
                 recvLen = m_NetSocket.RecvData(recvBuf, ref recvLen, 3000);
                 if (recvLen > 0)
@@ -219,16 +219,16 @@ namespace XSpliteS.Model
                                 mapList[file.Id] = file;
                                 // Counts records received, not distinct ids. A repeated id still
                                 // decrements the count but only overwrites its entry.
-                                tatalFileCount = tatalFileCount - 1;
+                                totalFileCount = totalFileCount - 1;
 
                             }
                         }
 
                     }
 
-                    if (tatalFileCount > 0)
+                    if (totalFileCount > 0)
                     {
-                        return QueryUsbFileByOne(ref tatalFileCount, ref mapList);
+                        return QueryUsbFileByOne(ref totalFileCount, ref mapList);
                     }
                 }
 
@@ -241,15 +241,15 @@ namespace XSpliteS.Model
         /// <summary>
         /// Same protocol and stop rules as QueryUsbFileByOne, with a 10 KB buffer per receive.
         /// </summary>
-        private bool QueryUsbPlayingFileByOne(ref int tatalFileCount, ref Dictionary<int, USBDecoderFile> mapList)
+        private bool QueryUsbPlayingFileByOne(ref int totalFileCount, ref Dictionary<int, USBDecoderFile> mapList)
         {
-            Byte[] recvBuf = new Byte[CONST_10K_LENTH];
-            int recvLen = CONST_10K_LENTH;
+            Byte[] recvBuf = new Byte[CONST_10K_LENGTH];
+            int recvLen = CONST_10K_LENGTH;
 
              
-            if (tatalFileCount > 0)
+            if (totalFileCount > 0)
             {
-                System.Console.WriteLine("QueryUsbPlayingFileByOne = {0}",tatalFileCount);
+                System.Console.WriteLine("QueryUsbPlayingFileByOne = {0}",totalFileCount);
                 recvLen = m_NetSocket.RecvData(recvBuf, ref recvLen, 3000);
                 if (recvLen > 0)
                 {
@@ -289,16 +289,16 @@ namespace XSpliteS.Model
                                 file.fileName = strTrueFileName;
 
                                 mapList[file.Id] = file;
-                                tatalFileCount = tatalFileCount - 1;
+                                totalFileCount = totalFileCount - 1;
 
                             }
                         }
 
                     }
 
-                    if (tatalFileCount > 0)
+                    if (totalFileCount > 0)
                     {
-                        return QueryUsbPlayingFileByOne(ref tatalFileCount, ref mapList);
+                        return QueryUsbPlayingFileByOne(ref totalFileCount, ref mapList);
                     }
                 }
 
@@ -324,7 +324,7 @@ namespace XSpliteS.Model
         private void ClearLists()
         {
             m_UsbFiles.Clear();
-            m_playingdecorderFile.Clear();
+            m_playingDecoderFile.Clear();
         }
       
 
@@ -335,8 +335,8 @@ namespace XSpliteS.Model
         /// </summary>
         private Int32 QueryUSBFileList()
         {
-            Byte[] recvBuf = new Byte[CONST_LENTH];
-            int recvLen = CONST_LENTH;
+            Byte[] recvBuf = new Byte[CONST_LENGTH];
+            int recvLen = CONST_LENGTH;
             Byte[] sendBuf = Encoding.Default.GetBytes("<gfile>");
             if (m_NetSocket.SendData(sendBuf, sendBuf.Length) <= 0 || m_NetSocket.RecvData(recvBuf, ref recvLen, 3000) <= 0)
             {
@@ -381,7 +381,7 @@ namespace XSpliteS.Model
         private bool ReadPlayerState()
         {
             QueryPlayerStatus();
-            LoadUstPlayingFileListFromDevice();
+            LoadUsbPlayingFileListFromDevice();
             return true;
         }
 
@@ -401,9 +401,9 @@ namespace XSpliteS.Model
         public List<USBDecoderFile> GetUSBPlayingFileList()
         {
             List<USBDecoderFile> fileList = new List<USBDecoderFile>();
-            for (int i = 0; i < m_playingdecorderFile.Count; i++)
+            for (int i = 0; i < m_playingDecoderFile.Count; i++)
             {
-                USBDecoderFile info = m_playingdecorderFile[i].GetCopy();
+                USBDecoderFile info = m_playingDecoderFile[i].GetCopy();
 
                 fileList.Add(info);
             }
@@ -414,12 +414,12 @@ namespace XSpliteS.Model
         public bool QueryUsbPlayingFileList()
         {
             // Cleared first, so a failed query leaves an empty playlist.
-            m_playingdecorderFile.Clear();
+            m_playingDecoderFile.Clear();
             Int32 sendlen = 0;
             int recvLen = 0;
-            Byte[] recvBuf = new Byte[CONST_LENTH];
+            Byte[] recvBuf = new Byte[CONST_LENGTH];
 
-            string sLog = string.Format("<gplayfile>");
+            string sLog = "<gplayfile>";
             Byte[] sendBuf = Encoding.Default.GetBytes(sLog);
             sendlen = sendBuf.Length;
 
@@ -430,7 +430,7 @@ namespace XSpliteS.Model
                 List<USBDecoderFile> usbfileList =  new List<USBDecoderFile>();
 
                 System.Threading.Thread.Sleep(500);// 休眠
-                recvLen = CONST_LENTH;// (文件个数1024,每个文件最大长度100)
+                recvLen = CONST_LENGTH;// (文件个数1024,每个文件最大长度100)
                 int total_FileCount = m_NetSocket.RecvData(recvBuf, ref recvLen, 3000);
                 if (total_FileCount > 0)
                 {
@@ -471,13 +471,13 @@ namespace XSpliteS.Model
                     // playlist stays empty.
                     if(playingFileCount >= usbfileList.Count)
                     {
-                        // Example: total 12 with 8 records in the first reply gives a = 4 still to
-                        // fetch.
-                        int a = playingFileCount - usbfileList.Count;
-                        if (a >= 1)
+                        // Example: total 12 with 8 records in the first reply gives rest = 4 still
+                        // to fetch.
+                        int rest = playingFileCount - usbfileList.Count;
+                        if (rest >= 1)
                         {
                             Dictionary<int, USBDecoderFile> mapList = new Dictionary<int, USBDecoderFile>();
-                            QueryUsbPlayingFileByOne(ref a, ref mapList);
+                            QueryUsbPlayingFileByOne(ref rest, ref mapList);
                             if (mapList.Count > 0)
                             {
                                 foreach (KeyValuePair<int, USBDecoderFile> pair in mapList)
@@ -487,7 +487,7 @@ namespace XSpliteS.Model
                             }
                         }
 
-                        m_playingdecorderFile.Clear();
+                        m_playingDecoderFile.Clear();
                          
                         {
                             bool usbPlayingFileIdValid = false;
@@ -511,7 +511,7 @@ namespace XSpliteS.Model
                                 //******:从本地的USB列表里获取准确的ID****
 
                                 tmp.fileName = playerDeviceUSBPlayingFileName;
-                                m_playingdecorderFile.Add(tmp);
+                                m_playingDecoderFile.Add(tmp);
                                 // Rewrites the status's playing id from the card's id to the local
                                 // id, once, at the first match. It only matches anything if
                                 // QueryPlayerStatus has filled the status before.
@@ -522,9 +522,9 @@ namespace XSpliteS.Model
                                 }
                             }
                             {
-                                for (int i = 0; i < m_playingdecorderFile.Count; i++)
+                                for (int i = 0; i < m_playingDecoderFile.Count; i++)
                                 {
-                                    USBDecoderFile file = m_playingdecorderFile[i];
+                                    USBDecoderFile file = m_playingDecoderFile[i];
                                     Console.WriteLine("\n   {0},{1}", file.Id, file.fileName);
                                 }
                                 Console.WriteLine("\n*************************Playing files  ends>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>>");
@@ -541,7 +541,7 @@ namespace XSpliteS.Model
      
 
         // 从设备端同步Playing列表
-        public bool LoadUstPlayingFileListFromDevice()
+        public bool LoadUsbPlayingFileListFromDevice()
         {
             // 从设备端读取上次保存的文件
             QueryUsbPlayingFileList();
@@ -551,7 +551,7 @@ namespace XSpliteS.Model
         // 从本地地取上次播放列表
         public bool LoadUsbPlayingFileList()
         {
-            m_playingdecorderFile.Clear();
+            m_playingDecoderFile.Clear();
 
             // 读取上次保存的文件列表
 
@@ -568,7 +568,7 @@ namespace XSpliteS.Model
                     m_UsbFiles.TryGetValue(id, out info);
                     if (info != null)
                     {
-                        m_playingdecorderFile.Add(info);
+                        m_playingDecoderFile.Add(info);
                     }
                 }
             }
@@ -579,18 +579,18 @@ namespace XSpliteS.Model
         public bool SetPlayingFileList()
         {
             
-            bool ret = SetPlayingFileResult(m_playingdecorderFile);
+            bool ret = SetPlayingFileResult(m_playingDecoderFile);
             if(ret == true)
             {
                 // 保存到本地文件里获取播放列表
 
                 // 填充idlist
                 string idArray = "";
-                int count = m_playingdecorderFile.Count();
+                int count = m_playingDecoderFile.Count();
                 
                 for (int i = 0; i < count; i++)
                 {
-                    int id = m_playingdecorderFile[i].Id;
+                    int id = m_playingDecoderFile[i].Id;
                     string strId = string.Format("{0},", id);
                     idArray += strId;
                 }
@@ -609,8 +609,8 @@ namespace XSpliteS.Model
             // Drops any existing connection before reconnecting with a 10 s timeout.
             m_NetSocket.Close();
 
-            int port = int.Parse(m_decorderCardPort);
-            m_NetSocket.SetAddr(1, m_decorderCardIP, port);
+            int port = int.Parse(m_decoderCardPort);
+            m_NetSocket.SetAddr(1, m_decoderCardIP, port);
             bool sockRet = m_NetSocket.MakeConnection(10000);
             if (sockRet)
             {
@@ -670,7 +670,7 @@ namespace XSpliteS.Model
                 if(ret == true)
                 {
                     // 保存为本地的Playing List
-                    m_playingdecorderFile = xFileList;
+                    m_playingDecoderFile = xFileList;
                 }
             }
             return ret;
@@ -725,12 +725,12 @@ namespace XSpliteS.Model
 
             public USBDecoderFile GetCopy()
             {
-                USBDecoderFile N = new USBDecoderFile();
-                N.Id = this.Id;
-                N.fileName = this.fileName;
-                N.bChecked = this.bChecked;
-                N.filePath = this.filePath;
-                return N;
+                USBDecoderFile copy = new USBDecoderFile();
+                copy.Id = this.Id;
+                copy.fileName = this.fileName;
+                copy.bChecked = this.bChecked;
+                copy.filePath = this.filePath;
+                return copy;
             }
         }
 
@@ -751,7 +751,7 @@ namespace XSpliteS.Model
             int recvLen = 0;
             Byte[] recvBuf = new Byte[1024];
 
-            string sLog = string.Format("<gip>");
+            string sLog = "<gip>";
             Byte[] sendBuf = Encoding.Default.GetBytes(sLog);
             sendlen = sendBuf.Length;
             if (m_NetSocket.IsConnected())
@@ -935,8 +935,7 @@ namespace XSpliteS.Model
 
         public bool PlayerStartPlay()
         {
-            bool ret = SetPlayParam(1);
-            return ret;
+            return SetPlayParam(1);
         }
 
         public bool PlayerPause()
@@ -947,7 +946,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// Sends switch mode 0. PlayNext sends 1.
         /// </summary>
-        public bool PlayPreview()
+        public bool PlayPrevious()
         {
             return PlaySwitch(0);
         }
@@ -1023,7 +1022,7 @@ namespace XSpliteS.Model
             Byte[] recvBuf = new Byte[512];
 
           
-            string sLog = string.Format("<gplaystate>");
+            string sLog = "<gplaystate>";
             Byte[] sendBuf = Encoding.Default.GetBytes(sLog);
             sendlen = sendBuf.Length;
             Console.WriteLine("\n************************<gplaystate  begin >***********************");
@@ -1095,7 +1094,7 @@ namespace XSpliteS.Model
                 int recvLen = 0;
                 Byte[] recvBuf = new Byte[512];
 
-                string sLog = string.Format("<refresh>");
+                string sLog = "<refresh>";
                 Byte[] sendBuf = Encoding.Default.GetBytes(sLog);
                 sendlen = sendBuf.Length;
 

@@ -101,8 +101,8 @@ namespace XSpliteS.Tests
                 Assert.True(model.PlayNext());
                 Assert.True(model.QueryPlayerStatus());
                 Assert.Equal(2u, model.GetPlayerStatus().playingFileId);
-                Assert.True(model.PlayPreview());
-                Assert.True(model.PlayPreview());
+                Assert.True(model.PlayPrevious());
+                Assert.True(model.PlayPrevious());
                 Assert.True(model.QueryPlayerStatus());
                 Assert.Equal(7u, model.GetPlayerStatus().playingFileId);
 

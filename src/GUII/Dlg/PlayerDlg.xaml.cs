@@ -211,7 +211,7 @@ namespace XSpliteS.GUII.Dlg
 
         private void buttonPre_Click(object sender, RoutedEventArgs e)
         {
-            USBDecoderCardModel.GetInst().PlayPreview();
+            USBDecoderCardModel.GetInst().PlayPrevious();
         }
 
         private void checkBox_playLoopMode_Click(object sender, RoutedEventArgs e)
