@@ -111,11 +111,11 @@ namespace XSpliteS
             string isAutoConnect = UtilityDll.ReadIniData("AutoConnect", "enable", "0", _inifile);
             if ("0" == isAutoConnect)
             {
-                Global.bEnaleAutoConnect = false;
+                Global.bEnableAutoConnect = false;
             }
             else
             {
-                Global.bEnaleAutoConnect = true;
+                Global.bEnableAutoConnect = true;
             }
 
             string trytotime = UtilityDll.ReadIniData("AutoConnect", "try_to_time", "5", _inifile);

@@ -1087,9 +1087,9 @@ namespace XSpliteS
 
             // Resolution is sent only when one is stored for this device; the device mode is sent
             // in every case.
-            if (smartSDK.m_devRresoluion.ContainsKey(devID))
+            if (smartSDK.m_devResolution.ContainsKey(devID))
             {
-                SMART_RESOLUTIONEX smartRes = smartSDK.m_devRresoluion[devID];
+                SMART_RESOLUTIONEX smartRes = smartSDK.m_devResolution[devID];
                 smartSDK.SeldeNex_SetResolution(devID, smartRes);
             }
             

@@ -843,7 +843,7 @@ mDragToMainMainAlarm = m_strContent;
             return path;
         }
 
-        private System.Windows.Shapes.Path getDevice2OutputBezerCurve(Vec2 pos1, Vec2 pos2, double scaleFactor)
+        private System.Windows.Shapes.Path getDevice2OutputBezierCurve(Vec2 pos1, Vec2 pos2, double scaleFactor)
         {
             System.Windows.Media.PathFigure figure = new System.Windows.Media.PathFigure();
             figure.StartPoint = new System.Windows.Point(pos1.x, pos1.y);

@@ -60,13 +60,12 @@ namespace XSpliteS.Model
             try
             {
                 String str = XSpliteS.Model.Global.App_path + "/Data/app.ico";
-                ImageBrush modeIndicator = new ImageBrush();
                 BitmapImage myBitmapImage = new BitmapImage(new Uri(str, UriKind.Absolute));
                 return myBitmapImage;
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
                 return null;
             }
         }
@@ -80,7 +79,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// 自动连接设备
         /// </summary>
-        public static bool bEnaleAutoConnect = false;
+        public static bool bEnableAutoConnect = false;
         public static int try_to_time = 10;
         public static int time_interval = 20;
 

@@ -28,7 +28,7 @@ namespace XSpliteS.Model
 		public Vec2 subInputId = new Vec2();
   		public Vec2[] subOutputId = new Vec2[4];
         public Display[] subDisplay =new Display[4];
-        public System.Windows.Shapes.Rectangle vContexMenu = new System.Windows.Shapes.Rectangle();
+        public System.Windows.Shapes.Rectangle vContextMenu = new System.Windows.Shapes.Rectangle();
 		
  		public SeldeNexDevice(){
  			for( int i=0;i<4;i++) {
@@ -42,7 +42,6 @@ namespace XSpliteS.Model
             bezelRight = bezelTop;
            
             String path = Global.App_path+"/Images/device.png";
-             ImageBrush textureBrush = new ImageBrush();
             BitmapImage newBitmap = new BitmapImage(new Uri(path, UriKind.Absolute));
             double ratio = ((double)newBitmap.Width) / ((double)newBitmap.Height);
             // These bitmap-derived sizes are replaced just below. Layout always uses the fixed
@@ -311,7 +310,7 @@ namespace XSpliteS.Model
                 dev_name.Height=20;
                 context.Children.Add(dev_name);
 				}
-              this.vContexMenu=backGround;
+              this.vContextMenu=backGround;
          
             }
 
@@ -334,9 +333,9 @@ namespace XSpliteS.Model
                 backGround_selected.Fill=brushid;
                   context.Children.Add(backGround_selected);
                   
-                  // vContexMenu ends up as the topmost body rectangle: the overlay when selected,
+                  // vContextMenu ends up as the topmost body rectangle: the overlay when selected,
                   // otherwise the body image.
-                  this.vContexMenu=backGround_selected;
+                  this.vContextMenu=backGround_selected;
             }
             
             for( int i=0;i<4;i++){
@@ -351,7 +350,7 @@ namespace XSpliteS.Model
  				Display tmpdis = subDisplay[i];
  				Vec2 pos1 = subOutputId[i];
  				Vec2 pos2 = tmpdis.subOutputId;
-                Path path = getDevice2OutputBezerCurve(pos1, pos2,scale);
+                Path path = getDevice2OutputBezierCurve(pos1, pos2,scale);
                 context.Children.Add(path);
             }
             
@@ -362,7 +361,7 @@ namespace XSpliteS.Model
         /// points sit at mid-height, below the start and above the end. For (100,0) to (300,400)
         /// they are (100,200) and (300,200).
         /// </summary>
-        private Path getDevice2OutputBezerCurve(Vec2 pos1, Vec2 pos2,double scaleFactor)
+        private Path getDevice2OutputBezierCurve(Vec2 pos1, Vec2 pos2,double scaleFactor)
         {
             PathFigure myPathFigure = new PathFigure();
             myPathFigure.StartPoint = new Point(pos1.x, pos1.y);

@@ -55,7 +55,7 @@ namespace XSpliteS.Model
         public List<SMART_INPUT_CHANNEL> m_smartInputChannelList = new List<SMART_INPUT_CHANNEL>();
         public List<SMART_LED_OUTPUTCHANNEL> m_smartOutputChannel = new List<SMART_LED_OUTPUTCHANNEL>();
         public List<SMART_WINCONTEXT> m_smartWindowList = new List<SMART_WINCONTEXT>();
-        public Dictionary<uint, SMART_RESOLUTIONEX> m_devRresoluion = new Dictionary<uint, SMART_RESOLUTIONEX>();
+        public Dictionary<uint, SMART_RESOLUTIONEX> m_devResolution = new Dictionary<uint, SMART_RESOLUTIONEX>();
 
         private Dictionary<uint, EnumDeviceMode> m_devModes = new Dictionary<uint, EnumDeviceMode>();
         private Dictionary<uint, ActiveTaskThread> m_links = new Dictionary<uint, ActiveTaskThread>();
@@ -284,7 +284,7 @@ namespace XSpliteS.Model
                 ActiveTaskThread link = LiveLink(dev.Id);
                 if (link != null)
                 {
-                    link.SetTimeOut_Reconnect_InternalTime(Global.bEnaleAutoConnect ? Global.time_interval : 0, Global.try_to_time);
+                    link.SetTimeOut_Reconnect_InternalTime(Global.bEnableAutoConnect ? Global.time_interval : 0, Global.try_to_time);
                     tool.AddActiveTask(link, handler);
                 }
             }
@@ -319,7 +319,7 @@ namespace XSpliteS.Model
                 m_smartOutputChannel.Clear();
                 m_smartWindowList.Clear();
                 m_smartInputChannelList.Clear();
-                m_devRresoluion.Clear();
+                m_devResolution.Clear();
             }
         }
 
@@ -606,7 +606,7 @@ namespace XSpliteS.Model
             lock (m_cacheLock)
             {
                 SMART_RESOLUTIONEX cached;
-                if (m_devRresoluion.TryGetValue(devId, out cached))
+                if (m_devResolution.TryGetValue(devId, out cached))
                 {
                     res = cached;
                     return true;
@@ -641,7 +641,7 @@ namespace XSpliteS.Model
             res.refresh_rate = ToInt(f[12]);
             lock (m_cacheLock)
             {
-                m_devRresoluion[devId] = res;
+                m_devResolution[devId] = res;
             }
             return true;
         }
@@ -655,7 +655,7 @@ namespace XSpliteS.Model
             }
             lock (m_cacheLock)
             {
-                m_devRresoluion[devId] = res;
+                m_devResolution[devId] = res;
             }
             return true;
         }

@@ -182,7 +182,7 @@ namespace XSpliteS.Model
         /// full-screen flag are ignored, and bounds that differ by a rounding error count as
         /// different.
         /// </summary>
-        public bool isSamePhyicalPos(SMART_WINCONTEXT win)
+        public bool isSamePhysicalPos(SMART_WINCONTEXT win)
         {
             if (win_hstart != win.win_hstart)
                 return false;
@@ -262,7 +262,7 @@ namespace XSpliteS.Model
     }
     class SeldeNexMasterSlaver
     {
-        public static string master_locol = "主设备,取本地源,发本地源";
+        public static string master_local = "主设备,取本地源,发本地源";
         public static string slave_l_l = "从设备,取本地源,发本地源";
         public static string slave_r_l = "从设备,取级联源,发本地源";
         public static string slave_l_r = "从设备,取本地源,发级联源";
@@ -270,7 +270,7 @@ namespace XSpliteS.Model
 
         public static string getDescription(int Id)
         {
-            return master_locol;
+            return master_local;
         }
     }
 }

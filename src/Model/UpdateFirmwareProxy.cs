@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Net.Sockets;
 using XSpliteS.Model;
 using XSpliteS.Commun;
@@ -16,7 +15,7 @@ namespace XSpliteS.Model
     {
         public static UpdateFirmwareProxy GetInst()
         {
-            return m_updateProxy;
+            return m_inst;
         }
 
 
@@ -46,9 +45,9 @@ namespace XSpliteS.Model
         {
             // Start and data calls share this lock so commands and payloads never interleave on
             // the one agent.
-            lock (m_lockThis2)
+            lock (m_lock)
             {
-                string sendStr = string.Format("fpgaupgrade");
+                string sendStr = "fpgaupgrade";
                 string outStr = "";
                 if (null != m_updateCommAgent)
                 {
@@ -104,7 +103,7 @@ namespace XSpliteS.Model
                         }
                         catch (Exception ex)
                         {
-                            System.Console.WriteLine(ex.Message.ToString());
+                            System.Console.WriteLine(ex.Message);
                         }
 
                         #endregion
@@ -112,7 +111,7 @@ namespace XSpliteS.Model
                     else if (UpdateDeviceType._e_device_update_fpga == updateType)
                     {
                         #region 
-                        sendStr = string.Format("fpgaupgrade");
+                        sendStr = "fpgaupgrade";
                         try
                         {
                             // The FPGA path uses the same text as command name and payload. On
@@ -125,7 +124,7 @@ namespace XSpliteS.Model
                         }
                         catch (Exception ex)
                         {
-                            System.Console.WriteLine(ex.Message.ToString());
+                            System.Console.WriteLine(ex.Message);
                         }
                         #endregion
                     }
@@ -141,21 +140,15 @@ namespace XSpliteS.Model
         }
         public bool UpdateDeviceFirmwareData(UpdateDeviceType updateType, UInt32 devId, byte[] UpdateData)
         {
-            lock (m_lockThis2)
+            lock (m_lock)
             {
-                int dataLenth = UpdateData.GetLength(0);
                 if (null != m_updateCommAgent)
                 {
                     try
                     {
-                        int restLen = 0;
-                        int haveMoveLen = 0;
                         string outStr = "";
-                        // haveMoveLen stays 0, so the whole buffer goes out in one SendDataXY
-                        // call.
-                        restLen = UpdateData.Length - haveMoveLen;
-                        byte[] newdata = UpdateData.Skip(haveMoveLen).Take(restLen).ToArray();
-                        if (!m_updateCommAgent.SendDataXY(newdata, newdata.Length, ref outStr, 10, 3000))
+                        // The whole buffer goes out in one SendDataXY call.
+                        if (!m_updateCommAgent.SendDataXY(UpdateData, UpdateData.Length, ref outStr, 10, 3000))
                         {
                             System.Console.WriteLine("尝试超过10 次, 发送失败");
                             return false;
@@ -164,14 +157,14 @@ namespace XSpliteS.Model
                     }
                     catch (Exception ex)
                     {
-                        System.Console.WriteLine(ex.Message.ToString());
+                        System.Console.WriteLine(ex.Message);
                     }
                 }
             }
             return false;
         }
-        private Object m_lockThis2 = new Object();
-        public static UpdateFirmwareProxy m_updateProxy = new UpdateFirmwareProxy();
+        private Object m_lock = new Object();
+        public static UpdateFirmwareProxy m_inst = new UpdateFirmwareProxy();
         private RENTAREN_DEVICE_IP m_devIp = new RENTAREN_DEVICE_IP();
         private ActiveTaskThread m_updateCommAgent = new ActiveTaskThread(); 
     }

@@ -85,7 +85,7 @@ namespace XSpliteS.SceneModel
                 child.SetAttribute("DevLinkNextDevId", dev.DevLink_NextDevId.ToString());
             }
             XmlElement resolutions = AddChild(root, "resolutions");
-            foreach (KeyValuePair<uint, SMART_RESOLUTIONEX> res in new Dictionary<uint, SMART_RESOLUTIONEX>(sdk.m_devRresoluion))
+            foreach (KeyValuePair<uint, SMART_RESOLUTIONEX> res in new Dictionary<uint, SMART_RESOLUTIONEX>(sdk.m_devResolution))
             {
                 XmlElement child = AddChild(resolutions, "res");
                 child.SetAttribute("devId", res.Key.ToString());
@@ -130,7 +130,7 @@ namespace XSpliteS.SceneModel
             sdk.SeldeNex_ResetAllDevices();
             foreach (XmlElement res in doc.GetElementsByTagName("res"))
             {
-                sdk.m_devRresoluion[uint.Parse(res.GetAttribute("devId"))] = (SMART_RESOLUTIONEX)ReadFields(res, new SMART_RESOLUTIONEX());
+                sdk.m_devResolution[uint.Parse(res.GetAttribute("devId"))] = (SMART_RESOLUTIONEX)ReadFields(res, new SMART_RESOLUTIONEX());
             }
             foreach (XmlElement output in doc.GetElementsByTagName("output"))
             {

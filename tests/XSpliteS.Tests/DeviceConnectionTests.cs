@@ -121,7 +121,7 @@ namespace XSpliteS.Tests
                     lock (events) { events.Add(((ActiveTaskThread)sender).DevId + ":" + status + ":" + changed); }
                     got.Set();
                 };
-                Global.bEnaleAutoConnect = true;
+                Global.bEnableAutoConnect = true;
                 Global.time_interval = 1;
                 Global.try_to_time = 0;
                 rig.Sdk.SeldeNex_AllInputList();
@@ -153,7 +153,7 @@ namespace XSpliteS.Tests
                 rig.Devices[0].InputValid = true;
                 Assert.False(got.WaitOne(2500));
                 Assert.True(rig.Sdk.SeldeNex_QueryDeviceMode(1, ref mode));
-                Global.bEnaleAutoConnect = false;
+                Global.bEnableAutoConnect = false;
             }
         }
 
