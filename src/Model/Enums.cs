@@ -1,8 +1,8 @@
 namespace XSpliteS.Model
 {
     /// <summary>
-    /// 设备工作模式; the order is that of DeviceRealProperty's list and SeldeNexMasterSlaver.
-    /// SetModeDlg names the same five values by its own captions.
+    /// 设备工作模式; the order is that of DeviceRealProperty's list, SetModeDlg's combo and
+    /// SeldeNexMasterSlaver.
     /// </summary>
     public enum EnumDeviceMode
     {
@@ -11,11 +11,6 @@ namespace XSpliteS.Model
         DeviceMode_Slave_GetCascade_TransferLocal = 2,
         DeviceMode_Slave_GetLocal_TransferCascade = 3,
         DeviceMode_Slave_GetCascade_TransferCascade = 4,
-        no_overlay = DeviceMode_MainDevice,
-        hardware_group = DeviceMode_Slave_GetLocal_TransferLocal,
-        hardware_period = DeviceMode_Slave_GetCascade_TransferLocal,
-        hardware_multiple = DeviceMode_Slave_GetLocal_TransferCascade,
-        hardware_group_input_transform = DeviceMode_Slave_GetCascade_TransferCascade,
         DeviceMode_NoCascade = 0x10,
         DeviceMode_Unknown = 0xFF
     }
@@ -41,14 +36,12 @@ namespace XSpliteS.Model
     public enum NODETYPE
     {
         NODETYPE_DEVICE = 0,
-        NODETYPE_CHANNEL,
-        NODEDEVICE = NODETYPE_DEVICE
+        NODETYPE_CHANNEL
     }
 
     public enum FlipMode
     {
-        None = 0,
-        NoFlip = None,
+        NoFlip = 0,
         Horizontal,
         Vertical
     }

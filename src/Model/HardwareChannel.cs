@@ -20,7 +20,7 @@ namespace XSpliteS.Model
                 // raised for it.
                 this.valid = value;
                 // 根节点
-                if (this.nodeType == NODETYPE.NODEDEVICE)
+                if (this.nodeType == NODETYPE.NODETYPE_DEVICE)
                 {
                     if (valid == true)
                     {

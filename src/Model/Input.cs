@@ -29,7 +29,7 @@ namespace XSpliteS.Model
 
             tiedToPhysicalLocations = true;
             rotation = 0;
-            flip = FlipMode.None;
+            flip = FlipMode.NoFlip;
             device = null;
 
             outputs = new List<Monitor>();

@@ -97,7 +97,7 @@ namespace XSpliteS.Model
                 // returns an empty string.
                 switch (this.type)
                 {
-                    case NODETYPE.NODEDEVICE:
+                    case NODETYPE.NODETYPE_DEVICE:
                         {
                             description = "设备 ID: " + this.ChannelId.ToString();
                         }
@@ -128,7 +128,7 @@ namespace XSpliteS.Model
                 if (channelId >= 0)
                 {
                     // 根节点
-                    if (type == NODETYPE.NODEDEVICE)
+                    if (type == NODETYPE.NODETYPE_DEVICE)
                     {
                         if (bValid == true)
                         {

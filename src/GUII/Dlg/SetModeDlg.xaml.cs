@@ -26,23 +26,23 @@ namespace XSpliteS.GUII.Dlg
             int index = comboInputMode.SelectedIndex;
             if (index == 0)
             {
-                m_DeviceMode = (int)EnumDeviceMode.no_overlay;
+                m_DeviceMode = (int)EnumDeviceMode.DeviceMode_MainDevice;
             }
             else if (1 == index)
             {
-                m_DeviceMode = (int)EnumDeviceMode.hardware_group;
+                m_DeviceMode = (int)EnumDeviceMode.DeviceMode_Slave_GetLocal_TransferLocal;
             }
             else if (2 == index)
             {
-                m_DeviceMode = (int)EnumDeviceMode.hardware_period;
+                m_DeviceMode = (int)EnumDeviceMode.DeviceMode_Slave_GetCascade_TransferLocal;
             }
             else if (3 == index)
             {
-                m_DeviceMode = (int)EnumDeviceMode.hardware_multiple;
+                m_DeviceMode = (int)EnumDeviceMode.DeviceMode_Slave_GetLocal_TransferCascade;
             }
             else if (4 == index)
             {
-                m_DeviceMode = (int)EnumDeviceMode.hardware_group_input_transform;
+                m_DeviceMode = (int)EnumDeviceMode.DeviceMode_Slave_GetCascade_TransferCascade;
             }
             // When connected, the dialog closes only if the device accepts the mode, so a failed
             // send leaves it open. Offline, the choice is only handed back through getMode.
@@ -81,19 +81,19 @@ namespace XSpliteS.GUII.Dlg
         private void Window_Activated(object sender, EventArgs e)
         {
             int mode = m_DeviceMode;
-            if ((int)EnumDeviceMode.hardware_group == mode)
+            if ((int)EnumDeviceMode.DeviceMode_Slave_GetLocal_TransferLocal == mode)
             {
                 comboInputMode.SelectedIndex = 1;
             }
-            else if ((int)EnumDeviceMode.hardware_period == mode)
+            else if ((int)EnumDeviceMode.DeviceMode_Slave_GetCascade_TransferLocal == mode)
             {
                 comboInputMode.SelectedIndex = 2;
             }
-            else if ((int)EnumDeviceMode.hardware_multiple == mode)
+            else if ((int)EnumDeviceMode.DeviceMode_Slave_GetLocal_TransferCascade == mode)
             {
                 comboInputMode.SelectedIndex = 3;
             }
-            else if ((int)EnumDeviceMode.hardware_group_input_transform == mode)
+            else if ((int)EnumDeviceMode.DeviceMode_Slave_GetCascade_TransferCascade == mode)
             {
                 comboInputMode.SelectedIndex = 4;
             }
