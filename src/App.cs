@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using System.Globalization;
 using XSpliteS.Model;
 using XSpliteS.ModelDatas;
 
@@ -12,13 +11,6 @@ namespace XSpliteS
     {
         public App()
         {
-            NumberFormatInfo isOutput3SpacesPrefix = new NumberFormatInfo();
-            isOutput3SpacesPrefix.NumberDecimalSeparator = ".";
-
-            NumberFormatInfo nfi = NumberFormatInfo.CurrentInfo;
-            string separator = nfi.NumberDecimalSeparator;
-
-
             string pgmPath = System.Environment.CurrentDirectory;
 
             Global.dropdownResolutionId = 11; // select a default resolution.
@@ -39,8 +31,8 @@ namespace XSpliteS
             MonitorDatabase monitorDB = MonitorDatabase.getInstance();
 
             monitorDB.loadMonitorDatabase();
-            cls_monitors selFM = new cls_monitors();  // fator is  manufacturer.
-            bool bret = monitorDB.GetSelectedFaturerAndModel(ref selFM);
+            cls_monitors selFM = new cls_monitors();
+            bool bret = monitorDB.GetSelectedFacturerAndModel(ref selFM);
             if (bret == true)
             {
                 Global.dropdownManufacturer_name = selFM.manufacturer;
@@ -56,7 +48,7 @@ namespace XSpliteS
 
             string language_file = Global.App_path + "\\Data\\Language";
 
-            languageFMrg.LoadLangueFile(language_file);
+            languageFMrg.LoadLanguageFile(language_file);
 
             string mediaPath = Global.App_path + "\\Media";
             MediaCollection medias = MediaCollection.GetInst();
@@ -72,8 +64,8 @@ namespace XSpliteS
 
             string version_path = Global.App_path + "/Data/version.txt";
             string lib_version = UtilityDll.ReadIniData("setting", "version", "3.0.0.0", version_path);
-            string sdf = lib_version.Substring(0, 1);
-            gui.version = Convert.ToInt32(sdf);
+            string majorVersion = lib_version.Substring(0, 1);
+            gui.version = Convert.ToInt32(majorVersion);
         }
 
         private void loadGlobalVar()
@@ -90,9 +82,9 @@ namespace XSpliteS
             }
             Global.languageId = lang;
 
-            string fatory = UtilityDll.ReadIniData("manufacturer_model", "Manufacturer", "0",
+            string manufacturer = UtilityDll.ReadIniData("manufacturer_model", "Manufacturer", "0",
                                     _inifile);
-            Global.dropdownManufacturer_name = fatory;
+            Global.dropdownManufacturer_name = manufacturer;
             string model = UtilityDll.ReadIniData("manufacturer_model", "Models", "0",
                                     _inifile);
             Global.dropdownModel_name = model;

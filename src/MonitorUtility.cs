@@ -232,7 +232,7 @@ namespace XSpliteS
         /// Finds the model whose manufacturer and model names match the stored selection exactly,
         /// case included. On false, model is left unchanged.
         /// </summary>
-        public bool GetSelectedFaturerAndModel(ref cls_monitors model)
+        public bool GetSelectedFacturerAndModel(ref cls_monitors model)
         {
             int count = facturerList_.Count;
             for (int i = 0; i < count; ++i)

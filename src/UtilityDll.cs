@@ -171,7 +171,7 @@ namespace XSpliteS
         /// <summary>
         /// Minute:second:millisecond with no hour and no zero padding, e.g. "7:5:42 :".
         /// </summary>
-        public static string GetTimeStanp()
+        public static string GetTimeStamp()
         {
             DateTime local_date = DateTime.Now;
             string current_time = string.Format("{0}:{1}:{2} :",

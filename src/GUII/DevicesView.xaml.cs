@@ -24,7 +24,7 @@ namespace XSpliteS.GUII
     /// </summary>
     public partial class DevicesView : UserControl
     {
-        public VirsualElement selectedDisplay;
+        public VisualElement selectedDisplay;
         public Vec2 mouseDownPosition_d_;
         public bool moveToleranceExceeded_d_;
         public int SelectedDevId;
@@ -543,7 +543,7 @@ mDragToMainMainAlarm = m_strContent;
 
                     if (selectedDisplay != null)
                     {
-                        VirsualElement move_element = selectedDisplay;
+                        VisualElement move_element = selectedDisplay;
                         move_element.setPosition(lastPosition.x, lastPosition.y);
                         gui.gui_.Cursor = Cursors.SizeAll;
                         gui.redrawCanvas();
@@ -1098,7 +1098,7 @@ mDragToMainMainAlarm = m_strContent;
             return false;
         }
 
-        public void selectDeviceDisplay(VirsualElement vDisplay)
+        public void selectDeviceDisplay(VisualElement vDisplay)
         {
             if (selectedDisplay == vDisplay)
             {

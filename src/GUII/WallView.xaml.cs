@@ -16,7 +16,7 @@ namespace XSpliteS.GUII
     /// </summary>
     public partial class WallView : UserControl
     {
-        public VirsualElement selectedDisplay = null;
+        public VisualElement selectedDisplay = null;
 
         private int gapSize = 0;
         private HitResult inputHitResult = HitResult.Outside;
@@ -1442,7 +1442,7 @@ namespace XSpliteS.GUII
 
         #region methods on edit state data
 
-        public void selectDeviceDisplay(VirsualElement vDisplay)
+        public void selectDeviceDisplay(VisualElement vDisplay)
         {
             if (this.selectedDisplay == vDisplay) return;
             this.selectedDisplay = vDisplay;

@@ -10,7 +10,7 @@ namespace XSpliteS.Model
  	/// <summary>
  	/// A monitor tile with one connector above it, an orange bezel, a monitor image and its number.
  	/// </summary>
- 	public class  Display : VirsualElement
+ 	public class  Display : VisualElement
     {
     public  const double attach_Width = 100.0F ;
 		public const double attach_Height = 40.0F ;
@@ -150,7 +150,7 @@ namespace XSpliteS.Model
                 backGround.Stretch = Stretch.UniformToFill;
                 backGround.HorizontalAlignment = HorizontalAlignment.Left;
                 backGround.VerticalAlignment = VerticalAlignment.Center;
-                backGround.Height = getButtonInnerFrame() - getTopInnerFrame(); 
+                backGround.Height = getBottomInnerFrame() - getTopInnerFrame(); 
                 backGround.Width = getRightInnerFrame() - getLeftInnerFrame(); 
                 Canvas.SetLeft(backGround, getLeftInnerFrame());
                 Canvas.SetTop(backGround, getTopInnerFrame());
@@ -185,7 +185,7 @@ namespace XSpliteS.Model
                 backGround_selected.Stretch = Stretch.UniformToFill;
                 backGround_selected.HorizontalAlignment = HorizontalAlignment.Left;
                 backGround_selected.VerticalAlignment = VerticalAlignment.Center;
-                backGround_selected.Height = getButtonInnerFrame() - getTopInnerFrame(); 
+                backGround_selected.Height = getBottomInnerFrame() - getTopInnerFrame(); 
                 backGround_selected.Width = getRightInnerFrame() - getLeftInnerFrame(); 
                 Canvas.SetLeft(backGround_selected, getLeftInnerFrame());
                 Canvas.SetTop(backGround_selected, getTopInnerFrame());

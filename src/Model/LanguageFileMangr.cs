@@ -31,7 +31,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// Lists the folder's language files; an absent folder gives none.
         /// </summary>
-        public void LoadLangueFile(string dir)
+        public void LoadLanguageFile(string dir)
         {
             m_vLanguageFilelist.Clear();
             dir = dir.Replace('\\', Path.DirectorySeparatorChar);

@@ -25,11 +25,11 @@ namespace XSpliteS.Model
         }
 
 
-        public bool GetSelectedFaturerAndModel(ref cls_monitors vModel)
+        public bool GetSelectedFacturerAndModel(ref cls_monitors vModel)
         {
             MonitorUtility helper = MonitorUtility.getInstance();
 
-            return helper.GetSelectedFaturerAndModel(ref vModel);
+            return helper.GetSelectedFacturerAndModel(ref vModel);
         }
 
         /// <summary>

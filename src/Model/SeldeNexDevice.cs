@@ -15,7 +15,7 @@ namespace XSpliteS.Model
  	/// connectors below. Each output connector is joined by a curve to one of four Display tiles,
  	/// and every connector and tile position is derived from the body's bounds.
  	/// </summary>
- 	public class SeldeNexDevice :VirsualElement
+ 	public class SeldeNexDevice :VisualElement
  	{
  		public const double attach_Width = 100.0F ;
 		public const double attach_Height = 40.0F ;
@@ -268,7 +268,7 @@ namespace XSpliteS.Model
                 backGround.Stretch = Stretch.Fill;
                 backGround.HorizontalAlignment = HorizontalAlignment.Left;
                 backGround.VerticalAlignment = VerticalAlignment.Center;
-                backGround.Height = getButtonInnerFrame() - getTopInnerFrame(); 
+                backGround.Height = getBottomInnerFrame() - getTopInnerFrame(); 
                 backGround.Width = getRightInnerFrame() - getLeftInnerFrame(); 
                 Canvas.SetLeft(backGround, getLeftInnerFrame());
                 Canvas.SetTop(backGround, getTopInnerFrame());
@@ -321,7 +321,7 @@ namespace XSpliteS.Model
                 backGround_selected.Stretch = Stretch.UniformToFill;
                 backGround_selected.HorizontalAlignment = HorizontalAlignment.Left;
                 backGround_selected.VerticalAlignment = VerticalAlignment.Center;
-                backGround_selected.Height = getButtonInnerFrame() - getTopInnerFrame(); 
+                backGround_selected.Height = getBottomInnerFrame() - getTopInnerFrame(); 
                 backGround_selected.Width = getRightInnerFrame() - getLeftInnerFrame(); 
                 Canvas.SetLeft(backGround_selected, getLeftInnerFrame());
                 Canvas.SetTop(backGround_selected, getTopInnerFrame());
@@ -430,7 +430,7 @@ namespace XSpliteS.Model
             left = this.getLeftInnerFrame(); 
             right = this.getRightInnerFrame();
             top = this.getTopInnerFrame();
-            bottom = this.getButtonInnerFrame();
+            bottom = this.getBottomInnerFrame();
 
             if (left < clientX && clientX < right && top < clientY && clientY < bottom)
             {

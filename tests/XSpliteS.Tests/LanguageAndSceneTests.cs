@@ -12,7 +12,7 @@ namespace XSpliteS.Tests
         public void LanguageListAndChineseCaption()
         {
             LanguageFileMangr mgr = LanguageFileMangr.GetInst();
-            mgr.LoadLangueFile(Path.Combine(TestData.ShippedDir, "Language"));
+            mgr.LoadLanguageFile(Path.Combine(TestData.ShippedDir, "Language"));
             int zh = mgr.getIndexByName("Chinese");
             Assert.True(zh >= 0);
             Assert.Equal("Chinese", mgr.LanguageNameById(zh));
@@ -23,7 +23,7 @@ namespace XSpliteS.Tests
             Assert.Equal("从设备,取级联源,发本地源", UtilityDll.ReadIniData("DeviceModeData", "mode_3", "", file));
             Assert.Equal("设置分辨率成功", UtilityDll.ReadIniData("ErrCode", "5", "", file));
 
-            mgr.LoadLangueFile(Path.Combine(TestData.TempDir(), "absent"));
+            mgr.LoadLanguageFile(Path.Combine(TestData.TempDir(), "absent"));
             Assert.Empty(mgr.m_vLanguageFilelist);
         }
 

@@ -23,7 +23,7 @@ namespace XSpliteS.Tests
             MonitorDatabase db = MonitorDatabase.getInstance();
             db.loadMonitorDatabase();
             cls_monitors selected = new cls_monitors();
-            Assert.True(db.GetSelectedFaturerAndModel(ref selected));
+            Assert.True(db.GetSelectedFacturerAndModel(ref selected));
             Assert.Equal("LCD-55", selected.model);
 
             MonitorEntry entry = new MonitorEntry()
@@ -34,7 +34,7 @@ namespace XSpliteS.Tests
             db.addToDatabase(entry);
 
             db.loadMonitorDatabase();
-            Assert.True(db.GetSelectedFaturerAndModel(ref selected));
+            Assert.True(db.GetSelectedFacturerAndModel(ref selected));
             Assert.Equal("LCD-46", selected.model);
             MonitorEntry found = db.lookupMonitorEntry("Generic", "LCD-46");
             Assert.NotNull(found);

@@ -10,7 +10,7 @@ namespace XSpliteS.Model
     /// Element centred on position. m_width and m_height size the inner frame, and the bezels
     /// extend the outer bounds on each side.
     /// </summary>
-    public class VirsualElement : FrameworkElement
+    public class VisualElement : FrameworkElement
     {
         public Vec2 position;
         public int captureRotation;
@@ -28,7 +28,7 @@ namespace XSpliteS.Model
         
 
         public Rectangle captureRegion = new Rectangle(0, 0, 1, 1);
-        public VirsualElement()
+        public VisualElement()
         {
             this.Width = 10;
             this.Height = 10;
@@ -59,7 +59,7 @@ namespace XSpliteS.Model
         {
             return position.y - (m_height / 2d);
         }
-        public double getButtonInnerFrame()
+        public double getBottomInnerFrame()
         {
             return position.y + (m_height / 2d);
         }
