@@ -1353,7 +1353,7 @@ namespace XSpliteS
             DevicesKeepAliveTool.GetInst().StopTask();
             smartSDK.SeldeNex_CloseConnection();
             
-            if (gui.displayWall.removeAllInpuntWindow())
+            if (gui.displayWall.removeAllInputWindow())
             {
                 gui.redrawCanvas();
             }
@@ -1372,7 +1372,7 @@ namespace XSpliteS
             smartSDK.SeldeNex_CloseConnection();
             if (Global.connectStatus)
             {
-                if (gui.displayWall.removeAllInpuntWindow())
+                if (gui.displayWall.removeAllInputWindow())
                 {
                     gui.redrawCanvas();
                 }

@@ -382,11 +382,11 @@ namespace XSpliteS
 
                 Double horizon_pos = utility.lengthToUnits(anchorPoint.x);
                 // Rounded to 2 decimals for display only. The monitor keeps its own value.
-                horizon_pos = utility.control_deciaml_value(horizon_pos, 2);
+                horizon_pos = utility.control_decimal_value(horizon_pos, 2);
                 
                 selected_monitor_x_local.setValue(horizon_pos);
                 Double verical_pos = utility.lengthToUnits(anchorPoint.y);
-                verical_pos = utility.control_deciaml_value(verical_pos, 2);
+                verical_pos = utility.control_decimal_value(verical_pos, 2);
 
                 selected_monitor_y_local.setValue(verical_pos);
 

@@ -399,7 +399,7 @@ namespace XSpliteS.GUII
                             // connectStatus is set to false.
                             if (Global.connectStatus)
                             {
-                                if (gui.displayWall.removeAllInpuntWindow())
+                                if (gui.displayWall.removeAllInputWindow())
                                 {
                                     gui.redrawCanvas();
                                 }

@@ -64,7 +64,7 @@ namespace XSpliteS.GUII
                         List<uint> lineDevIdList = new List<uint>();
 
                     
-                        windowsContext.pix_hsize_h = (int)utility.DispitchPhyicalTo100Int(display_pitch);
+                        windowsContext.pix_hsize_h = (int)utility.DotPitchPhysicalTo1000Int(display_pitch);
 
                         for (int i = 0; i < gui.displayWall.monitors.Count; i++)
                         {
@@ -72,7 +72,7 @@ namespace XSpliteS.GUII
                             if (monitor.devId == selDevId)
                             {
                                 display_pitch = monitor.dotPitch;
-                                windowsContext.pix_hsize_h = (int)utility.DispitchPhyicalTo100Int(display_pitch);
+                                windowsContext.pix_hsize_h = (int)utility.DotPitchPhysicalTo1000Int(display_pitch);
                                 windowsContext.pix_vsize_h = windowsContext.pix_hsize_h;
                                 windowsContext.pix_hsize_l = 0;
                                 windowsContext.pix_vsize_l = 0;
@@ -146,7 +146,7 @@ namespace XSpliteS.GUII
                     List<uint> lineDevIdList = new List<uint>();
 
                     double display_pitch = gui.Monitor_.dotPitch.getValue();
-                    windowsContext.pix_hsize_h = (int)utility.DispitchPhyicalTo100Int(display_pitch);
+                    windowsContext.pix_hsize_h = (int)utility.DotPitchPhysicalTo1000Int(display_pitch);
                     windowsContext.pix_vsize_h = windowsContext.pix_hsize_h;
 
                     for (int i = 0; i < gui.displayWall.monitors.Count; i++)
@@ -154,7 +154,7 @@ namespace XSpliteS.GUII
                         var monitor = gui.displayWall.monitors[i];
                         if (monitor.devId == selDevId)
                         {
-                            windowsContext.pix_hsize_h = (int)utility.DispitchPhyicalTo100Int(monitor.dotPitch);
+                            windowsContext.pix_hsize_h = (int)utility.DotPitchPhysicalTo1000Int(monitor.dotPitch);
                             windowsContext.pix_vsize_h = windowsContext.pix_hsize_h;
                             windowsContext.pix_hsize_l = 0;
                             windowsContext.pix_vsize_l = 0;

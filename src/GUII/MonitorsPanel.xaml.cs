@@ -473,7 +473,7 @@ namespace XSpliteS.GUII
                 monitor.Id = ((monitor.devId - 1) * 4) + (((ledOutputChannel.phy_ch - 1) % 4) + 1);
                 if(bInputValid == false)
                 {
-                    monitor.SetUnVisaulable();
+                    monitor.SetInvisible();
                 }
                 gui.displayWall.addMonitor(monitor);
             }
@@ -1001,7 +1001,7 @@ namespace XSpliteS.GUII
                 // removed, and the input selection is cleared after.
                 gui.WallView_.checkPreSend_deleteAllWindows();
                 gui.WallView_.removeMonitorAll();
-                gui.displayWall.removeAllInpuntWindow();
+                gui.displayWall.removeAllInputWindow();
                 gui.selectInput(null);
                 gui.InputPanel.maintainAspectRatioCheckbox.IsEnabled = true;
                 // Resets the angle used by the rotation thread so the next Start begins from 0.
@@ -1790,7 +1790,7 @@ namespace XSpliteS.GUII
                 Rectangle bounds = monitor.getZeroScreenBounds();
 
                 // The top-left corner of the monitor's zero-rotation bounds becomes the channel
-                // position. It is passed through control_deciaml_value with 2 before being sent.
+                // position. It is passed through control_decimal_value with 2 before being sent.
                 Vec2 pos = bounds.min; 
                 Vec2 tpos;
                 tpos = new Vec2();
@@ -1808,10 +1808,10 @@ namespace XSpliteS.GUII
                 ledOutputChannel.pix_vsize = ledOutputChannel.pix_hsize;
                 //屏幕左上角点
                 double utilityDoble = 0.0;
-                utilityDoble = utility.control_deciaml_value(tpos.x,2);
+                utilityDoble = utility.control_decimal_value(tpos.x,2);
                 ledOutputChannel.p_hpos_f = utilityDoble;
 
-                utilityDoble = utility.control_deciaml_value(tpos.y, 2);
+                utilityDoble = utility.control_decimal_value(tpos.y, 2);
                 ledOutputChannel.p_vpos_f = utilityDoble;
 
                 ledOutputChannel.h_start = ledOutputChannel.v_start = 0;

@@ -87,10 +87,10 @@ namespace XSpliteS.GUII
                 double top = selected_monitor_region_top.getValue();
                 double width = gui.selectedInput.width;
                 double height = gui.selectedInput.height;
-                left = utility.control_deciaml_value(left, 2);
-                top = utility.control_deciaml_value(top, 2);
-                width = utility.control_deciaml_value(width, 2);
-                height = utility.control_deciaml_value(height, 2);
+                left = utility.control_decimal_value(left, 2);
+                top = utility.control_decimal_value(top, 2);
+                width = utility.control_decimal_value(width, 2);
+                height = utility.control_decimal_value(height, 2);
                 Vec2 pos = gui.selectedInput.position;
                 pos.x = left + width / 2.0;
                 gui.selectedInput.position = pos;
@@ -300,28 +300,28 @@ namespace XSpliteS.GUII
                     int count = m_window_left_vec.Count;
                     if (count >= 1)
                     {
-                        dValue = utility.control_deciaml_value(m_window_left_vec[count - 1], 2);
+                        dValue = utility.control_decimal_value(m_window_left_vec[count - 1], 2);
                         selected_monitor_region_left.setValue(dValue);
                         m_window_left_vec.Clear();
                     }
                     count = m_window_top_vec.Count;
                     if (count >= 1)
                     {
-                        dValue = utility.control_deciaml_value(m_window_top_vec[count - 1], 2);
+                        dValue = utility.control_decimal_value(m_window_top_vec[count - 1], 2);
                         selected_monitor_region_top.setValue(dValue);
                         m_window_top_vec.Clear();
                     }
                     count = m_window_width_vec.Count;
                     if (count >= 1)
                     {
-                        dValue = utility.control_deciaml_value(m_window_width_vec[count - 1], 2);
+                        dValue = utility.control_decimal_value(m_window_width_vec[count - 1], 2);
                         selected_monitor_region_width.setValue(dValue);
                         m_window_width_vec.Clear();
                     }
                     count = m_window_height_vec.Count;
                     if (count >= 1)
                     {
-                        dValue = utility.control_deciaml_value(m_window_height_vec[count - 1], 2);
+                        dValue = utility.control_decimal_value(m_window_height_vec[count - 1], 2);
                         selected_monitor_region_height.setValue(dValue);
                         m_window_height_vec.Clear();
                     }
@@ -333,8 +333,8 @@ namespace XSpliteS.GUII
         {
             double left = pos.x - width / 2.0;
             double top = 0.0 - (pos.y - height / 2.0);
-            left = utility.control_deciaml_value(left, 2);
-            top = utility.control_deciaml_value(top, 2);
+            left = utility.control_decimal_value(left, 2);
+            top = utility.control_decimal_value(top, 2);
             m_window_left_vec.Add(left);
             m_window_top_vec.Add(top);
             m_window_width_vec.Add(width);

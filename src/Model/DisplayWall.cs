@@ -106,7 +106,7 @@ namespace XSpliteS.Model
         /// <summary>
         /// Returns false when there was nothing to clear.
         /// </summary>
-        public bool removeAllInpuntWindow()
+        public bool removeAllInputWindow()
         {
             if (inputs.Count > 0)
             {
@@ -244,7 +244,7 @@ namespace XSpliteS.Model
                     // Matching is by reference. Only the first occurrence is hidden and removed.
                     if (monitors[i] == monitor)
                     {
-                        monitors[i].SetUnVisaulable();
+                        monitors[i].SetInvisible();
                         monitors.RemoveAt(i);
 
                         break;
@@ -654,7 +654,7 @@ namespace XSpliteS.Model
             return false;
         }
         //设置角度
-        public void AdjustMoniorAngle()
+        public void AdjustMonitorAngle()
         {
             int count = seldeNexDevices.Count;
             for (int index = 0; index < count; index++)

@@ -95,7 +95,7 @@ namespace XSpliteS.Model
         }
         /// <summary>
         /// True only when the width is above 0.6 and the height is at least 0.6; after
-        /// SetUnVisaulable it returns false.
+        /// SetInvisible it returns false.
         /// </summary>
         public bool IsVisual()
         {
@@ -105,7 +105,7 @@ namespace XSpliteS.Model
             }
             return true;
         }
-        public void SetUnVisaulable()
+        public void SetInvisible()
         {
             resolutionWidth = resolutionHeight = 0;
             screenWidth = screenHeight = 0;
@@ -141,15 +141,15 @@ namespace XSpliteS.Model
         /// Negated cross product of (t - a) and (t - b). Its sign tells which side of the line a-b
         /// the point t is on, and it is 0 when t lies on that line.
         /// </summary>
-        public double fun(Point a, Point b, Point t)
+        public double lineSide(Point a, Point b, Point t)
         {
             return (t.Y - a.Y) * (t.X - b.X) - (t.Y - b.Y) * (t.X - a.X);
         }
         /// <summary>
         /// Returns true only when the point lies strictly inside the rotated outline including
-        /// bezels. Each fun value is negative when the point is on the inner side of an edge walked
+        /// bezels. Each lineSide value is negative when the point is on the inner side of an edge walked
         /// LT, RT, RB, LB. A point exactly on an edge gives 0 and counts as outside. Example: a 2 x
-        /// 2 screen at (0,0), rotation 0, no bezels, tested at (0,0) gives fun(LT(-1,-1), RT(1,-1),
+        /// 2 screen at (0,0), rotation 0, no bezels, tested at (0,0) gives lineSide(LT(-1,-1), RT(1,-1),
         /// t) = (1)(-1) - (1)(1) = -2.
         /// </summary>
         public bool containsPoint(Vec2 worldCoords)
@@ -162,10 +162,10 @@ namespace XSpliteS.Model
             m_point = new Point();
             m_point.X = worldCoords.x;
             m_point.Y = worldCoords.y;
-            double d1 = fun(lt, rt, m_point);
-            double d2 = fun(rt, rb, m_point);
-            double d3 = fun(rb, lb, m_point);
-            double d4 = fun(lb, lt, m_point);
+            double d1 = lineSide(lt, rt, m_point);
+            double d2 = lineSide(rt, rb, m_point);
+            double d3 = lineSide(rb, lb, m_point);
+            double d4 = lineSide(lb, lt, m_point);
             if (d1 < 0 && d2 < 0 && d3 < 0 && d4 < 0)
             {
                 return true;
@@ -1312,7 +1312,7 @@ namespace XSpliteS.Model
         /// </summary>
         public void draw(Canvas context, bool isSelected, double scale, int bezelColour, uint devOutputId)
         {
-            // Nothing is drawn for a zero or negative size, so a monitor after SetUnVisaulable
+            // Nothing is drawn for a zero or negative size, so a monitor after SetInvisible
             // disappears from the canvas.
             if (screenHeight > 0 && screenWidth > 0)
             {
@@ -1374,7 +1374,7 @@ namespace XSpliteS.Model
                         rect_monitor_attachframe_.VerticalAlignment = VerticalAlignment.Center;
                         rect_monitor_attachframe_.SnapsToDevicePixels = false;
                         rect_monitor_attachframe_.MouseRightButtonDown += new MouseButtonEventHandler(this.Monitor_MouseRightButtonDown);
-                        rect_monitor_attachframe_.MouseRightButtonUp += new MouseButtonEventHandler(this._monitor_inncontent_frame_MouseRightButtonUp);
+                        rect_monitor_attachframe_.MouseRightButtonUp += new MouseButtonEventHandler(this._monitor_innercontent_frame_MouseRightButtonUp);
                         rect_monitor_attachframe_.Height = bottom - top;
                         rect_monitor_attachframe_.Width = right - left;
 
@@ -1433,7 +1433,7 @@ namespace XSpliteS.Model
 
         }
 
-        private void _monitor_inncontent_frame_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
+        private void _monitor_innercontent_frame_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (sender.GetType().Name == "StackPanel")
             {

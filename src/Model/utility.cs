@@ -245,7 +245,7 @@ namespace XSpliteS.Model
         }
 
 
-        public static double control_deciaml_value(double values, int decimalCount=2)
+        public static double control_decimal_value(double values, int decimalCount=2)
         {
             // count starts at 10, so it ends at 10^(decimalCount + 1), which is 1000 for the
             // default of 2: one digit more than is kept, to round on.
@@ -492,7 +492,7 @@ namespace XSpliteS.Model
         #region hex physical position
         // Transfer this hex pos to the physical pos (unit is mm)
         // Note that, if this machine's origin is a plus, offset is 0, else offset is (2.147483648e+9)
-        public static double HexPhyicalPos2double(uint hexPos,uint offset = 2147483648)
+        public static double HexPhysicalPos2double(uint hexPos,uint offset = 2147483648)
         {
             int tmp = 0;
             double xx = 0;
@@ -506,16 +506,16 @@ namespace XSpliteS.Model
 
         // Transfer this physical pos (unit is mm) to pos hex
         // Note that, if this machine's origin is a plus, offset is 0, else offset is (2.147483648e+9)
-        public static uint PhyicalPos2Hex(double phyPos)
+        public static uint PhysicalPos2Hex(double phyPos)
         {
             // Inverse with the offset fixed at 2^31. 1.5 mm gives 2147485148 and -2.5 mm gives
             // 2147481148; fractions of a count are truncated.
             double xx = phyPos * 1000.0f;
             uint yy = (uint)(xx +2147483648);
-            return (uint)yy;
+            return yy;
         }
 
-        public static double To1000Int_DispitchPhyical(int val)
+        public static double To1000Int_DotPitchPhysical(int val)
         {
             // Counts below 1 read as 1000, that is 1.0 mm. Otherwise 250 gives 0.25.
             if (val < 1) val = 1000;
@@ -523,7 +523,7 @@ namespace XSpliteS.Model
             return temp;
         }
 
-        public static uint DispitchPhyicalTo100Int(double val)
+        public static uint DotPitchPhysicalTo1000Int(double val)
         {
             // Scales by 1000. Adding 0.0001 before truncating keeps a value stored just under a
             // whole count, such as 0.2499999 for 0.25, at 250 rather than 249. Results below 1
@@ -537,9 +537,9 @@ namespace XSpliteS.Model
             return yy;
         }
 
-        public static uint DispitchPhyicalTo1000Int_Decimal(double val)
+        public static uint DotPitchPhysicalTo1000Int_Decimal(double val)
         {
-            // Same conversion and same below-1 rule as DispitchPhyicalTo100Int.
+            // Same conversion and same below-1 rule as DotPitchPhysicalTo1000Int.
             double xx = (val + 0.0001) * 1000;
             uint yy = (uint)xx;
             if (yy < 1)
@@ -548,7 +548,7 @@ namespace XSpliteS.Model
             }
             return yy;
         }
-        public static uint FramePhyicalHex(double val)
+        public static uint FramePhysicalHex(double val)
         {
             // Scales by 100 and truncates, so 1.239 gives 123.
             double xx = val * 100;

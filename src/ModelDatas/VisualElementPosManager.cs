@@ -9,10 +9,10 @@ namespace XSpliteS.ModelDatas
     /// </summary>
     class VisualElementPosManager
     {
-        private static VisualElementPosManager m_vepInstall = new VisualElementPosManager();
+        private static VisualElementPosManager m_inst = new VisualElementPosManager();
         public static VisualElementPosManager GetInst()
         {
-            return m_vepInstall;
+            return m_inst;
         }
         public bool SavePos(uint devId, Vec2 pos)
         {

@@ -82,7 +82,7 @@ namespace XSpliteS.Tests
             using (DeviceRig rig = new DeviceRig(2))
             {
                 // the position is rounded to two decimals as the monitor panel sends it
-                Assert.True(rig.Sdk.SeldeNex_SetLedOutputChannel(2, Output(2, 6, 1920, utility.control_deciaml_value(1209.6049, 2))));
+                Assert.True(rig.Sdk.SeldeNex_SetLedOutputChannel(2, Output(2, 6, 1920, utility.control_decimal_value(1209.6049, 2))));
                 Assert.True(rig.Sdk.SeldeNex_SetLedScrFrame(2, 2, Output(2, 2, 0, 0).vScreemEdge));
                 Assert.True(rig.Sdk.SeldeNex_ChangeDisplayMode(2, 0x2));
                 Assert.Empty(rig.Sdk.m_smartOutputChannel);
