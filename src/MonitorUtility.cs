@@ -128,7 +128,7 @@ namespace XSpliteS
             doc.AppendChild(dec);
             //新增根元素
             XmlElement root = doc.CreateElement("facturers");
-            string Htemp;
+            string valueText;
             root.SetAttribute("manufacturer", facturerName);
             root.SetAttribute("model", ModelName);
 
@@ -141,7 +141,7 @@ namespace XSpliteS
 
                 for (int k = 0; k < f.modelList.Count; k++)
                 {
-                    cls_monitors m = (cls_monitors)f.modelList[k];
+                    cls_monitors m = f.modelList[k];
                     XmlElement me = doc.CreateElement("model");
                     me.SetAttribute("Id", m.Id.ToString());
                     me.SetAttribute("manufacturer", m.manufacturer);
@@ -153,72 +153,72 @@ namespace XSpliteS
                     
                     // "0.00" follows the current culture, so a comma decimal separator becomes '.'
                     // here. This keeps the file in the form MyDoubleParse reads back.
-                    Htemp = Convert.ToDouble(m.screenWidth).ToString("0.00");  
-                    if (Htemp.Contains(','))
+                    valueText = m.screenWidth.ToString("0.00");  
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("screenWidth", Htemp);
+                    me.SetAttribute("screenWidth", valueText);
                     m.screenHeight = m.resolutionHeight * m.dotPitch;
 
-                    Htemp = Convert.ToDouble(m.screenHeight).ToString("0.00");
-                    if (Htemp.Contains(','))
+                    valueText = m.screenHeight.ToString("0.00");
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("screenHeight", Htemp);
+                    me.SetAttribute("screenHeight", valueText);
 
-                    Htemp = Convert.ToDouble(m.bezelLeft).ToString("0.00");
-                    if (Htemp.Contains(','))
+                    valueText = m.bezelLeft.ToString("0.00");
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("bezelLeft", Htemp);
-                    Htemp = Convert.ToDouble(m.bezelRight).ToString("0.00");
-                    if (Htemp.Contains(','))
+                    me.SetAttribute("bezelLeft", valueText);
+                    valueText = m.bezelRight.ToString("0.00");
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("bezelRight", Htemp);
-                    Htemp = Convert.ToDouble(m.bezelTop).ToString("0.00");
-                    if (Htemp.Contains(','))
+                    me.SetAttribute("bezelRight", valueText);
+                    valueText = m.bezelTop.ToString("0.00");
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("bezelTop", Htemp);
-                    Htemp = Convert.ToDouble(m.bezelBottom).ToString("0.00");
-                    if (Htemp.Contains(','))
+                    me.SetAttribute("bezelTop", valueText);
+                    valueText = m.bezelBottom.ToString("0.00");
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("bezelBottom", Htemp);
+                    me.SetAttribute("bezelBottom", valueText);
                 
-                    Htemp = m.resolutionWidth.ToString();
-                    if (Htemp.Contains(','))
+                    valueText = m.resolutionWidth.ToString();
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("resolutionWidth", Htemp);
-                    Htemp = m.resolutionHeight.ToString();
-                    if (Htemp.Contains(','))
+                    me.SetAttribute("resolutionWidth", valueText);
+                    valueText = m.resolutionHeight.ToString();
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("resolutionHeight", Htemp);
-                    Htemp = m.refreshRate.ToString();
-                    if (Htemp.Contains(','))
+                    me.SetAttribute("resolutionHeight", valueText);
+                    valueText = m.refreshRate.ToString();
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("refreshRate", Htemp);
+                    me.SetAttribute("refreshRate", valueText);
                     // Default ToString with no rounding, so a pitch of 0.2745 keeps all four
                     // decimals.
-                    Htemp = m.dotPitch.ToString();
-                    if (Htemp.Contains(','))
+                    valueText = m.dotPitch.ToString();
+                    if (valueText.Contains(','))
                     {
-                        Htemp = Htemp.Replace(',', '.');
+                        valueText = valueText.Replace(',', '.');
                     }
-                    me.SetAttribute("dotPitch", Htemp);
+                    me.SetAttribute("dotPitch", valueText);
                     fe.AppendChild(me);
                 }
                 root.AppendChild(fe);
@@ -241,9 +241,9 @@ namespace XSpliteS
                 {
                     for (int k = 0; k < facturerList_[i].modelList.Count; ++k)
                     {
-                        if (((cls_monitors)facturerList_[i].modelList[k]).model == selected_model)
+                        if (facturerList_[i].modelList[k].model == selected_model)
                         {
-                            model = ((cls_monitors)facturerList_[i].modelList[k]);
+                            model = facturerList_[i].modelList[k];
                             return true;
                         }
                     }

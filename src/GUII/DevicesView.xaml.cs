@@ -795,7 +795,7 @@ mDragToMainMainAlarm = m_strContent;
             // Sizes are divided by the scale because the canvas transform multiplies them again.
             // This keeps the head the same size on screen at any zoom.
             arrow.HeadWidth = headWidth / scale;
-            arrow.HeadLenth = headLength / scale;
+            arrow.HeadLength = headLength / scale;
             arrow.StrokeThickness = 10.0 * scale / scale;
             arrow.Stroke = System.Windows.Media.Brushes.Red;
             context.Children.Add(arrow);

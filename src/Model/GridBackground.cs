@@ -164,8 +164,8 @@ namespace XSpliteS.Model
             SolidColorBrush brush = new SolidColorBrush(color1);
             double XDiff = (endX - startX) * lineSpacing;
             double YDiff = (endY - startY) * lineSpacing;
-            double LongesDiff = XDiff > YDiff ? XDiff : YDiff;
-            double a = LongesDiff / Math.Sin(Math.PI/4);
+            double longestDiff = XDiff > YDiff ? XDiff : YDiff;
+            double a = longestDiff / Math.Sin(Math.PI/4);
             double l = lineSpacing * Math.Sin(Math.PI / 4);
             int num = (int)(Math.Floor(a/l));
             double baseX = startX * lineSpacing;

@@ -363,7 +363,7 @@ namespace XSpliteS.Model
             context.Children.Add(text);
         }
 
-        MediaElement MediaElementCreater(double left, double top, double width, double height)
+        MediaElement MediaElementCreator(double left, double top, double width, double height)
         {
             MediaElement elem = new MediaElement();
             {

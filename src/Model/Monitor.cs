@@ -1326,9 +1326,9 @@ namespace XSpliteS.Model
                     double right = this.getRightWithFrame();
                     double top = this.getTopWithFrame();
                     double bottom = this.getBottomWithFrame();
-                    Rectangle torrect = this.getPhysicalBounds();
+                    Rectangle monitorBounds = this.getPhysicalBounds();
                     // The framed box must have a positive size too, or neither rectangle is added.
-                    if (torrect.width() > 0 && torrect.height() > 0)
+                    if (monitorBounds.width() > 0 && monitorBounds.height() > 0)
                     {
                         rect_monitor_attachframe_physical__.Stroke = Brushes.Black;
                         rect_monitor_attachframe_physical__.Fill = Brushes.Black;
@@ -1479,7 +1479,7 @@ namespace XSpliteS.Model
             line.X2 = end.x;
             line.Y2 = end.y;
             line.HeadWidth = 3 / scale;
-            line.HeadLenth = 3 / scale;
+            line.HeadLength = 3 / scale;
             line.StrokeThickness = 3 / scale;
             line.Stroke = color;
             context.Children.Add(line);
@@ -1492,18 +1492,18 @@ namespace XSpliteS.Model
         /// </summary>
         public void drawAnchorPoint(Canvas context, double scale, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign)
         {
-            double lenth = 60 / scale;
+            double length = 60 / scale;
             double head_width = 10 / scale;
-            double head_lenth = 10 / scale;
+            double head_length = 10 / scale;
             Vec2 point = this.getAnchorPoint(this.horizontalAlign, this.verticalAlign);
             Vec2 point_x = new Vec2();
-            point_x.x = point.x + lenth * Math.Cos(this.rotation * Math.PI / 180.0);
-            point_x.y = point.y + lenth * Math.Sin(this.rotation * Math.PI / 180.0);
+            point_x.x = point.x + length * Math.Cos(this.rotation * Math.PI / 180.0);
+            point_x.y = point.y + length * Math.Sin(this.rotation * Math.PI / 180.0);
             Vec2 point_y = new Vec2();
-            point_y.x = point.x + lenth * Math.Sin(this.rotation * Math.PI / 180.0);
-            point_y.y = point.y - lenth * Math.Cos(this.rotation * Math.PI / 180.0);
-            this.drawAnchorArrow(context, point, point_x, head_width, head_lenth, scale, Brushes.Red);
-            this.drawAnchorArrow(context, point, point_y, head_width, head_lenth, scale, Brushes.Blue);
+            point_y.x = point.x + length * Math.Sin(this.rotation * Math.PI / 180.0);
+            point_y.y = point.y - length * Math.Cos(this.rotation * Math.PI / 180.0);
+            this.drawAnchorArrow(context, point, point_x, head_width, head_length, scale, Brushes.Red);
+            this.drawAnchorArrow(context, point, point_y, head_width, head_length, scale, Brushes.Blue);
         }
 
         public Monitor loadState(int element, int postLoadTasks, int version)
@@ -1589,9 +1589,9 @@ namespace XSpliteS.Model
         {
             e.Handled = true;
            
-            System.Windows.Shapes.Rectangle m_attahMonitor = m_monitor_main_attach;
+            System.Windows.Shapes.Rectangle attachMonitor = m_monitor_main_attach;
 
-            if (m_attahMonitor != null)
+            if (attachMonitor != null)
             {
                 BitmapImage bitmap1 = new BitmapImage(new Uri(Global.App_path + "/Images/angle_dot.png", UriKind.Absolute));
                 Image img1 = new Image();
@@ -1836,8 +1836,8 @@ namespace XSpliteS.Model
                 menu.Items.Add(removeMonitorItem);
 
                 // Setting IsOpen shows the menu at once, where the mouse is.
-                m_attahMonitor.ContextMenu = menu;
-                m_attahMonitor.ContextMenu.IsOpen = true;
+                attachMonitor.ContextMenu = menu;
+                attachMonitor.ContextMenu.IsOpen = true;
             }
         }
 

@@ -58,7 +58,7 @@ namespace XSpliteS.Model
                         try
                         {
                             bool readStatusFlag = false;
-                            int timeLenth = 0;
+                            int timeLength = 0;
                             int i = 0;
                             for (i = 0; i < 2; i++)
                             {
@@ -76,7 +76,7 @@ namespace XSpliteS.Model
                                 System.Console.WriteLine("send chip update :{0}", sendStr);
                                 if (m_updateCommAgent.SendDataCmdXY("upgrade", sendStr, ref outStr, 5000))
                                 {
-                                    System.Console.WriteLine("try to read chip resoponse data:time:{0} ,RecvLenth={1} ", i, timeLenth);
+                                    System.Console.WriteLine("try to read chip resoponse data:time:{0} ,RecvLenth={1} ", i, timeLength);
                                     // After the chip upgrade command, the background task is
                                     // stopped and the link is rebuilt. The worst case is 20 ×
                                     // (1500 ms + 1000 ms), about 50 s.

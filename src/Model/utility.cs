@@ -200,7 +200,7 @@ namespace XSpliteS.Model
             myarrow.X2 = myarrow.X1 + distance - headLength;
             myarrow.Y2 = myarrow.Y1 + 0;
             myarrow.HeadWidth = 3 / scale;
-            myarrow.HeadLenth = 3 / scale;
+            myarrow.HeadLength = 3 / scale;
             myarrow.StrokeThickness = 10;
             myarrow.Stroke =  color;
             myarrow.RenderTransform = tfg;
@@ -230,7 +230,7 @@ namespace XSpliteS.Model
             // Head size and stroke are divided by scale so they keep a fixed on-screen size when
             // the canvas is magnified by scale.
             myarrow.HeadWidth = 6 / scale;
-            myarrow.HeadLenth = 6 / scale;
+            myarrow.HeadLength = 6 / scale;
             myarrow.StrokeThickness = 1 / scale;
             myarrow.Stroke = System.Windows.Media.Brushes.Black;
             myarrow.RenderTransform = tfg;

@@ -45,9 +45,9 @@ namespace XSpliteS.ModelDatas
         public void SetFileName(string fileName)
         {
             m_fileName = fileName;
-            for (uint ijk = 1; ijk <= 30; ijk++)
+            for (uint devId = 1; devId <= 30; devId++)
             {
-                string secName = ijk.ToString();
+                string secName = devId.ToString();
                 string sReadData = "";
                 Vec2 pos = new Vec2();
                 sReadData = UtilityDll.ReadIniData(secName, "PosX", "", m_fileName);
@@ -58,7 +58,7 @@ namespace XSpliteS.ModelDatas
                     if (sReadData.Length > 0)
                     {
                         double.TryParse(sReadData, out pos.y);
-                        m_devPosition[ijk] = pos;
+                        m_devPosition[devId] = pos;
                     }
                 }
             }

@@ -6,7 +6,7 @@ using System.Windows.Shapes;
 namespace XSpliteS.UContrl
 {
     /// <summary>
-    /// 带箭头的直线: a shaft from (X1,Y1) to (X2,Y2) and a head of HeadLenth by HeadWidth at (X2,Y2).
+    /// 带箭头的直线: a shaft from (X1,Y1) to (X2,Y2) and a head of HeadLength by HeadWidth at (X2,Y2).
     /// </summary>
     public class ArrowLine : Shape
     {
@@ -15,7 +15,7 @@ namespace XSpliteS.UContrl
         public static readonly DependencyProperty X2Property = Register("X2", 0.0);
         public static readonly DependencyProperty Y2Property = Register("Y2", 0.0);
         public static readonly DependencyProperty HeadWidthProperty = Register("HeadWidth", 6.0);
-        public static readonly DependencyProperty HeadLenthProperty = Register("HeadLenth", 6.0);
+        public static readonly DependencyProperty HeadLengthProperty = Register("HeadLength", 6.0);
 
         protected static DependencyProperty Register(string name, double value)
         {
@@ -28,7 +28,7 @@ namespace XSpliteS.UContrl
         public double X2 { get { return (double)GetValue(X2Property); } set { SetValue(X2Property, value); } }
         public double Y2 { get { return (double)GetValue(Y2Property); } set { SetValue(Y2Property, value); } }
         public double HeadWidth { get { return (double)GetValue(HeadWidthProperty); } set { SetValue(HeadWidthProperty, value); } }
-        public double HeadLenth { get { return (double)GetValue(HeadLenthProperty); } set { SetValue(HeadLenthProperty, value); } }
+        public double HeadLength { get { return (double)GetValue(HeadLengthProperty); } set { SetValue(HeadLengthProperty, value); } }
 
         protected override Geometry DefiningGeometry
         {
@@ -65,7 +65,7 @@ namespace XSpliteS.UContrl
             }
             dir.Normalize();
             Vector normal = new Vector(-dir.Y, dir.X);
-            Point back = end - dir * HeadLenth;
+            Point back = end - dir * HeadLength;
             context.BeginFigure(back + normal * (HeadWidth / 2), true, true);
             context.LineTo(end, true, true);
             context.LineTo(back - normal * (HeadWidth / 2), true, true);
