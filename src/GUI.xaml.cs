@@ -57,7 +57,7 @@ namespace XSpliteS
             initialise();
             if(gui.DevicesView_!=null)
             {
-                gui.DevicesView_.InitDispalyDevice(1250, -500, 500);
+                gui.DevicesView_.InitDisplayDevice(1250, -500, 500);
                 gui.DevicesView_.centreDevicesDisplayPanel();
                 gui.redrawCanvas();
             }
@@ -173,7 +173,7 @@ namespace XSpliteS
             gui.DevicesView_ = new DevicesView();
 
             gui.monitorDetail_ = monitorDetail_var;
-            gui.Monitor_ = MonitorsPanell;
+            gui.Monitor_ = monitorsPanel;
             gui.DevicePanel_ = DevicesPanel;
             gui.InputPanel = InputSourcePanel;
 
@@ -640,12 +640,12 @@ namespace XSpliteS
             this.Option_VersionPanelButton.IsChecked = false;
 
             DevicesPanel.Visibility = Visibility.Visible;
-            MonitorsPanell.Visibility = Visibility.Hidden;
+            monitorsPanel.Visibility = Visibility.Hidden;
             this.monitorDetail_var.Visibility = Visibility.Visible;
             this.InputSourcePanel.Visibility = Visibility.Hidden;
             this.InputSourceDetail_var.Visibility = Visibility.Visible;
             this.InputSourceDetail_var.ShowController(false);
-            this.MonitorsPanell.Visibility = Visibility.Hidden;
+            this.monitorsPanel.Visibility = Visibility.Hidden;
             this.monitorDetail_var.Visibility = Visibility.Hidden;
             // Dropping the press position keeps a press from the previous panel from counting as a
             // drag.
@@ -667,7 +667,7 @@ namespace XSpliteS
 
 
             DevicesPanel.Visibility = Visibility.Hidden;
-            MonitorsPanell.Visibility = Visibility.Visible;
+            monitorsPanel.Visibility = Visibility.Visible;
             this.monitorDetail_var.Visibility = Visibility.Visible;
             this.InputSourcePanel.Visibility = Visibility.Hidden;
             this.InputSourceDetail_var.Visibility = Visibility.Hidden;
@@ -685,7 +685,7 @@ namespace XSpliteS
             setState(State.OpenWindowPanel);
 
             DevicesPanel.Visibility = Visibility.Hidden;
-            MonitorsPanell.Visibility = Visibility.Hidden;
+            monitorsPanel.Visibility = Visibility.Hidden;
             this.monitorDetail_var.Visibility = Visibility.Hidden;
             this.InputSourcePanel.Visibility = Visibility.Visible;
             this.InputSourceDetail_var.Visibility = Visibility.Visible;
@@ -700,11 +700,11 @@ namespace XSpliteS
 
         }
 
-        public void SaveOutputLedsLayoutPreOpertions()
+        public void SaveOutputLedsLayoutPreOperations()
         {
             try
             {
-                UtilityDll.OutputDebugStringW("等待 ***********SaveOutputLedsLayoutPreOpertions ");
+                UtilityDll.OutputDebugStringW("等待 ***********SaveOutputLedsLayoutPreOperations ");
                 // Saves only while connected and all devices report normal; errors are written to
                 // the console.
                 if (Global.connectStatus && Global.devsStatus_isNormal)
@@ -902,8 +902,8 @@ namespace XSpliteS
                     // EnableHeartbeat returns the previous state. Keep-alive is off while the
                     // layout is pushed and is switched back on only if it was on before.
                     bool heartbeat_oldstatus = DevicesKeepAliveTool.GetInst().EnableHeartbeat(false);
-                    string szSelelcetName = loadLayout.GetSelectedLayoutName();
-                    string layoutPath = Global.App_path + @"\Layout\" + szSelelcetName;
+                    string szSelectName = loadLayout.GetSelectedLayoutName();
+                    string layoutPath = Global.App_path + @"\Layout\" + szSelectName;
                     DateTime dtnow = new DateTime();
                     dtnow = DateTime.Now;
                     // Milliseconds since the start of the current hour; the difference is only
@@ -1271,7 +1271,7 @@ namespace XSpliteS
             Disconnect2Device();
             try
             {
-                bool bAlreadyExsit = false;
+                bool bAlreadyExist = false;
                 string selfName = "UpdateUtil";
                 Process[] processes = Process.GetProcesses();
                 foreach (Process p in processes)
@@ -1289,7 +1289,7 @@ namespace XSpliteS
                             {
                                 mWaitExistEvent.Set();
                             }
-                            bAlreadyExsit = true;
+                            bAlreadyExist = true;
                         }
                         catch (Exception em)
                         {
@@ -1299,7 +1299,7 @@ namespace XSpliteS
                     }
                 }
 
-                if (!bAlreadyExsit)
+                if (!bAlreadyExist)
                 {
                     string path = Global.App_path + @"\UpdateUtil\UpdateUtil.exe";
                     ProcessStartInfo info = new ProcessStartInfo();
@@ -1390,7 +1390,7 @@ namespace XSpliteS
         {
             gui.DevicePanel_.ConnectStatus();
             SeldeNexSDK smartSDK = SeldeNexSDK.GetInst();
-            bool bInitSucessed = false;
+            bool bInitSucceeded = false;
             Global.devsStatus_isNormal = true;
 
             DevicesKeepAliveTool.GetInst().StopTask();
@@ -1432,13 +1432,13 @@ namespace XSpliteS
 
 
                     setInterfaceStatus(!Global.connectStatus);
-                    bInitSucessed = Global.connectStatus;
+                    bInitSucceeded = Global.connectStatus;
                 }
                 else
                 {
                     Global.connectStatus = false;
                     setInterfaceStatus(true);
-                    bInitSucessed = false;
+                    bInitSucceeded = false;
                 }
 
 
@@ -1453,7 +1453,7 @@ namespace XSpliteS
                 return;
             }
 
-            if (bInitSucessed)
+            if (bInitSucceeded)
             {
                 SeldeNexSDK.GetInst().SENDKeepAlive();
                 try
@@ -1483,7 +1483,7 @@ namespace XSpliteS
                 }
             }
 
-            if (bInitSucessed == true)
+            if (bInitSucceeded == true)
             {
                 Global.bInit_ChangeResOK = true;
             }

@@ -302,7 +302,7 @@ namespace XSpliteS
                 tipDlg.ShowDialog();
                 return;
             }
-            if (!isNumberic(rotatorInput))
+            if (!isNumeric(rotatorInput))
             {
                 str_tip = XSpliteS.ErrorCode.GetCodeStringById(Global.languageId, ErrorCode.ErrorStatusCode.ErrorCode_SET_Angle_Error);
                 XSpliteS.GUII.Dlg.TipDlg tipDlg = new XSpliteS.GUII.Dlg.TipDlg();
@@ -312,7 +312,7 @@ namespace XSpliteS
                 tipDlg.ShowDialog();
                 return;
             }
-            // isNumberic has accepted only the digits 0 to 9, so a sign or a decimal point never
+            // isNumeric has accepted only the digits 0 to 9, so a sign or a decimal point never
             // reaches this line. Digits past the Int32 range read as 0, as values above 360 do.
             Int32 rotation;
             Int32.TryParse(rotatorInput, out rotation);
@@ -347,7 +347,7 @@ namespace XSpliteS
                 tipDlg.ShowDialog();
                 return;
             }
-            if (!isNumberic(rotatorInput))
+            if (!isNumeric(rotatorInput))
             {
                 str_tip = XSpliteS.ErrorCode.GetCodeStringById(Global.languageId, ErrorCode.ErrorStatusCode.ErrorCode_SET_Angle_Error);
                 XSpliteS.GUII.Dlg.TipDlg tipDlg = new XSpliteS.GUII.Dlg.TipDlg();
@@ -385,10 +385,10 @@ namespace XSpliteS
                 horizon_pos = utility.control_decimal_value(horizon_pos, 2);
                 
                 selected_monitor_x_local.setValue(horizon_pos);
-                Double verical_pos = utility.lengthToUnits(anchorPoint.y);
-                verical_pos = utility.control_decimal_value(verical_pos, 2);
+                Double vertical_pos = utility.lengthToUnits(anchorPoint.y);
+                vertical_pos = utility.control_decimal_value(vertical_pos, 2);
 
-                selected_monitor_y_local.setValue(verical_pos);
+                selected_monitor_y_local.setValue(vertical_pos);
 
                 Int32 angle_z = monitor.rotation;
                 selected_monitor_angle_z_local.Text = (angle_z).ToString();
@@ -593,8 +593,8 @@ namespace XSpliteS
 
             if (mirrorModeCB == null) return;
 
-            if (mirrorModeCB.IsChecked == true) gui.WallView_.mirrorMonintor(true);
-            else gui.WallView_.mirrorMonintor(false);
+            if (mirrorModeCB.IsChecked == true) gui.WallView_.mirrorMonitor(true);
+            else gui.WallView_.mirrorMonitor(false);
 
             gui.redrawCanvas();
         }
@@ -637,10 +637,10 @@ namespace XSpliteS
             String temp;
 
             temp = UtilityDll.ReadIniData("output_detail", "h_pos", "", path);
-            lable_pos_x.Content = temp;
+            label_pos_x.Content = temp;
 
             temp = UtilityDll.ReadIniData("output_detail", "v_pos", "", path);
-            lable_pos_y.Content = temp;
+            label_pos_y.Content = temp;
 
             temp = UtilityDll.ReadIniData("output_detail", "v_align", "", path);
             v_align.Text = temp;
@@ -649,7 +649,7 @@ namespace XSpliteS
             h_align.Text = temp;
 
             temp = UtilityDll.ReadIniData("output_detail", "Angle", "", path);
-            lable_angel.Content = temp;
+            label_angle.Content = temp;
 
             temp = UtilityDll.ReadIniData("output_detail", "RotateSelectedMonitor", "", path);
             RzCW.Content = temp;
@@ -693,7 +693,7 @@ namespace XSpliteS
         /// True only if every character is an ASCII digit. An empty string also returns true, so
         /// callers check for empty first.
         /// </summary>
-        public Boolean isNumberic(String str)
+        public Boolean isNumeric(String str)
         {
 
             char[] newStrChar = new char[str.Length];

@@ -150,7 +150,7 @@ mDragToMainMainAlarm = m_strContent;
                             sdkInst.SeldeNex_AllInputList();
                         }
 
-                        SeldeNexModel SKD_Model = SeldeNexModel.GetInst();
+                        SeldeNexModel SDK_Model = SeldeNexModel.GetInst();
                         EnumDeviceMode editedDevMode = EnumDeviceMode.DeviceMode_MainDevice;
                         dlg.getMode(ref editedDevMode);
 
@@ -158,27 +158,27 @@ mDragToMainMainAlarm = m_strContent;
                         // loses all its links for the new mode.
                         if (ToDevId != 0)
                         {
-                            SKD_Model.updateDevLink_NextDevId(FromDevId, ToDevId);
+                            SDK_Model.updateDevLink_NextDevId(FromDevId, ToDevId);
                         }
                         else
                         {
                             uint PreDevId = 0;
-                            bool bLinked = SKD_Model.GetPreLinkedDevId(devId, ref PreDevId);
+                            bool bLinked = SDK_Model.GetPreLinkedDevId(devId, ref PreDevId);
                             if (!bLinked)
                             {
-                                SKD_Model.deleteAllLinkWithDevId(devId, editedDevMode);
+                                SDK_Model.deleteAllLinkWithDevId(devId, editedDevMode);
                             }
                         }
 
-                        SKD_Model.updateDevMode(devId, editedDevMode);
+                        SDK_Model.updateDevMode(devId, editedDevMode);
 
                         sdkInst.UpdateDeviceMode(devId, editedDevMode);
 
-                        SKD_Model.matchDeviceChannelName();
+                        SDK_Model.matchDeviceChannelName();
                         gui.gui_.InputSourcePanel.updateInputChannelTree();
 
-                        SKD_Model.saveDB();
-                        SKD_Model.SaveDB_DevLinkdb();
+                        SDK_Model.saveDB();
+                        SDK_Model.SaveDB_DevLinkdb();
 
                         gui.displayWall.DeleteWinListById(devId, editedDevMode);
                         gui.redrawCanvas();
@@ -241,35 +241,35 @@ mDragToMainMainAlarm = m_strContent;
                                 sdkInst.SeldeNex_AllInputList();
                             }
 
-                            SeldeNexModel SKD_Model = SeldeNexModel.GetInst();
+                            SeldeNexModel SDK_Model = SeldeNexModel.GetInst();
                             // A ToDevId of 0 means no target. In that case a unit with no
                             // predecessor loses all its links for the new mode.
                             if (ToDevId != 0)
                             {
-                                SKD_Model.updateDevLink_NextDevId(FromDevId, ToDevId);
+                                SDK_Model.updateDevLink_NextDevId(FromDevId, ToDevId);
                             }
                             else
                             {
                                 uint PreDevId = 0;
-                                bool bLinked = SKD_Model.GetPreLinkedDevId(devId, ref PreDevId);
+                                bool bLinked = SDK_Model.GetPreLinkedDevId(devId, ref PreDevId);
                                 if (!bLinked)
                                 {
-                                    SKD_Model.deleteAllLinkWithDevId(devId, editedDevMode);
+                                    SDK_Model.deleteAllLinkWithDevId(devId, editedDevMode);
                                 }
                             }
 
                             // The link table is updated before the mode, and both tables are saved
                             // together below, so the stored links and modes stay in step.
-                            SKD_Model.updateDevMode(devId, editedDevMode);
+                            SDK_Model.updateDevMode(devId, editedDevMode);
 
                             sdkInst.UpdateDeviceMode(devId, editedDevMode);
 
                             // Update InputSource
-                            SKD_Model.matchDeviceChannelName();
+                            SDK_Model.matchDeviceChannelName();
                             gui.gui_.InputSourcePanel.updateInputChannelTree();
 
-                            SKD_Model.saveDB();
-                            SKD_Model.SaveDB_DevLinkdb();
+                            SDK_Model.saveDB();
+                            SDK_Model.SaveDB_DevLinkdb();
 
                             // Windows that belong to the unit's old layout are removed before the
                             // redraw.
@@ -289,14 +289,14 @@ mDragToMainMainAlarm = m_strContent;
         {
             double clientX, clientY;
 
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
             Model.Vec2 pt = clientToWorldCoordinates(clientX, clientY);
-            System.Windows.Point ptt2;
-            ptt2 = new System.Windows.Point(clientX, clientY);
+            System.Windows.Point clientPos;
+            clientPos = new System.Windows.Point(clientX, clientY);
 
             SeldeNexDevice device = new SeldeNexDevice();
             // The right-click is handed only to a unit whose body lies under the pointer.
@@ -312,18 +312,18 @@ mDragToMainMainAlarm = m_strContent;
         {
             double clientX, clientY;
 
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
             Vec2 lastPosition = this.clientToWorldCoordinates(clientX, clientY);
-            System.Windows.Point ptt2;
-            ptt2 = new System.Windows.Point(clientX, clientY);
+            System.Windows.Point clientPos;
+            clientPos = new System.Windows.Point(clientX, clientY);
 
             // A release at the exact press point counts as a click, not a drag. The drag state is
             // cleared and no linking or position saving happens.
-            if (this.m_lastPt == ptt2)
+            if (this.m_lastPt == clientPos)
             {
                 mouseDownPosition_d_ = null;
                 return;
@@ -390,7 +390,7 @@ mDragToMainMainAlarm = m_strContent;
             }
             else // not config device
             {
-                // Unit positions are stored on every drag release, so InitDispalyDevice can
+                // Unit positions are stored on every drag release, so InitDisplayDevice can
                 // restore them later.
                 gui.displayWall.SaveDevicePos();
 
@@ -422,13 +422,13 @@ mDragToMainMainAlarm = m_strContent;
         {
             double clientX, clientY;
 
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
-            System.Windows.Point ptt2;
-            ptt2 = new System.Windows.Point(clientX, clientY);
+            System.Windows.Point clientPos;
+            clientPos = new System.Windows.Point(clientX, clientY);
 
             Model.Vec2 pt = this.clientToWorldCoordinates(clientX, clientY);
             // Scans from the end so the last-drawn unit, which is on top, wins where units
@@ -449,9 +449,9 @@ mDragToMainMainAlarm = m_strContent;
         public void onMouseDown(object sender, MouseButtonEventArgs e)
         {
             double clientX, clientY;
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
             mouseDownPosition_d_ = new Vec2(clientX, clientY);
 
@@ -517,9 +517,9 @@ mDragToMainMainAlarm = m_strContent;
         public void onMouseMove(object sender, MouseEventArgs e)
         {
             double clientX, clientY;
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
 
@@ -562,7 +562,7 @@ mDragToMainMainAlarm = m_strContent;
             }
         }
 
-        public void InitDispalyDevice(double xDeviceOffset = 1250, double yDeviceOffset = -500, double height = 500)
+        public void InitDisplayDevice(double xDeviceOffset = 1250, double yDeviceOffset = -500, double height = 500)
         {
             Model.gui.displayWall.seldeNexDevices.Clear();
 
@@ -635,11 +635,11 @@ mDragToMainMainAlarm = m_strContent;
                 {
                     uint selectedDisplayId = selectedDisplay.Id;
                 }
-                Dictionary<uint, uint> NewId_Ori_MONITOR_ROtATE = new Dictionary<uint, uint> { };
+                Dictionary<uint, uint> NewId_Ori_MONITOR_ROTATE = new Dictionary<uint, uint> { };
                 for (int j = 0; j < Model.gui.displayWall.monitors.Count; j++)
                 {
                     uint j_Id = Model.gui.displayWall.monitors[j].Id;
-                    NewId_Ori_MONITOR_ROtATE[j_Id] = (uint)Model.gui.displayWall.monitors[j].rotation;
+                    NewId_Ori_MONITOR_ROTATE[j_Id] = (uint)Model.gui.displayWall.monitors[j].rotation;
                 }
                 sRectangle.draw(context, highlight, scaleFactor, 0, sRectangle.Id);
             }
@@ -651,7 +651,7 @@ mDragToMainMainAlarm = m_strContent;
             {
 
                 RENTAREN_DEVICE_IP a = outList[i2];
-                // Unit ids are list position plus one, matching the ids set in InitDispalyDevice.
+                // Unit ids are list position plus one, matching the ids set in InitDisplayDevice.
                 uint firstDevId = (uint)(i2 + 1);
                 uint secondDevId = firstDevId + 1;
                 secondDevId = a.DevLink_NextDevId;
@@ -670,8 +670,8 @@ mDragToMainMainAlarm = m_strContent;
                         Vec2 pos1 = device1.subInputId;
                         Vec2 pos2 = device2.subInputId;
 
-                        System.Windows.Shapes.Path devicesBezerCurve = getDevicesBezerCurve(pos1, pos2, scaleFactor, context);
-                        context.Children.Add(devicesBezerCurve);
+                        System.Windows.Shapes.Path devicesBezierCurve = getDevicesBezierCurve(pos1, pos2, scaleFactor, context);
+                        context.Children.Add(devicesBezierCurve);
 
                     }
                 }
@@ -721,7 +721,7 @@ mDragToMainMainAlarm = m_strContent;
             }
 
             /*画数字墙的视频画面，叉*/
-            double ximeihengPos = 0.0, yimeishuPos = 0.0;
+            double clipX = 0.0, clipY = 0.0;
             if (Global.bPlaying)
             {
                 for (i = 0; i < Model.gui.displayWall.seldeNexDevices.Count; ++i)
@@ -759,11 +759,11 @@ mDragToMainMainAlarm = m_strContent;
                             // then covers the whole 2×2 group.
                             double startX = monitor.getXminWithFrame() - monitor.m_width * wv;
                             double startY = monitor.getYminWithFrame() - monitor.m_height * hv;//以及显示器的位置信息
-                            ximeihengPos = wv * monitor.m_width;
-                            yimeishuPos = hv * monitor.m_height;
+                            clipX = wv * monitor.m_width;
+                            clipY = hv * monitor.m_height;
                             // The clip rectangle is in the rectangle's own coordinates, so the
                             // quadrant offset is used here rather than the world position.
-                            Rect clipPartRect = new System.Windows.Rect(ximeihengPos, yimeishuPos, monitor.m_width, monitor.m_height);
+                            Rect clipPartRect = new System.Windows.Rect(clipX, clipY, monitor.m_width, monitor.m_height);
                             clipRg.Rect = clipPartRect;
 
                             clipGeometry.AddGeometry(clipRg);
@@ -801,7 +801,7 @@ mDragToMainMainAlarm = m_strContent;
             context.Children.Add(arrow);
         }
 
-        private System.Windows.Shapes.Path getDevicesBezerCurve(Vec2 pos1, Vec2 pos2, double scaleFactor, Canvas context)
+        private System.Windows.Shapes.Path getDevicesBezierCurve(Vec2 pos1, Vec2 pos2, double scaleFactor, Canvas context)
         {
             System.Windows.Media.PathFigure figure = new System.Windows.Media.PathFigure();
             figure.StartPoint = new System.Windows.Point(pos1.x, pos1.y);
@@ -979,9 +979,9 @@ mDragToMainMainAlarm = m_strContent;
         private void clickDisplay(object sender, MouseButtonEventArgs e)
         {
             double clientX, clientY;
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
 
@@ -1044,9 +1044,9 @@ mDragToMainMainAlarm = m_strContent;
         private void clickMonitor(object sender, MouseButtonEventArgs e)
         {
             double clientX, clientY;
-            System.Windows.Point ptt;
-            ptt = e.GetPosition((IInputElement)sender);
-            clientX = ptt.X;
+            System.Windows.Point mousePos;
+            mousePos = e.GetPosition((IInputElement)sender);
+            clientX = mousePos.X;
             clientY = e.GetPosition((IInputElement)sender).Y;
 
             Model.Vec2 pt = this.clientToWorldCoordinates(clientX, clientY);
@@ -1201,7 +1201,7 @@ mDragToMainMainAlarm = m_strContent;
                 ax = 0;
 
             double ay = centre.y;
-            Model.gui.DevicesView_.InitDispalyDevice(ax, ay, height);
+            Model.gui.DevicesView_.InitDisplayDevice(ax, ay, height);
         }
 
         /// <summary>

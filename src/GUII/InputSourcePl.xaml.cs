@@ -101,12 +101,12 @@ namespace XSpliteS.GUII
                             {
                                 windowsContext.devId = lineDevIdList[i];
 
-                                SMART_ROTE_PARAMETERS[] rotatePrarameters = new SMART_ROTE_PARAMETERS[4];
+                                SMART_ROTE_PARAMETERS[] rotateParameters = new SMART_ROTE_PARAMETERS[4];
                                 //初始化物理通道号
-                                rotatePrarameters[0].phy_ch = 1;
-                                rotatePrarameters[1].phy_ch = 2;
-                                rotatePrarameters[2].phy_ch = 3;
-                                rotatePrarameters[3].phy_ch = 4;
+                                rotateParameters[0].phy_ch = 1;
+                                rotateParameters[1].phy_ch = 2;
+                                rotateParameters[2].phy_ch = 3;
+                                rotateParameters[3].phy_ch = 4;
 
                                 for (int k = 0; k < gui.displayWall.monitors.Count; k++)
                                 {
@@ -115,11 +115,11 @@ namespace XSpliteS.GUII
                                         if (monitor.devId == windowsContext.devId)
                                         {
                                             ushort ch_no = (ushort)((monitor.Id - 1) % 4);
-                                            _seldeNexAdapter.SeldeNex_GetRotateParameters(windowsContext, monitor, ref rotatePrarameters[ch_no]);
+                                            _seldeNexAdapter.SeldeNex_GetRotateParameters(windowsContext, monitor, ref rotateParameters[ch_no]);
                                         }
                                     }
                                 }
-                                _seldeNexAdapter.SeldeNex_MoveWindow(windowsContext, rotatePrarameters);
+                                _seldeNexAdapter.SeldeNex_MoveWindow(windowsContext, rotateParameters);
                             }
                         }
                     }
@@ -183,12 +183,12 @@ namespace XSpliteS.GUII
                         {
                             windowsContext.devId = lineDevIdList[i];
 
-                            SMART_ROTE_PARAMETERS[] rotatePrarameters = new SMART_ROTE_PARAMETERS[4];
+                            SMART_ROTE_PARAMETERS[] rotateParameters = new SMART_ROTE_PARAMETERS[4];
                             //初始化物理通道号
-                            rotatePrarameters[0].phy_ch = 1;
-                            rotatePrarameters[1].phy_ch = 2;
-                            rotatePrarameters[2].phy_ch = 3;
-                            rotatePrarameters[3].phy_ch = 4;
+                            rotateParameters[0].phy_ch = 1;
+                            rotateParameters[1].phy_ch = 2;
+                            rotateParameters[2].phy_ch = 3;
+                            rotateParameters[3].phy_ch = 4;
 
                             for (int k = 0; k < gui.displayWall.monitors.Count; k++)
                             {
@@ -197,11 +197,11 @@ namespace XSpliteS.GUII
                                     if (monitor.devId == windowsContext.devId)
                                     {
                                         ushort ch_no = (ushort)((monitor.Id - 1) % 4);
-                                        _seldeNexAdapter.SeldeNex_GetRotateParameters(windowsContext, monitor, ref rotatePrarameters[ch_no]);
+                                        _seldeNexAdapter.SeldeNex_GetRotateParameters(windowsContext, monitor, ref rotateParameters[ch_no]);
                                     }
                                 }
                             }
-                            _seldeNexAdapter.SeldeNex_MoveWindow(windowsContext, rotatePrarameters);
+                            _seldeNexAdapter.SeldeNex_MoveWindow(windowsContext, rotateParameters);
                         }
                     }
                 }
@@ -1124,18 +1124,18 @@ namespace XSpliteS.GUII
             uint devId = Global.selectedDeviceId;
             if (Global.selectedDeviceFlag)
             {
-                SeldeNexSDK _smakeSDK = SeldeNexSDK.GetInst();
+                SeldeNexSDK _smartSDK = SeldeNexSDK.GetInst();
 
                 EnumDeviceMode mode = EnumDeviceMode.DeviceMode_MainDevice;
                 bool ok = false;
 
                 if (Global.connectStatus)
                 {
-                    ok = _smakeSDK.SeldeNex_QueryDeviceMode(devId, ref mode);
+                    ok = _smartSDK.SeldeNex_QueryDeviceMode(devId, ref mode);
                 }
                 else
                 {
-                    ok = _smakeSDK.GetDeviceMode(devId , ref mode);
+                    ok = _smartSDK.GetDeviceMode(devId , ref mode);
                 }
 
                 if (ok)
@@ -1146,20 +1146,20 @@ namespace XSpliteS.GUII
                     {
                         if (Global.connectStatus)
                         {
-                            _smakeSDK.SeldeNex_QueryAllDeviceMode();
-                            _smakeSDK.SeldeNex_AllInputList();
+                            _smartSDK.SeldeNex_QueryAllDeviceMode();
+                            _smartSDK.SeldeNex_AllInputList();
                         }
 
                         //设备模式
-                        SeldeNexModel modelMoudle = SeldeNexModel.GetInst();
+                        SeldeNexModel modelModule = SeldeNexModel.GetInst();
                         int para = 0;
                         set_mode.getMode(ref para);
 
-                        modelMoudle.updateDevMode(devId, (EnumDeviceMode)para);
-                        _smakeSDK.UpdateDeviceMode(devId, (EnumDeviceMode)para);
-                        modelMoudle.matchDeviceChannelName();
+                        modelModule.updateDevMode(devId, (EnumDeviceMode)para);
+                        _smartSDK.UpdateDeviceMode(devId, (EnumDeviceMode)para);
+                        modelModule.matchDeviceChannelName();
                         updateInputChannelTree();
-                        modelMoudle.saveDB();
+                        modelModule.saveDB();
                     }
                 }
             }
@@ -1282,9 +1282,9 @@ namespace XSpliteS.GUII
         void ExpandTree()
         {
             TreeView subTree = this.DeviceSignalTree;
-            SeldeNexModel _devMoudleTmp = SeldeNexModel.GetInst();
+            SeldeNexModel _devModuleTmp = SeldeNexModel.GetInst();
 
-            ObservableCollection<InputChannel> devList = _devMoudleTmp.getInputChannelList();
+            ObservableCollection<InputChannel> devList = _devModuleTmp.getInputChannelList();
             int subTreeCount = devList.Count;
             for (int i = 0; i < subTreeCount; i++)
             {
@@ -1311,9 +1311,9 @@ namespace XSpliteS.GUII
 
             DeviceSignalTree.ItemsSource = null;
 
-            SeldeNexModel _devMoudleTmp = SeldeNexModel.GetInst();
+            SeldeNexModel _devModuleTmp = SeldeNexModel.GetInst();
 
-            DeviceSignalTree.ItemsSource = _devMoudleTmp.getInputChannelList();
+            DeviceSignalTree.ItemsSource = _devModuleTmp.getInputChannelList();
 
             m_changedDataFlag = false;
 
@@ -1356,20 +1356,20 @@ namespace XSpliteS.GUII
                     string channel_Name = modify_dlg.ChannelName;
 
                     NamelistMangr _namelist_dlg = NamelistMangr.GetInst();
-                    SeldeNexModel _device_mol = SeldeNexModel.GetInst();
+                    SeldeNexModel _device_model = SeldeNexModel.GetInst();
 
                     if (item.Type == NODETYPE.NODETYPE_DEVICE)
                     {
                         devId = item.DeviceId;
-                        _device_mol.updateInputchannelName(devId, -1, channel_Name);
+                        _device_model.updateInputchannelName(devId, -1, channel_Name);
                         _namelist_dlg.updateChannelNametoFile(devId, -1, channel_Name);
-                        _device_mol.updateDeviceName(devId, channel_Name);
+                        _device_model.updateDeviceName(devId, channel_Name);
 
                         gui.DevicePanel_.UpdateDeviceGridData();
                     }
                     else if (NODETYPE.NODETYPE_CHANNEL == item.Type)
                     {
-                        _device_mol.updateInputchannelName(devId, inputChannelId, channel_Name);
+                        _device_model.updateInputchannelName(devId, inputChannelId, channel_Name);
                         _namelist_dlg.updateChannelNametoFile(devId, inputChannelId, channel_Name);
                     }
                     ExpandTree();
@@ -1436,7 +1436,7 @@ namespace XSpliteS.GUII
             textBlockSourceSample.Header = tmpString;
 
             tmpString = UtilityDll.ReadIniData("input", "open_window", "Open Window", langConFile);
-            textBlockSourceSamp1le.Header = tmpString;
+            textBlockOpenWindow.Header = tmpString;
 
             tmpString = UtilityDll.ReadIniData("input", "openWindowMode", "WindowFrame", langConFile);
             openWindowWithFrameCheckbox.Content = tmpString;
@@ -1473,8 +1473,8 @@ namespace XSpliteS.GUII
                 if (bConnFlag)
                 {
                     //加场景进度条等待,连接大卡成功
-                    USBProcessBarWindow userChioceWin = new USBProcessBarWindow();
-                    bResult = userChioceWin.ShowDialog();
+                    USBProcessBarWindow userChoiceWin = new USBProcessBarWindow();
+                    bResult = userChoiceWin.ShowDialog();
                 }
 
                 if ((bConnFlag == true) && (bResult != true))
@@ -1530,7 +1530,7 @@ namespace XSpliteS.GUII
 
         }
 
-        private void comboBoxSouceSample_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void comboBoxSourceSample_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (gui.currentView != null)
             {
@@ -1629,7 +1629,7 @@ namespace XSpliteS.GUII
             }
         }
 
-        private void PlayButtun_Click(object sender, RoutedEventArgs e)
+        private void PlayButton_Click(object sender, RoutedEventArgs e)
         {
             if (mediaElementSample != null)
             {
@@ -1660,7 +1660,7 @@ namespace XSpliteS.GUII
             }
         }
 
-        private void StopButtun_Click(object sender, RoutedEventArgs e)
+        private void StopButton_Click(object sender, RoutedEventArgs e)
         {
             if (mediaElementSample != null)
             {
@@ -1676,7 +1676,7 @@ namespace XSpliteS.GUII
 
         }
 
-        private void MeidaBorder_MouseEnter(object sender, MouseEventArgs e)
+        private void MediaBorder_MouseEnter(object sender, MouseEventArgs e)
         {
             if ((int)SMK_MediaType.MediaType_Video == m_playSourceType
                 && !m_bShowControlBar

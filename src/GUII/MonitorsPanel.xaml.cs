@@ -79,8 +79,8 @@ namespace XSpliteS.GUII
                     b_monitorSelectGrid[i, j] = false;
                 }
             }
-            string  patm = @"\Images\monitor.png";
-            String url = Global.App_path + patm;
+            string  imagePath = @"\Images\monitor.png";
+            String url = Global.App_path + imagePath;
             m_urlSelectedGrid = new Uri(
                 url,
                 UriKind.Absolute);
@@ -122,8 +122,8 @@ namespace XSpliteS.GUII
             int rotationAngle = Global.dropdownMonitorRotation;
             // At 90 or 270 degrees the footprint swaps axes. A 384x216 screen with 2 mm bezels all
             // round takes 220 wide and 388 high instead of 388 by 220.
-            double screeenWidthBezel = rotationAngle % 180 == 0 ? monitorEntry.screenWidth + monitorWidth : monitorEntry.screenHeight + monitorHeight;
-            double screenHeightbezel = rotationAngle % 180 == 0 ? monitorEntry.screenHeight + monitorHeight : monitorEntry.screenWidth + monitorWidth;
+            double screenWidthBezel = rotationAngle % 180 == 0 ? monitorEntry.screenWidth + monitorWidth : monitorEntry.screenHeight + monitorHeight;
+            double screenHeightBezel = rotationAngle % 180 == 0 ? monitorEntry.screenHeight + monitorHeight : monitorEntry.screenWidth + monitorWidth;
 
             //根据grid的实际情况确定屏幕窗口的高度
             int rowCount = 0;
@@ -188,7 +188,7 @@ namespace XSpliteS.GUII
             // New monitors start at the wall's right edge (max.x). They are stacked so that the
             // last used row ends at max.y. With two rows of height 220 and gap 0, the first row
             // starts 440 above max.y.
-            double y = wall.max.y - rowCount * (screenHeightbezel + gap) + gap;
+            double y = wall.max.y - rowCount * (screenHeightBezel + gap) + gap;
 
             // Moves from the outer corner to the screen centre for each rotation. At 0 degrees x
             // grows by bezelLeft + screenWidth/2, for example 2 + 192 = 194.
@@ -230,8 +230,8 @@ namespace XSpliteS.GUII
                         id++;
                         Monitor monitor = new Monitor(new Vec2(0, 0)
                         {
-                            x = x + col * (screeenWidthBezel + gap),
-                            y = y + row * (screenHeightbezel + gap)
+                            x = x + col * (screenWidthBezel + gap),
+                            y = y + row * (screenHeightBezel + gap)
                         }, rotationAngle, false, monitorEntry.DotPitch, 0);
                         monitor.setMonitorEntry(monitorEntry);
                         gui.displayWall.addMonitor(monitor);
@@ -432,14 +432,14 @@ namespace XSpliteS.GUII
                     monitorEntry.screenHeight = pitch * monitorEntry.resolutionHeight;
 
                 }
-                uint roration = 0;
+                uint rotation = 0;
                 // Position and size come from the device channel, while the resolution, pitch and
                 // bezels come from the form fields.
                 double x = ledOutputChannel.p_hpos_f - monitorEntry.bezelLeft, y = ledOutputChannel.p_vpos_f - monitorEntry.bezelTop;
-                // roration is fixed at 0, so only case 0 runs and the channel's own rotation is
+                // rotation is fixed at 0, so only case 0 runs and the channel's own rotation is
                 // passed to the Monitor instead. The result is x = p_hpos_f + screenWidth/2, since
                 // the bezel subtracted above is added back.
-                switch (roration)
+                switch (rotation)
                 {
                     case 0:
                         x += monitorEntry.screenWidth / 2 + monitorEntry.bezelLeft;
@@ -539,11 +539,11 @@ namespace XSpliteS.GUII
                     monitorEntry.screenHeight = dWidth;
 
                 }
-                uint roration = 0;
+                uint rotation = 0;
                 double x = ledOutputChannel.p_hpos_f - monitorEntry.bezelLeft, y = ledOutputChannel.p_vpos_f - monitorEntry.bezelTop;
                 // Only case 0 is reached. The channel's top-left (p_hpos_f, p_vpos_f) moves to the
                 // screen centre: with width 384 and height 216 it moves by (192, 108).
-                switch (roration)
+                switch (rotation)
                 {
                     case 0:
                         x += monitorEntry.screenWidth / 2 + monitorEntry.bezelLeft;
@@ -646,11 +646,11 @@ namespace XSpliteS.GUII
                     }
 
                 }
-                uint roration = 0;
+                uint rotation = 0;
                 double x = ledOutputChannel.p_hpos_f - monitorEntry.bezelLeft, y = ledOutputChannel.p_vpos_f - monitorEntry.bezelTop;
                 // Only case 0 is reached here as well. The position is the channel's top-left plus
                 // half the screen size.
-                switch (roration)
+                switch (rotation)
                 {
                     case 0:
                         x += monitorEntry.screenWidth / 2 + monitorEntry.bezelLeft;
@@ -768,11 +768,11 @@ namespace XSpliteS.GUII
                     }
 
                 }
-                uint roration = 0;
+                uint rotation = 0;
                 double x = ledOutputChannel.p_hpos_f - monitorEntry.bezelLeft, y = ledOutputChannel.p_vpos_f - monitorEntry.bezelTop;
                 // Only case 0 is reached. The bezel taken off above cancels out, leaving the
                 // channel's top-left plus half the screen width and height.
-                switch (roration)
+                switch (rotation)
                 {
                     case 0:
                         x += monitorEntry.screenWidth / 2 + monitorEntry.bezelLeft;
@@ -879,7 +879,7 @@ namespace XSpliteS.GUII
         /// Only false does anything: every grid image is set to the unselected picture and every
         /// cell flag is cleared. true is ignored.
         /// </summary>
-        private void update_backgound_image_(bool enable)
+        private void update_background_image_(bool enable)
         {
             if (enable == false)
             {
@@ -950,7 +950,7 @@ namespace XSpliteS.GUII
                         // reset and Add is disabled.
                         if (select_state == 0)
                         {
-                            update_backgound_image_(false);
+                            update_background_image_(false);
                             addMonitorsButton.IsEnabled = false;
                         }
 
@@ -993,7 +993,7 @@ namespace XSpliteS.GUII
                         b_monitorSelectGrid[i, j] = false;
                     }
                 }
-                update_backgound_image_(false);
+                update_background_image_(false);
                 m_selectedList.Clear();
                 addMonitorsButton.IsEnabled = false;
                 
@@ -1142,7 +1142,7 @@ namespace XSpliteS.GUII
         /// Same stripping as string_to_int_value, but the parse goes through
         /// UtilityDll.MyDoubleParse. Empty text gives 0.
         /// </summary>
-        private double string_to_doubel_value(string strValuemm)
+        private double string_to_double_value(string strValuemm)
         {
             double dResult = 0;
 
@@ -1466,7 +1466,7 @@ namespace XSpliteS.GUII
         /// <summary>
         /// Loads device 1's current timing into the dialog.
         /// </summary>
-        private void adv_timming_Click(object sender, RoutedEventArgs e)
+        private void adv_timing_Click(object sender, RoutedEventArgs e)
         {
             AdvTimingDlg timeTest = new AdvTimingDlg();
             SMART_RESOLUTIONEX resolution = new SMART_RESOLUTIONEX();
@@ -1478,7 +1478,7 @@ namespace XSpliteS.GUII
             if (bResult.GetValueOrDefault() == true)
             {
                 ResolutionFile.PIXEL_INFO timeInfo = new ResolutionFile.PIXEL_INFO();
-                timeTest.getPixsel(ref timeInfo);
+                timeTest.getPixel(ref timeInfo);
             }
 
 
@@ -1504,8 +1504,8 @@ namespace XSpliteS.GUII
                 if (Global.bLoadFileLayoutMode == false)
                 {
                     ResolutionFile.PIXEL_INFO nPixelInfo = new ResolutionFile.PIXEL_INFO();
-                    ResolutionFile resoluteMagr = ResolutionFile.GetInst();
-                    if (resoluteMagr.GetResolutionById(resolutionId_, ref nPixelInfo))
+                    ResolutionFile resolutionMgr = ResolutionFile.GetInst();
+                    if (resolutionMgr.GetResolutionById(resolutionId_, ref nPixelInfo))
                     {
                         SeldeNexSDK nSeldeNexSDK = SeldeNexSDK.GetInst();
                         bool result = false;
@@ -1545,7 +1545,7 @@ namespace XSpliteS.GUII
                                 // success on a pass that actually sent.
                                 if (result && Global.bInit_ChangeResOK == true)
                                 {
-                                    gui.gui_.SaveOutputLedsLayoutPreOpertions();
+                                    gui.gui_.SaveOutputLedsLayoutPreOperations();
                                 }
                                 Global.bInit_ChangeResOK = true;
                                 ErrorCode.GetCodeStringById(Global.languageId, ErrorCode.ErrorStatusCode.ErrorCode_RESOLUTION_OK);
@@ -1710,9 +1710,9 @@ namespace XSpliteS.GUII
         public void AsynSaveLayout()
         {
             // Delegate BeginInvoke runs AsynSaveLayoutMethod on a thread pool thread and then
-            // calls AsynSaveLayouCallback there with "calback" as state.
+            // calls AsynSaveLayoutCallback there with "calback" as state.
             AsySaveSceneDelegate dgSaveScene = new AsySaveSceneDelegate(AsynSaveLayoutMethod);
-            dgSaveScene.BeginInvoke(this, new AsyncCallback(AsynSaveLayouCallback), "calback");
+            dgSaveScene.BeginInvoke(this, new AsyncCallback(AsynSaveLayoutCallback), "calback");
         }
         //设置输出参数
         //异步保存布局数据
@@ -1728,7 +1728,7 @@ namespace XSpliteS.GUII
             return data.ToString();
         }
 
-        public static void AsynSaveLayouCallback(IAsyncResult data)
+        public static void AsynSaveLayoutCallback(IAsyncResult data)
         {
             Console.WriteLine(data.AsyncState);
         }
@@ -1807,12 +1807,12 @@ namespace XSpliteS.GUII
                 // Square pixels: the vertical pitch is always set equal to the horizontal one.
                 ledOutputChannel.pix_vsize = ledOutputChannel.pix_hsize;
                 //屏幕左上角点
-                double utilityDoble = 0.0;
-                utilityDoble = utility.control_decimal_value(tpos.x,2);
-                ledOutputChannel.p_hpos_f = utilityDoble;
+                double utilityDouble = 0.0;
+                utilityDouble = utility.control_decimal_value(tpos.x,2);
+                ledOutputChannel.p_hpos_f = utilityDouble;
 
-                utilityDoble = utility.control_decimal_value(tpos.y, 2);
-                ledOutputChannel.p_vpos_f = utilityDoble;
+                utilityDouble = utility.control_decimal_value(tpos.y, 2);
+                ledOutputChannel.p_vpos_f = utilityDouble;
 
                 ledOutputChannel.h_start = ledOutputChannel.v_start = 0;
                 ledOutputChannel.mirror = (uint)(monitor.mirrorMode == true ? 1 : 0);
@@ -1860,8 +1860,8 @@ namespace XSpliteS.GUII
 
             }
             uint deviceID = 0;
-            uint ophych = 0;
-            uint indev = 0;
+            uint outputPhyCh = 0;
+            uint outputDevId = 0;
 
             // Second pass over every possible output id, four per device. With two devices that is
             // ids 1 to 8; if the wall holds ids 1, 2 and 5, then outputs 3, 4, 6, 7 and 8 are
@@ -1870,7 +1870,7 @@ namespace XSpliteS.GUII
             {
                 bool bNoExit = true;
                 deviceID = ((index - 1) / 4) + 1;    //第几设备卡出
-                ophych = ((index - 1) % 4) + 1;    //第几个输出口
+                outputPhyCh = ((index - 1) % 4) + 1;    //第几个输出口
 
                 foreach (var valueitem in teamByValuemaps)
                 {
@@ -1891,20 +1891,20 @@ namespace XSpliteS.GUII
 
                 if (bNoExit == true)
                 {
-                    SMART_LED_OUTPUTCHANNEL nSmartLedOutputchanel = new SMART_LED_OUTPUTCHANNEL();
+                    SMART_LED_OUTPUTCHANNEL nSmartLedOutputChannel = new SMART_LED_OUTPUTCHANNEL();
                     // Unused outputs take a copy of the last visible monitor's channel, including
                     // its pitch and bezels. Only the device, channel and size are changed. If no
                     // monitor was visible, this copies the freshly constructed channel from before
                     // the first loop.
-                    nSmartLedOutputchanel = validLedOutputChannel.Copy();
-                    nSmartLedOutputchanel.devId = deviceID;
-                    nSmartLedOutputchanel.phy_ch = ophych;
-                    nSmartLedOutputchanel.h_size = 0;
-                    nSmartLedOutputchanel.v_size = 0;
+                    nSmartLedOutputChannel = validLedOutputChannel.Copy();
+                    nSmartLedOutputChannel.devId = deviceID;
+                    nSmartLedOutputChannel.phy_ch = outputPhyCh;
+                    nSmartLedOutputChannel.h_size = 0;
+                    nSmartLedOutputChannel.v_size = 0;
                     //开始发送到主控
-                    indev = nSmartLedOutputchanel.devId;
-                    nSeldeNexSDK.SeldeNex_SetLedOutputChannel(indev, nSmartLedOutputchanel);
-                    nSeldeNexSDK.SeldeNex_SetLedScrFrame(indev, ophych, nSmartLedOutputchanel.vScreemEdge);
+                    outputDevId = nSmartLedOutputChannel.devId;
+                    nSeldeNexSDK.SeldeNex_SetLedOutputChannel(outputDevId, nSmartLedOutputChannel);
+                    nSeldeNexSDK.SeldeNex_SetLedScrFrame(outputDevId, outputPhyCh, nSmartLedOutputChannel.vScreemEdge);
 
                 }
             }
@@ -1941,7 +1941,7 @@ namespace XSpliteS.GUII
                     if(dlg != null)
                     {
                         Facturer nItemFacturer = dropdownManufacturer.SelectedItem as Facturer;
-                        dlg.SetCurrentFacuturer(nItemFacturer != null ? nItemFacturer.manufacturer : "");
+                        dlg.SetCurrentFacturer(nItemFacturer != null ? nItemFacturer.manufacturer : "");
                     }
                     
                     bool? bResult = dlg.ShowDialog();
@@ -1995,7 +1995,7 @@ namespace XSpliteS.GUII
 
         }
         //应用到单设备卡
-        private void ApllyToSingleDeviceButton_Click(object sender, RoutedEventArgs e)
+        private void ApplyToSingleDeviceButton_Click(object sender, RoutedEventArgs e)
         {
             // Each selected monitor applies the form to its whole device. Two selected monitors on
             // one device apply the same values twice.
@@ -2021,7 +2021,7 @@ namespace XSpliteS.GUII
             }
         }
         //应用到单显示器
-        private void ApllyToSingleMonitorButton_Click(object sender, RoutedEventArgs e)
+        private void ApplyToSingleMonitorButton_Click(object sender, RoutedEventArgs e)
         {
             //应用到单显示器
             try
@@ -2064,7 +2064,7 @@ namespace XSpliteS.GUII
             temp = UtilityDll.ReadIniData("output", "lable_angle", "", fileName);
             label_angle.Content = temp ;
             temp = UtilityDll.ReadIniData("output", "btn_adv_time", "", fileName);
-            adv_timming.Content = temp;
+            adv_timing.Content = temp;
             temp = UtilityDll.ReadIniData("output", "btn_rotate_all_monitors", "", fileName);
             btn_rotateAll.Content = temp;
             temp = UtilityDll.ReadIniData("output", "btn_add_output", "", fileName);
@@ -2252,8 +2252,8 @@ namespace XSpliteS.GUII
                                         tag = (int)img.Tag;
                                         if (tag == (m_selectedList[i].row * 2 + m_selectedList[i].col))
                                         {
-                                            string patm = @"\Images\Inactive.jpg";
-                                            String url = Global.App_path + patm;
+                                            string imagePath = @"\Images\Inactive.jpg";
+                                            String url = Global.App_path + imagePath;
                                             Uri url2 = new Uri(
                                                 url,
                                                 UriKind.Absolute);
@@ -2306,7 +2306,7 @@ namespace XSpliteS.GUII
                         b_monitorSelectGrid[i, j] = false;
                     }
                 }
-                update_backgound_image_(false);
+                update_background_image_(false);
                 m_selectedList.Clear();
             }
         }
@@ -2332,7 +2332,7 @@ namespace XSpliteS.GUII
                 return;
             }
             //实际旋转
-            if (!isNumberic(strRotationCTRL))
+            if (!isNumeric(strRotationCTRL))
             {
                 tip = ErrorCode.GetCodeStringById(Global.languageId, ErrorCode.ErrorStatusCode.ErrorCode_SET_Angle_Error);
          
@@ -2344,7 +2344,7 @@ namespace XSpliteS.GUII
                 dialog.ShowDialog();
                 return;
             }
-            // isNumberic allows digits only, so negative and decimal text was already rejected
+            // isNumeric allows digits only, so negative and decimal text was already rejected
             // above. A digit string beyond int range reads as 0, as values above 360 do.
             int iRotation;
             int.TryParse(strRotationCTRL, out iRotation);
@@ -2360,7 +2360,7 @@ namespace XSpliteS.GUII
         /// Accepts only the characters 0 to 9. The empty string returns true, which is why
         /// btn_rotateAll_Click checks for it first.
         /// </summary>
-        public bool isNumberic(string str)
+        public bool isNumeric(string str)
         {
             char[] temp = new char[str.Length];
 
@@ -2424,7 +2424,7 @@ namespace XSpliteS.GUII
                         task.m_currentAngle = 0;
                     }
 
-                   var disPlatTask = gui.gui_.Dispatcher;
+                   var dispatcher = gui.gui_.Dispatcher;
                    // The action is built once and reused. It reads task.m_currentAngle when it
                    // runs, not when it was built.
                    if (rotateAction == null)
@@ -2438,7 +2438,7 @@ namespace XSpliteS.GUII
                    }
                    // Invoke waits for the UI thread to finish the rotate and redraw. A full turn
                    // therefore takes at least 360 * 50 ms = 18 s.
-                   disPlatTask.Invoke(rotateAction);
+                   dispatcher.Invoke(rotateAction);
 
                     Thread.Sleep(50);
                   

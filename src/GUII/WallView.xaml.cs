@@ -614,7 +614,7 @@ namespace XSpliteS.GUII
         /// Rebuilds the device list from m_devIpLists with 1-based Ids in list order. A stored
         /// position wins over the default layout.
         /// </summary>
-        public void InitDispalyDevice(double xDeviceOffset = 1250, double yDeviceOffset = -500, double height = 500)
+        public void InitDisplayDevice(double xDeviceOffset = 1250, double yDeviceOffset = -500, double height = 500)
         {
             gui.displayWall.seldeNexDevices.Clear();
             int count = SeldeNexModel.m_devIpLists.Count;
@@ -1287,7 +1287,7 @@ namespace XSpliteS.GUII
                 List<Input> inputList = gui.displayWall.inputs;
 
                 //check mouse up on the selected input first to allow overlapping inputs to be selected
-                bool inputDownFalg = false;
+                bool inputDownFlag = false;
                 for (int i = inputList.Count - 1; i >= 0; --i)
                 {
                     Input input = inputList[i];
@@ -1302,7 +1302,7 @@ namespace XSpliteS.GUII
                         HitResult hit = rect.doHitTest(pt.x, pt.y, resizeTolerance, resizeTolerance);
                         if (hit != HitResult.Outside)
                         {
-                            inputDownFalg = true;
+                            inputDownFlag = true;
                             // An arrow cursor means the press is not on an edge, so it counts as a
                             // move. A resize cursor keeps the edge hit and records the opposite
                             // anchor.
@@ -1334,7 +1334,7 @@ namespace XSpliteS.GUII
 
                 }
 
-                if (!inputDownFalg)
+                if (!inputDownFlag)
                 {
                     for (int i = inputList.Count - 1; i >= 0; --i)
                     {
@@ -1389,7 +1389,7 @@ namespace XSpliteS.GUII
 
                 // When the selected input was not hit, a move left over from the previous press is
                 // cancelled.
-                if (!inputDownFalg)
+                if (!inputDownFlag)
                 {
                     if (inputHitResult == HitResult.Inside)
                     {
@@ -1626,7 +1626,7 @@ namespace XSpliteS.GUII
             }
         }
 
-        public void mirrorMonintor(bool mirror)
+        public void mirrorMonitor(bool mirror)
         {
             for (int i = 0; i < selectedMonitors.Count; i++)
             {
@@ -1714,7 +1714,7 @@ namespace XSpliteS.GUII
             }
             double yoffset = centre.y;
 
-            gui.currentView.InitDispalyDevice(xdev, yoffset, height);
+            gui.currentView.InitDisplayDevice(xdev, yoffset, height);
 
         }
         #endregion

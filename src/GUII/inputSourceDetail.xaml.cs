@@ -201,19 +201,19 @@ namespace XSpliteS.GUII
                     {
                         Vec2 pos = gui.selectedInput.position;
                         Vec2 pos1 = pos;
-                        double vvvhdddd = ((double)gui.selectedInput.resolutionHeight) * 1.0 /
+                        double fitHeight = ((double)gui.selectedInput.resolutionHeight) * 1.0 /
                             ((double)gui.selectedInput.resolutionWidth) * width;
 
                         double height = gui.selectedInput.width;
                         double width1 = gui.selectedInput.height;
                         pos1.x = pos1.x + (width - height) / 2.0;
-                        pos1.y = pos1.y + (vvvhdddd - width1) / 2.0;
+                        pos1.y = pos1.y + (fitHeight - width1) / 2.0;
                         gui.selectedInput.position = pos1;
                         gui.selectedInput.width = width;
-                        gui.selectedInput.height = vvvhdddd;
+                        gui.selectedInput.height = fitHeight;
                         gui.redrawCanvas();
-                        update_SmartWindowPos(devId, WinId, SourceId, left, 0.0 - top, width, vvvhdddd);
-                        selected_monitor_region_height.setValue(vvvhdddd);
+                        update_SmartWindowPos(devId, WinId, SourceId, left, 0.0 - top, width, fitHeight);
+                        selected_monitor_region_height.setValue(fitHeight);
                     }
                 }
             }
@@ -273,19 +273,19 @@ namespace XSpliteS.GUII
                     {
                         Vec2 pos = gui.selectedInput.position;
                         Vec2 pos1 = pos;
-                        double vvvhdddd = ((double)gui.selectedInput.resolutionWidth) * 1.0 /
+                        double fitHeight = ((double)gui.selectedInput.resolutionWidth) * 1.0 /
                             ((double)gui.selectedInput.resolutionHeight) * height;
 
                         double width = gui.selectedInput.height;
                         double height1 = gui.selectedInput.width;
                         pos1.y = pos1.y + (height - width) / 2.0;
-                        pos1.x = pos1.x + (vvvhdddd - height1) / 2.0;
+                        pos1.x = pos1.x + (fitHeight - height1) / 2.0;
                         gui.selectedInput.position = pos1;
                         gui.selectedInput.height = height;
-                        gui.selectedInput.width = vvvhdddd;
+                        gui.selectedInput.width = fitHeight;
                         gui.redrawCanvas();
-                        update_SmartWindowPos(devId, WinId, SourceId, left, 0.0 - top, vvvhdddd, height);
-                        selected_monitor_region_width.setValue(vvvhdddd);
+                        update_SmartWindowPos(devId, WinId, SourceId, left, 0.0 - top, fitHeight, height);
+                        selected_monitor_region_width.setValue(fitHeight);
                     }
                 }
             }
@@ -378,13 +378,13 @@ namespace XSpliteS.GUII
             string value;
             string src_filename = Global.App_path + "/Data/Language/" + lang + ".txt";
             value = UtilityDll.ReadIniData("input_detail", "label_left", "", src_filename);
-            lable_left.Content = value;
+            label_left.Content = value;
             value = UtilityDll.ReadIniData("input_detail", "label_top", "", src_filename);
-            lable_top.Content = value;
+            label_top.Content = value;
             value = UtilityDll.ReadIniData("input_detail", "label_width", "", src_filename);
-            lable_width.Content = value;
+            label_width.Content = value;
             value = UtilityDll.ReadIniData("input_detail", "label_height", "", src_filename);
-            lable_height.Content = value;
+            label_height.Content = value;
             value = UtilityDll.ReadIniData("input_detail", "btn_delWin", "", src_filename);
             deleteWindow.Content = value;
 
@@ -412,10 +412,10 @@ namespace XSpliteS.GUII
             top_tip.Visibility = vv;
             left_tip.Visibility = vv;
 
-            lable_left.Visibility = vv;
-            lable_top.Visibility = vv;
-            lable_width.Visibility = vv;
-            lable_height.Visibility = vv;
+            label_left.Visibility = vv;
+            label_top.Visibility = vv;
+            label_width.Visibility = vv;
+            label_height.Visibility = vv;
 
             selected_monitor_region_left.Visibility = vv;
             selected_monitor_region_top.Visibility = vv;

@@ -439,7 +439,7 @@ namespace XSpliteS.UContrl
         /// Empty text gives 0. The "mm" suffix and surrounding whitespace are removed before the
         /// text is passed to UtilityDll.MyDoubleParse.
         /// </summary>
-        private double string_to_doubel_value(string strValuemm)
+        private double string_to_double_value(string strValuemm)
         {
             double valud = 0;
             if (strValuemm.Length > 0)
@@ -465,7 +465,7 @@ namespace XSpliteS.UContrl
         public int getIntValue()
         {
             string text = this.Text;
-            double valData = string_to_doubel_value(text);
+            double valData = string_to_double_value(text);
             int intValue = (int)valData;
             return intValue;
         }
@@ -474,7 +474,7 @@ namespace XSpliteS.UContrl
         {
             double data = 0;
             string text = this.Text;
-            data = string_to_doubel_value(text);
+            data = string_to_double_value(text);
             return data;
         }
 

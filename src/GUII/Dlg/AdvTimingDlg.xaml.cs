@@ -54,7 +54,7 @@ namespace XSpliteS.GUII.Dlg
             pixinfo.Transmit(res);
             m_pixel = pixinfo;
         }
-        public bool getPixsel(ref PIXEL_INFO vPixel)
+        public bool getPixel(ref PIXEL_INFO vPixel)
         {
             vPixel = m_pixel;
             return true;
@@ -96,7 +96,7 @@ namespace XSpliteS.GUII.Dlg
             pixel.HPOLARITY = h_polarity.SelectedIndex;
             pixel.VPOLARITY = v_polarity.SelectedIndex;
             
-            // m_pixel is updated before the device call, so getPixsel returns the edited values
+            // m_pixel is updated before the device call, so getPixel returns the edited values
             // whether or not SeldeNex_SetAllDevicesResolution succeeds.
             m_pixel = pixel;
 

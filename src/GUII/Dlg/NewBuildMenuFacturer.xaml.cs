@@ -25,7 +25,7 @@ namespace XSpliteS.GUII.Dlg {
             comboFacturerModel.SelectedValuePath = "ID";
         }
 
-        public void SetCurrentFacuturer(string name) {
+        public void SetCurrentFacturer(string name) {
             var MonitorDb = Model.MonitorDatabase.getInstance().getManufacturerList();
             for (int i = 0; i < MonitorDb.Count; ++i) {
                 if (MonitorDb[i].manufacturer == name) {
