@@ -14,9 +14,9 @@ namespace XSpliteS.UContrl
     /// keypad decimal key while the text has no '.', pass unhandled. Every other key, Enter
     /// included, is marked handled.
     /// </summary>
-    public class DigtalEdit : TextBox
+    public class DigitalEdit : TextBox
     {
-        public DigtalEdit()
+        public DigitalEdit()
         {
 
         }
@@ -57,13 +57,13 @@ namespace XSpliteS.UContrl
     /// Integer TextBox kept within MinimumValue..MaxmumValue, which default to 0 and 20. Typing is
     /// clamped against the maximum only; the minimum is applied when focus is lost.
     /// </summary>
-    public class DigtalEdit2 : TextBox
+    public class DigitalEdit2 : TextBox
     {
         public static DependencyProperty MinimumValueProperty = DependencyProperty.RegisterAttached("MinimumValue",
-            typeof(int), typeof(DigtalEdit2), new FrameworkPropertyMetadata(int.Parse("0")));
+            typeof(int), typeof(DigitalEdit2), new FrameworkPropertyMetadata(int.Parse("0")));
 
         public static DependencyProperty MaxmumValueProperty = DependencyProperty.RegisterAttached("MaxmumValue",
-            typeof(int), typeof(DigtalEdit2), new FrameworkPropertyMetadata(int.Parse("20")));
+            typeof(int), typeof(DigitalEdit2), new FrameworkPropertyMetadata(int.Parse("20")));
 
 
         public int MinimumValue
@@ -78,7 +78,7 @@ namespace XSpliteS.UContrl
         }
 
 
-        public DigtalEdit2() { }
+        public DigitalEdit2() { }
 
 
 
@@ -552,9 +552,9 @@ namespace XSpliteS.UContrl
         }
     }
     /// 旋转 小数字框
-    public class DigtalSpinEdit : DigtalEdit
+    public class DigitalSpinEdit : DigitalEdit
     {/* 输入数字，鼠标滚轮上下滚动 可以加减  */
-        public DigtalSpinEdit()
+        public DigitalSpinEdit()
         {
 
         }
@@ -595,7 +595,7 @@ namespace XSpliteS.UContrl
 
     /// <summary>
     /// Integer TextBox held within MinimumValue..MaxmumValue, defaulting to 0 and 20. Unlike
-    /// DigtalEdit2, it also enforces the minimum while typing and on every text change, once the
+    /// DigitalEdit2, it also enforces the minimum while typing and on every text change, once the
     /// text has as many digits as the minimum.
     /// </summary>
     public class DigPortEdit : TextBox

@@ -6,7 +6,7 @@ using XSpliteS.Model;
 namespace XSpliteS.GUII.Dlg
 {
     /// <summary>
-    /// ModifyName.xaml 的交互逻辑
+    /// ModifyNameDlg.xaml 的交互逻辑
     /// </summary>
     public partial class ModifyNameDlg : Window
     {
