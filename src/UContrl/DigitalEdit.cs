@@ -24,7 +24,7 @@ namespace XSpliteS.UContrl
         protected override void OnKeyDown(KeyEventArgs e)
         {
             TextBox textbox = (TextBox)e.Source;
-            string json = textbox.Text;
+            string content = textbox.Text;
             if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key == Key.Decimal)
             {
                 if (textbox.Text.Contains(".") && e.Key == Key.Decimal)
@@ -54,7 +54,7 @@ namespace XSpliteS.UContrl
     }
 
     /// <summary>
-    /// Integer TextBox kept within MinimumValue..MaxmumValue, which default to 0 and 20. Typing is
+    /// Integer TextBox kept within MinimumValue..MaximumValue, which default to 0 and 20. Typing is
     /// clamped against the maximum only; the minimum is applied when focus is lost.
     /// </summary>
     public class DigitalEdit2 : TextBox
@@ -62,7 +62,7 @@ namespace XSpliteS.UContrl
         public static DependencyProperty MinimumValueProperty = DependencyProperty.RegisterAttached("MinimumValue",
             typeof(int), typeof(DigitalEdit2), new FrameworkPropertyMetadata(int.Parse("0")));
 
-        public static DependencyProperty MaxmumValueProperty = DependencyProperty.RegisterAttached("MaxmumValue",
+        public static DependencyProperty MaximumValueProperty = DependencyProperty.RegisterAttached("MaximumValue",
             typeof(int), typeof(DigitalEdit2), new FrameworkPropertyMetadata(int.Parse("20")));
 
 
@@ -71,10 +71,10 @@ namespace XSpliteS.UContrl
             get => (int)GetValue(MinimumValueProperty);
             set => SetValue(MinimumValueProperty, value);
         }
-        public int MaxmumValue
+        public int MaximumValue
         {
-            get => (int)GetValue(MaxmumValueProperty);
-            set => SetValue(MaxmumValueProperty, value);
+            get => (int)GetValue(MaximumValueProperty);
+            set => SetValue(MaximumValueProperty, value);
         }
 
 
@@ -94,7 +94,7 @@ namespace XSpliteS.UContrl
         protected override void OnPreviewKeyDown(KeyEventArgs e)
         {
             TextBox textbox = (TextBox)e.Source;
-            string json = textbox.Text;
+            string content = textbox.Text;
             Key key = e.Key;
             if (!(key >= Key.NumPad0 && key <= Key.NumPad9))
             {
@@ -114,7 +114,7 @@ namespace XSpliteS.UContrl
         /// </summary>
         protected override void OnTextInput(TextCompositionEventArgs e)
         {
-            String json = "";
+            String content = "";
 
             TextBox textbox = (TextBox)e.Source;
 
@@ -122,18 +122,18 @@ namespace XSpliteS.UContrl
             // Empty or unparsable text leaves val at 0, which counts as within range.
             int.TryParse(textbox.Text, out val);
 
-            if (val <= MaxmumValue)
+            if (val <= MaximumValue)
             {
                 base.OnTextInput(e);
 
-                json = textbox.Text;
+                content = textbox.Text;
 
-                int.TryParse(json, out val);
-                // Example with MaxmumValue 20: text "5" plus a typed "7" gives "57", which becomes
+                int.TryParse(content, out val);
+                // Example with MaximumValue 20: text "5" plus a typed "7" gives "57", which becomes
                 // "20".
-                if (val > MaxmumValue)
+                if (val > MaximumValue)
                 {
-                    textbox.Text = MaxmumValue.ToString();
+                    textbox.Text = MaximumValue.ToString();
                     int len = textbox.Text.Length;
                     // Caret moves to the end so the next digit is appended rather than inserted in
                     // front.
@@ -145,7 +145,7 @@ namespace XSpliteS.UContrl
             {
                 // The current text already exceeds the maximum, so the typed character is dropped
                 // and the text is reset to the maximum.
-                textbox.Text = MaxmumValue.ToString();
+                textbox.Text = MaximumValue.ToString();
             }
         }
 
@@ -160,9 +160,9 @@ namespace XSpliteS.UContrl
             TextBox textbox = (TextBox)e.Source;
             int val = 0;
             int.TryParse(textbox.Text, out val);
-            if (val > MaxmumValue)
+            if (val > MaximumValue)
             {
-                textbox.Text = MaxmumValue.ToString();
+                textbox.Text = MaximumValue.ToString();
                 return;
             }
 
@@ -311,12 +311,12 @@ namespace XSpliteS.UContrl
         protected override void OnMouseDown(System.Windows.Input.MouseButtonEventArgs e)
         {
             TextBox text = (TextBox)e.Source;
-            string json = text.Text;
+            string content = text.Text;
             string temp = " mm";
-            if (json.Contains(temp))
+            if (content.Contains(temp))
             {
-                string json2 = json.Replace("mm", "");
-                string value = json2.Trim(' ');
+                string content2 = content.Replace("mm", "");
+                string value = content2.Trim(' ');
                 text.Text = value;
             }
 
@@ -383,12 +383,12 @@ namespace XSpliteS.UContrl
         {
             base.OnGotFocus(e);
             TextBox text = (TextBox)e.Source;
-            string json = text.Text;
+            string content = text.Text;
             string temp = " mm";
-            if (json.Contains(temp))
+            if (content.Contains(temp))
             {
-                string json2 = json.Replace("mm", "");
-                string value = json2.Trim(' ');
+                string content2 = content.Replace("mm", "");
+                string value = content2.Trim(' ');
                 text.Text = value;
             }
             text.SelectAll();
@@ -441,7 +441,7 @@ namespace XSpliteS.UContrl
         /// </summary>
         private double string_to_double_value(string strValuemm)
         {
-            double valud = 0;
+            double result = 0;
             if (strValuemm.Length > 0)
             {
                 string temp;
@@ -454,9 +454,9 @@ namespace XSpliteS.UContrl
                 {
                     temp = strValuemm.Trim();
                 }
-                valud = UtilityDll.MyDoubleParse(temp);
+                result = UtilityDll.MyDoubleParse(temp);
             }
-            return valud;
+            return result;
         }
 
         /// <summary>
@@ -486,33 +486,33 @@ namespace XSpliteS.UContrl
         public void setValue(double value)
         {
             int decimalCount = this.decimalCount;
-            string json = value.ToString();
+            string content = value.ToString();
 
-            string strNew = json;
-            int n = json.Length;
+            string strNew = content;
+            int n = content.Length;
             // The separator comes from the current culture, which is the same culture
             // value.ToString() used.
-            int index = json.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
+            int index = content.IndexOf(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator);
             if (index > 0)
             {
                 if (2 == decimalCount)
                 {
                     if ((n - index) >= 3)
-                        strNew = json.Substring(0, index + 3);
+                        strNew = content.Substring(0, index + 3);
                     else
-                        strNew = json;
+                        strNew = content;
                 }
                 else
                 {
                     if ((n - index) >= 4)
-                        strNew = json.Substring(0, index + 4);
+                        strNew = content.Substring(0, index + 4);
                     else
-                        strNew = json;
+                        strNew = content;
                 }
             }
             else
             {
-                strNew = json;
+                strNew = content;
             }
 
             this.Text = strNew + " mm";
@@ -594,7 +594,7 @@ namespace XSpliteS.UContrl
     }
 
     /// <summary>
-    /// Integer TextBox held within MinimumValue..MaxmumValue, defaulting to 0 and 20. Unlike
+    /// Integer TextBox held within MinimumValue..MaximumValue, defaulting to 0 and 20. Unlike
     /// DigitalEdit2, it also enforces the minimum while typing and on every text change, once the
     /// text has as many digits as the minimum.
     /// </summary>
@@ -603,7 +603,7 @@ namespace XSpliteS.UContrl
         public static DependencyProperty MinimumValueProperty = DependencyProperty.RegisterAttached("MinimumValue",
            typeof(int), typeof(DigPortEdit), new FrameworkPropertyMetadata(int.Parse("0")));
 
-        public static DependencyProperty MaxmumValueProperty = DependencyProperty.RegisterAttached("MaxmumValue",
+        public static DependencyProperty MaximumValueProperty = DependencyProperty.RegisterAttached("MaximumValue",
             typeof(int), typeof(DigPortEdit), new FrameworkPropertyMetadata(int.Parse("20")));
 
 
@@ -612,10 +612,10 @@ namespace XSpliteS.UContrl
             get => (int)GetValue(MinimumValueProperty);
             set => SetValue(MinimumValueProperty, value);
         }
-        public int MaxmumValue
+        public int MaximumValue
         {
-            get => (int)GetValue(MaxmumValueProperty);
-            set => SetValue(MaxmumValueProperty, value);
+            get => (int)GetValue(MaximumValueProperty);
+            set => SetValue(MaximumValueProperty, value);
         }
 
 
@@ -655,32 +655,32 @@ namespace XSpliteS.UContrl
         }
         protected override void OnTextInput(TextCompositionEventArgs e)
         {
-            String json = "";
+            String content = "";
 
             System.Windows.Controls.TextBox textbox = (System.Windows.Controls.TextBox)e.Source;
 
             int val = 0;
             int.TryParse(textbox.Text, out val);
 
-            if (val <= MaxmumValue)
+            if (val <= MaximumValue)
             {
                 base.OnTextInput(e);
 
-                json = textbox.Text;
+                content = textbox.Text;
 
-                int.TryParse(json, out val);
+                int.TryParse(content, out val);
                 // Uses >=, so reaching the maximum exactly also rewrites the text. With maximum
                 // 255, "25" plus a typed "6" gives "256", which becomes "255".
-                if (val >= MaxmumValue)
+                if (val >= MaximumValue)
                 {
-                    textbox.Text = MaxmumValue.ToString();
+                    textbox.Text = MaximumValue.ToString();
                     int len = textbox.Text.Length;
                     textbox.SelectionStart = len;
                 }
 
                 // val is the value after insertion, so a "0" typed into an empty box with minimum
                 // 1 becomes "1". Text shorter than the minimum's digits may still grow into range.
-                if (val <= MinimumValue && json.Length >= MinimumValue.ToString().Length)
+                if (val <= MinimumValue && content.Length >= MinimumValue.ToString().Length)
                 {
                     textbox.Text = MinimumValue.ToString();
                     int len = textbox.Text.Length;
@@ -690,7 +690,7 @@ namespace XSpliteS.UContrl
             }
             else
             {
-                textbox.Text = MaxmumValue.ToString();
+                textbox.Text = MaximumValue.ToString();
             }
         }
 
@@ -701,9 +701,9 @@ namespace XSpliteS.UContrl
             System.Windows.Controls.TextBox textbox = (System.Windows.Controls.TextBox)e.Source;
             int val = 0;
             int.TryParse(textbox.Text, out val);
-            if (val > MaxmumValue)
+            if (val > MaximumValue)
             {
-                textbox.Text = MaxmumValue.ToString();
+                textbox.Text = MaximumValue.ToString();
                 return;
             }
 

@@ -43,7 +43,7 @@ namespace XSpliteS.GUII.Dlg
 
         PIXEL_INFO m_pixel = new PIXEL_INFO();
 
-        public void loadPixsel(PIXEL_INFO vPixel)
+        public void loadPixel(PIXEL_INFO vPixel)
         {
             m_pixel = vPixel;
         }
@@ -184,11 +184,11 @@ namespace XSpliteS.GUII.Dlg
             package = UtilityDll.ReadIniData("AdvTiming", "sync_width", "", language_pack);
             label_sync_width.Text = package;
             package = UtilityDll.ReadIniData("AdvTiming", "front_porch", "", language_pack);
-            label_front_forch.Text = package;
+            label_front_porch.Text = package;
             package = UtilityDll.ReadIniData("AdvTiming", "polarity", "", language_pack);
             label_polarity.Text = package;
             package = UtilityDll.ReadIniData("AdvTiming", "fresh_rate", "", language_pack);
-            lable_fresh_rate.Text = package;
+            label_fresh_rate.Text = package;
             package = UtilityDll.ReadIniData("AdvTiming", "btn_apply", "", language_pack);
             Apply.Content = package;
             package = UtilityDll.ReadIniData("AdvTiming", "btn_exit", "", language_pack);

@@ -25,7 +25,7 @@ namespace XSpliteS.GUII.Dlg
         /// </summary>
         string m_delete_scene_question = "";
         string m_save_scene_OK = "";
-        string m_save_scnne_Error = "";
+        string m_save_scene_Error = "";
         string m_call_scene_OK = "";
         string m_call_scene_Error = "";
 
@@ -69,7 +69,7 @@ namespace XSpliteS.GUII.Dlg
             this.m_delete_scene_question = content;
 
             m_save_scene_OK = UtilityDll.ReadIniData("dev", "save_scene_OK", "", filePath);
-            m_save_scnne_Error = UtilityDll.ReadIniData("dev", "save_scene_Error", "", filePath);
+            m_save_scene_Error = UtilityDll.ReadIniData("dev", "save_scene_Error", "", filePath);
 
             m_call_scene_OK = UtilityDll.ReadIniData("dev", "call_scene_OK", "", filePath);
             m_call_scene_Error = UtilityDll.ReadIniData("dev", "call_scene_Error", "", filePath);
@@ -121,7 +121,7 @@ namespace XSpliteS.GUII.Dlg
         /// <summary>
         /// Saves the current device state into the selected slot, overwriting it.
         /// </summary>
-        private void MenuItem_Click_SaveSence(object sender, RoutedEventArgs e)
+        private void MenuItem_Click_SaveScene(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
 
@@ -162,7 +162,7 @@ namespace XSpliteS.GUII.Dlg
              }
         }
 
-        private void MenuItem_Click_ModifySenceName(object sender, RoutedEventArgs e)
+        private void MenuItem_Click_ModifySceneName(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
 
@@ -188,7 +188,7 @@ namespace XSpliteS.GUII.Dlg
         /// <summary>
         /// Only an existing scene can be deleted, and only after the user confirms.
         /// </summary>
-        private void MenuItem_Click_DeleteSence(object sender, RoutedEventArgs e)
+        private void MenuItem_Click_DeleteScene(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
 
@@ -297,7 +297,7 @@ namespace XSpliteS.GUII.Dlg
             else
             {
                 TipDlg dlg = new TipDlg();
-                dlg.SetInfor(this.m_save_scnne_Error);
+                dlg.SetInfor(this.m_save_scene_Error);
                 dlg.ShowDialog();
 
             }
@@ -324,7 +324,7 @@ namespace XSpliteS.GUII.Dlg
             }
         }
 
-        private void MenuItem_Click_CallSence(object sender, RoutedEventArgs e)
+        private void MenuItem_Click_CallScene(object sender, RoutedEventArgs e)
         {
             e.Handled = true;
 

@@ -103,7 +103,7 @@ namespace XSpliteS.GUII.Dlg
             message = UtilityDll.ReadIniData("ModifyName", "Title", "", file_path);
             this.Title = message;
             message = UtilityDll.ReadIniData("ModifyName", "label_name", "", file_path);
-            this.lable_name.Text = message;
+            this.label_name.Text = message;
             if (Global.SetWindowIcon() != null)
             {
                 this.Icon = Global.SetWindowIcon();

@@ -48,10 +48,10 @@ namespace XSpliteS.GUII.Dlg {
         }
         private void buttonApply_Click(object sender, RoutedEventArgs e)
         {
-            string str_faturer = comboFacturer.Text;
+            string str_facturer = comboFacturer.Text;
             string str_model = comboFacturerModel.Text;
             // The dialog closes only when both boxes hold text; otherwise it stays open.
-            if (str_faturer.Length > 0 && str_model.Length > 0) {
+            if (str_facturer.Length > 0 && str_model.Length > 0) {
                 this.DialogResult = true;
             }
             return;

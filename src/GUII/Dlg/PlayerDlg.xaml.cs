@@ -184,7 +184,7 @@ namespace XSpliteS.GUII.Dlg
         {
         }
 
-        #region ==switch langugage==
+        #region ==switch language==
         //切换语言
         private void switch_language(String lang)
         {

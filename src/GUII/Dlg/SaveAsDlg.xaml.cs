@@ -87,7 +87,7 @@ namespace XSpliteS.GUII.Dlg {
             string layoutName = "";
             layoutName = this.comboxLayoutName.Text;
           
-            layoutName = deleteIlligalChars(layoutName);
+            layoutName = deleteIllegalChars(layoutName);
 
             this.comboxLayoutName.Text = layoutName;
 
@@ -104,7 +104,7 @@ namespace XSpliteS.GUII.Dlg {
         /// Removes *, &lt;, &gt;, \, /, :, |, ? and '.' wherever they appear. For example,
         /// "a:b.xml" becomes "abxml".
         /// </summary>
-        private string deleteIlligalChars(string layoutName) {
+        private string deleteIllegalChars(string layoutName) {
 
             if (layoutName.Contains('*')) {
                 layoutName = layoutName.Replace("*", "");
@@ -143,9 +143,9 @@ namespace XSpliteS.GUII.Dlg {
         /// </summary>
         private void getLayoutFile() {
             string path = Model.Global.App_path + "\\Layout";
-            DirectoryInfo dirctory = new DirectoryInfo(path);
-            if (dirctory.Exists) {
-                FileInfo[] fileArray = dirctory.GetFiles();
+            DirectoryInfo directory = new DirectoryInfo(path);
+            if (directory.Exists) {
+                FileInfo[] fileArray = directory.GetFiles();
                 List<LayoutFileItem> list = new List<LayoutFileItem>();
                 for (int i = 0; i < fileArray.Length; i++) {
                     string filestring = fileArray[i].Name;

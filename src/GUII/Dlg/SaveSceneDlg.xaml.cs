@@ -67,14 +67,14 @@ namespace XSpliteS.GUII.Dlg
             this.textBoxID.IsEnabled = bIsSave;
         }
 
-        public void setSceneId(int nSenceId)
+        public void setSceneId(int nSceneId)
         {
-            this.textBoxID.Text = nSenceId.ToString();
+            this.textBoxID.Text = nSceneId.ToString();
         }
 
-        public void setSceneName(string strSenceName)
+        public void setSceneName(string strSceneName)
         {
-            this.textBoxName.Text = strSenceName;
+            this.textBoxName.Text = strSceneName;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace XSpliteS.GUII.Dlg
         {
             m_backgroundworker.DoWork += new DoWorkEventHandler(backgroundWork_DoWork);
             m_backgroundworker.RunWorkerCompleted += CompleteWork;
-            m_backgroundworker.ProgressChanged += ProgessChanged;
+            m_backgroundworker.ProgressChanged += ProgressChanged;
             // Both flags must be set before RunWorkerAsync, because ReportProgress and CancelAsync
             // throw without them.
             m_backgroundworker.WorkerReportsProgress = true;
@@ -60,7 +60,7 @@ namespace XSpliteS.GUII.Dlg
                 return;
             }
         }
-        public void ProgessChanged(object sender, ProgressChangedEventArgs e)
+        public void ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             progressBarJob.Value = e.ProgressPercentage;
         }

@@ -37,10 +37,10 @@ namespace XSpliteS.GUII.Dlg
             }
         }
         /// <summary>
-        /// Scans Layout for an .xml file whose name contains delteFile, then deletes
-        /// Layout\delteFile. It stops at the first match.
+        /// Scans Layout for an .xml file whose name contains layoutName, then deletes
+        /// Layout\layoutName. It stops at the first match.
         /// </summary>
-        private void deleteFile(string delteFile)
+        private void deleteFile(string layoutName)
         {
             string path = Global.App_path + "\\Layout";
             DirectoryInfo dirf = new DirectoryInfo(path);
@@ -52,9 +52,9 @@ namespace XSpliteS.GUII.Dlg
                     string name = files[i].Name;
                     if (name.Contains(".xml"))
                     {
-                        if (name.Contains(delteFile))
+                        if (name.Contains(layoutName))
                         {
-                            string path1 = path + "\\" + delteFile;
+                            string path1 = path + "\\" + layoutName;
                             File.Delete(path1);
                             return;
                         }

@@ -56,15 +56,15 @@ namespace XSpliteS.GUII.Dlg
         private void switch_language(string lang)
         {
             string strValue;
-            string vew;
+            string versionText;
             string show_text;
             string path = Global.App_path + "/Data/version.txt";
-            vew = UtilityDll.ReadIniData("setting", "version", "3.0.0.0", path);
+            versionText = UtilityDll.ReadIniData("setting", "version", "3.0.0.0", path);
 
             string filename = Global.App_path + "/Data/Language/" + lang + ".txt";
             show_text = UtilityDll.ReadIniData("VersionDlg", "versionTip", "Software Version:", filename);
             strValue = UtilityDll.ReadIniData("VersionDlg", "Title", "", filename);
-            Title = strValue + "-[ " + show_text + vew + " ]";
+            Title = strValue + "-[ " + show_text + versionText + " ]";
 
             strValue = UtilityDll.ReadIniData("VersionDlg", "btn_refresh", "", filename);
             buttonRefresh.Content = strValue;
