@@ -714,7 +714,7 @@ namespace XSpliteS
             }
             catch (Exception e)
             {
-                Console.WriteLine(e.Message.ToString());
+                Console.WriteLine(e.Message);
             }
 
         }
@@ -852,14 +852,14 @@ namespace XSpliteS
                 }
                 catch (Exception em)
                 {
-                    Console.WriteLine(em.Message.ToString());
+                    Console.WriteLine(em.Message);
                 }
 
 
             }
             catch (Exception em_1)
             {
-                Console.WriteLine(em_1.Message.ToString());
+                Console.WriteLine(em_1.Message);
             }
 
         }
@@ -880,7 +880,7 @@ namespace XSpliteS
                 }
                 catch (Exception em)
                 {
-                    Console.WriteLine(em.Message.ToString());
+                    Console.WriteLine(em.Message);
                 }
 
             }
@@ -917,7 +917,7 @@ namespace XSpliteS
                     }
                     catch (Exception em)
                     {
-                        Console.WriteLine(em.Message.ToString());
+                        Console.WriteLine(em.Message);
                     }
                     dtnow = DateTime.Now;
                     int lTimeend = ((dtnow.Minute * 60) * 1000 + dtnow.Second * 1000 + dtnow.Millisecond);
@@ -947,7 +947,7 @@ namespace XSpliteS
             }
             catch (Exception em)
             {
-                Console.WriteLine(em.Message.ToString());
+                Console.WriteLine(em.Message);
             }
         }
 
@@ -1479,7 +1479,7 @@ namespace XSpliteS
                 }
                 catch (Exception em)
                 {
-                    Console.WriteLine(em.Message.ToString());
+                    Console.WriteLine(em.Message);
                 }
             }
 
@@ -1569,7 +1569,7 @@ namespace XSpliteS
             }
             catch(Exception em)
             {
-                Console.WriteLine(em.Message.ToString());
+                Console.WriteLine(em.Message);
             }
             
         }
@@ -1589,7 +1589,7 @@ namespace XSpliteS
             }
             catch (Exception e1)
             {
-                Console.WriteLine(e1.Message.ToString());
+                Console.WriteLine(e1.Message);
             }
         }
 

@@ -148,7 +148,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine(ex.Message.ToString());
+                System.Console.WriteLine(ex.Message);
                 TipDlg tipDlg = new TipDlg();
                 tipDlg.SetInfor(ex.Message);
                 tipDlg.ShowDialog();
@@ -413,7 +413,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine(ex.Message.ToString());
+                System.Console.WriteLine(ex.Message);
             }
         }
 

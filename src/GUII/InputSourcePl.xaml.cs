@@ -1012,7 +1012,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -1260,7 +1260,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 

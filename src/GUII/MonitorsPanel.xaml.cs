@@ -1011,7 +1011,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -1352,7 +1352,7 @@ namespace XSpliteS.GUII
 
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -1568,7 +1568,7 @@ namespace XSpliteS.GUII
                         }
                         catch (Exception ex)
                         {
-                            Console.WriteLine(ex.Message.ToString());
+                            Console.WriteLine(ex.Message);
                         }
                     }
                 }
@@ -2016,7 +2016,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
                 MessageBox.Show(ex.Message);
             }
         }
@@ -2037,7 +2037,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
                 MessageBox.Show(ex.Message);
             }
 
@@ -2286,7 +2286,7 @@ namespace XSpliteS.GUII
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
 
             }
         }

@@ -771,7 +771,7 @@ namespace XSpliteS.GUII
                     }
                     catch (System.Exception e)
                     {
-                        System.Console.WriteLine(e.Message.ToString());
+                        System.Console.WriteLine(e.Message);
                     }
                 }
             }
@@ -1770,7 +1770,7 @@ namespace XSpliteS.GUII
                 }
                 catch (Exception exec)
                 {
-                    System.Console.WriteLine(exec.Message.ToString());
+                    System.Console.WriteLine(exec.Message);
                 }
             }
         }

@@ -117,7 +117,7 @@ namespace XSpliteS.Model
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
             return false;
         }

@@ -252,7 +252,7 @@ namespace XSpliteS.GUII.Dlg
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine(ex.Message.ToString());
+                    Console.WriteLine(ex.Message);
                 }
             }
 

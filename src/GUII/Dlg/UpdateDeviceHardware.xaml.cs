@@ -185,7 +185,7 @@ namespace XSpliteS.GUII.Dlg
             catch(Exception ex)
             {
                 // If the copy cannot be created, the transfer still runs without a local copy.
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
             if (debugFile != null)
             {
@@ -298,7 +298,7 @@ namespace XSpliteS.GUII.Dlg
             }
             catch (Exception ee)
             {
-                Console.WriteLine(ee.Message.ToString());
+                Console.WriteLine(ee.Message);
                 worker.CancelAsync();
                 // A missing file or a failed device call leaves neither file open.
                 if (fileStream != null)
@@ -532,7 +532,7 @@ namespace XSpliteS.GUII.Dlg
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 
@@ -561,7 +561,7 @@ namespace XSpliteS.GUII.Dlg
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message.ToString());
+                Console.WriteLine(ex.Message);
             }
         }
 

@@ -144,7 +144,7 @@ namespace XSpliteS.GUII.Dlg
             }
             catch (Exception ex)
             {
-                System.Console.WriteLine(ex.Message.ToString());
+                System.Console.WriteLine(ex.Message);
             }
             if (error != null)
                 MessageBox.Show(error, Title);
